@@ -1,0 +1,9 @@
+/// <summary>
+/// Score conversion row.
+/// </summary>
+public class FruitScoreConfig : Config
+{
+    public int Ratio;
+    public int Coin;
+    public int ScoreExchange;
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// QuitDialog is 0 and is the default promotion type.
+/// </summary>
+[Serializable]
+public enum PromoteType
+{
+    QuitDialog,
+    PopupDialog,
+}

@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Skill with a packed cost string.
+/// </summary>
+public class SheepSkillConfig : Config
+{
+    public int Type;
+    public string Cost;
+}
