@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using config;
 using DG.Tweening;
 using QFramework;
 using TMPro;

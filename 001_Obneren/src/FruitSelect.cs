@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MoreMountains.NiceVibrations;
 using QFramework;
 using TMPro;
 using UnityEngine;

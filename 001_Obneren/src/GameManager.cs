@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using QFramework;
 using System;
 using DG.Tweening;
-using GifForUnity;
 using Kirurobo;
 using UnityEngine.Events;
 #if PLATFORM_ANDROID

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalvorixUtil;
-using TalvorixUtil.Achievement;
-using TalvorixUtil.Save;
-using TalvorixUtil.UI;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using LitJson;

@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Kirurobo;
 using System.Collections;
-using MPUIKIT;
 using QFramework;
 using UnityEngine.EventSystems;
 public class LittleGamePanel : UIPanel

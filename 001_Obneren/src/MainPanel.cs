@@ -5,8 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using GifForUnity;
-using Core.Inspector.Attribute;
 using UnityEngine.SceneManagement;
 
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Core.UE.Base;
-using Core.UE.Event;
 
 /// <summary>
 /// One row in the music list. txt2 is shown only while the row is the chosen one.
@@ -411,9 +409,4 @@ public class MusicPanel : UIPanel
             audioSource.time = time;
         }
     }
-}
-public enum EM_PlayType
-{
-    Play,
-    Pause,
 }

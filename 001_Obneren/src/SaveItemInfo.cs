@@ -1,4 +1,3 @@
-using ES3Internal;
 using UnityEngine;
 
 [ES3Serializable]

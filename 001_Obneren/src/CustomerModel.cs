@@ -1,0 +1,6 @@
+using QFramework;
+
+public class CustomerModel : AbstractModel
+{
+    protected override void OnInit() { }
+}

@@ -1,0 +1,6 @@
+namespace Obneren.ScrewPuzzle
+{
+    public interface ISkinData
+    {
+    }
+}

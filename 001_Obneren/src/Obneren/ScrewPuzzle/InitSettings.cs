@@ -1,0 +1,6 @@
+namespace Obneren.ScrewPuzzle
+{
+    public class InitSettings
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Obneren.ScrewPuzzle
+{
+    public class PUUIController : MonoBehaviour
+    {
+    }
+}

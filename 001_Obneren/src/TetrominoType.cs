@@ -1,0 +1,5 @@
+
+public enum TetrominoType
+{
+    I, O, T, J, L, S, Z
+}

@@ -1,0 +1,2 @@
+// Stand-in for IngameDebugConsole: skeleton.
+namespace IngameDebugConsole { public static class DebugLogConsole { } }

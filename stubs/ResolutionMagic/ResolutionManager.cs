@@ -1,0 +1,2 @@
+// Stand-in for ResolutionMagic: skeleton.
+namespace ResolutionMagic { public class ResolutionManager : UnityEngine.MonoBehaviour { } }
