@@ -35,6 +35,7 @@ public static class ConfigLoader
             catch (Exception)
             {
                 Debug.LogError(string.Format("配置表:{0} ID：{1}重复。", path, config.ID));
+                configs.Remove(path);
                 return false;
             }
         }

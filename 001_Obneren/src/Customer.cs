@@ -519,7 +519,7 @@ public class Customer : NormalQController
     {
         var tableSeat = TargetSeat.GetComponent<TableSeat>();
         // The seat's own order step runs to completion before the dish is chosen.
-        yield return StartCoroutine(tableSeat.Order());
+        yield return StartCoroutine(tableSeat.Order(ConfigLoader.GetConfig<ConstConfig>(2).Value));
         if (this.CustomerInfo.OrderItemInfo == null)
         {
             this.CustomerInfo.SetOrderItemInfo(this.GetModel<GameModel>(), this.GetModel<ItemModel>());
@@ -806,7 +806,7 @@ public class Customer : NormalQController
         }
 
         // The coin display is flagged differently when the customer is on the balcony.
-        GameManager.Instance.ShowMoney(1, transform, gameState: _customerPositionState == CustomerPositionState.Balcony);
+        GameManager.Instance.ShowMoney(1, transform, bIsBalcony: _customerPositionState == CustomerPositionState.Balcony);
         canMouseDown = false;
     }
 
@@ -900,7 +900,7 @@ public class Customer : NormalQController
 
             if (_customerPositionState == CustomerPositionState.Balcony)
             {
-                GameManager.Instance.ShowMoney(1, transform, gameState: true);
+                GameManager.Instance.ShowMoney(1, transform, bIsBalcony: true);
                 spriteRenderer.GetComponent<Transform>().DOScale(orgScale, 1f);
             }
         }

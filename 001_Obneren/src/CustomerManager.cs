@@ -257,7 +257,7 @@ public class CustomerManager : NormalQController
             for (int i = 0; i < _waitCustomers.Count; i++)
             {
                 _waitCustomers[i].WaitIndex = i;
-                _waitCustomers[i].StartMove();
+                _waitCustomers[i].StartMove(false);
             }
         }
     }

@@ -77,7 +77,7 @@ public class DishPanel : ItemPanelBase
         {
             var themeModel = this.GetModel<ThemeModel>();
             var config = themeModel.ThemeConfigs[_curThemeId];
-            var count = themeModel.GetThemeItemUnlockCount(config);
+            var count = themeModel.GetThemeItemUnlockCount(config, false);
             normalUnlockCount.text =
                 $"{LocalizationManager.Instance.Get(config.Name)}{LocalizationManager.Instance.Get(9022)} {count}/{config.NormalDishNeedCount}";
 
@@ -195,7 +195,7 @@ public class DishPanel : ItemPanelBase
     {
         var model = this.GetModel<ThemeModel>();
         var config = model.ThemeConfigs[_curThemeId];
-        var count = model.GetThemeItemUnlockCount(config);
+        var count = model.GetThemeItemUnlockCount(config, false);
         // The count is checked again on click rather than trusting the button's visibility.
         if (count >= config.NormalDishNeedCount)
         {

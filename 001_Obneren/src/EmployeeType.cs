@@ -13,4 +13,5 @@ public enum EmployeeType
     Cook,//厨师
     Waiter,//服务员
     Cleaner,//清洁员
+    Porter,//搬运工
 }

@@ -110,7 +110,7 @@ public class FisherMan : NormalQController
     private IEnumerator FirstStartFishing()
     {
         yield return new WaitForSeconds(2.0f); 
-        GameManager.Instance.Fishing();
+        GameManager.Instance.Fishing(null);
         _canStartFishing = true;
     }
 
@@ -127,7 +127,7 @@ public class FisherMan : NormalQController
                     : _fishingTime)))
         {
             _timer = 0;
-            GameManager.Instance.Fishing();
+            GameManager.Instance.Fishing(null);
         }
 
         // Added after the check, so a catch happens on the frame after the threshold is reached,
@@ -156,7 +156,7 @@ public class FisherMan : NormalQController
         if (!UIManager.Instance.StartPanel.activeSelf)
         {
             UIManager.Instance.OpenPanelOutBack(UIManager.Instance.FishingPanel);
-            this.GetModel<TaskModel>().TaskProgress(TaskType.ViewFisher);
+            this.GetModel<TaskModel>().TaskProgress(TaskType.ViewFisher, 1);
         }
     }
 

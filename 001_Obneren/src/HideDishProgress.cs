@@ -32,13 +32,13 @@ public class HideDishProgress : NormalQController
             switch (index)
             {
                 case 0:
-                    currentCount = this.GetModel<ThemeModel>().GetThemeRestaurantCount(config.ThemeType);
+                    currentCount = this.GetModel<ThemeModel>().GetThemeRestaurantCount(config.ThemeType, 0);
                     break;
                 case 1:
-                    currentCount = this.GetModel<ThemeModel>().GetThemeKitchenCount(config.ThemeType);
+                    currentCount = this.GetModel<ThemeModel>().GetThemeKitchenCount(config.ThemeType, 0);
                     break;
                 case 2:
-                    currentCount = this.GetModel<ThemeModel>().GetThemeFrontCount(config.ThemeType);
+                    currentCount = this.GetModel<ThemeModel>().GetThemeFrontCount(config.ThemeType, 0);
                     break;
                 default:
                     break;    

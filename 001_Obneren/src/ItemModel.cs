@@ -92,17 +92,17 @@ public class ItemModel : QFramework.AbstractModel
                 KitchenOperationInfos.Add(info.ID, info);
             }
 
-            if (config.Type == (int)Classification.KitchenOtherType)
+            if (config.Type == (int)Classification.KitchenOther)
             {
                 KitchenOtherInfos.Add(info.ID, info);
             }
 
-            if (config.Type == (int)Classification.FrontType)
+            if (config.Type == (int)Classification.FrontYard)
             {
                 FrontInfos.Add(info.ID, info);
             }
 
-            if (config.Type == (int)Classification.FrontOtherType)
+            if (config.Type == (int)Classification.FrontYardOther)
             {
                 FrontOtherInfos.Add(info.ID, info);
             }
@@ -709,17 +709,17 @@ public class ItemModel : QFramework.AbstractModel
             this.GetModel<SteamAchievementModel>().UnlockDish(GetUnlockedDishCount());
         }
 
-        if (config.Type == (int)Classification.KitchenOtherType)
+        if (config.Type == (int)Classification.KitchenOther)
         {
             info = KitchenOtherInfos[id];
         }
 
-        if (config.Type == (int)Classification.FrontType)
+        if (config.Type == (int)Classification.FrontYard)
         {
             info = FrontInfos[id];
         }
 
-        if (config.Type == (int)Classification.FrontOtherType)
+        if (config.Type == (int)Classification.FrontYardOther)
         {
             info = FrontOtherInfos[id];
         }

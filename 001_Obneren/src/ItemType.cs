@@ -34,4 +34,5 @@ public enum ItemType
     Window3 = 253,
     Window4 = 254,
     Balcony = 261,//阳台
+    GoldenPot = 262,
 }

@@ -117,7 +117,7 @@ public class KitchenPanel : ItemPanelBase {
             }
             // The station index goes in as usingDrgGrid, so the item reads its in-use and lock
             // state for this station.
-            newChild.GetComponent<NormalItem>().Init(info.Value, OnClickItem, OnClickUse, usingDrgGrid: _curOperationIndex);
+            newChild.GetComponent<NormalItem>().Init(info.Value, OnClickItem, OnClickUse, index: _curOperationIndex);
             _operationItems.Add(newChild.GetComponent<NormalItem>());
             newChild.gameObject.SetActive(true);
             index++;
@@ -126,7 +126,7 @@ public class KitchenPanel : ItemPanelBase {
 
     protected override void UpgradeItemInit(Item item) {
         if(item.Info.ItemType == ItemType.Operation) {
-            upgradeItem.Init(item.Info, OnClickItem, true, usingDrgGrid: _curOperationIndex);
+            upgradeItem.Init(item.Info, OnClickItem, true, index: _curOperationIndex);
         } else {
             base.UpgradeItemInit(item);
         }
@@ -183,7 +183,7 @@ public class KitchenPanel : ItemPanelBase {
                 newChild = Util.Clone(otherTemplate.transform, otherGrid.transform, index);
             }
             // For other items, usingDrgGrid takes the category value instead of a station index.
-            newChild.GetComponent<NormalItem>().Init(info, OnClickItem, OnClickUse, usingDrgGrid: _curOtherIndex);
+            newChild.GetComponent<NormalItem>().Init(info, OnClickItem, OnClickUse, index: _curOtherIndex);
             _otherItems.Add(newChild.GetComponent<NormalItem>());
             newChild.gameObject.SetActive(true);
             index++;

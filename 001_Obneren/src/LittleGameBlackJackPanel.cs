@@ -250,7 +250,7 @@ public class LittleGamePanel : UIPanel
         int index = UnityEngine.Random.Range(0, cards.Count); // 随机抽取一张牌
         Card card = cards[index];
         string cFlower = "";
-        if (card.eM_CardFlower == EM_CardFlower.Hei)
+        if (card.eM_CardFlower == EM_CardFlower.Tao)
         {
             cFlower = "黑桃";
         }
@@ -432,7 +432,7 @@ public class LittleGamePanel : UIPanel
         float scaleRatio = BackCard.transform.localScale.x;
         string objName = "";
         var card = lstEnemyCards[0];
-        if (card.eM_CardFlower == EM_CardFlower.Hei)
+        if (card.eM_CardFlower == EM_CardFlower.Tao)
         {
             objName = "黑桃";
         }

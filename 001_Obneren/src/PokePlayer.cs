@@ -266,20 +266,19 @@ public class PokePlayer: NormalQController
         if ((card1.Point == card2.Point))
         {
             //对子得分为点数*100
-            dicTypeScore[EM_PokerType.OnePair] = card1.Point * 100;
+            dicTypeScore[EM_PokerType.OnePair] = card1.GetTexasHoldemPoint() * 100;
             // dicTypeScore and bestPair are both reset before the flop. A pre-flop pair scores
-            // Point*100, e.g. pair of 9s gives 900.
-            bestPair = new(EM_PokerType.OnePair, card1.Point * 100);
+            // Point*100 with the ace as 14, e.g. pair of 9s gives 900 and pair of aces 1400.
+            bestPair = new(EM_PokerType.OnePair, card1.GetTexasHoldemPoint() * 100);
             return;
         }
 
         //高牌：得分 = 最大点数×100 + 次大点数 + 同花加分
-        int maxPoint = Math.Max(card1.Point, card2.Point);
-        int lessPoint = Math.Min(card1.Point, card2.Point);
+        int maxPoint = Math.Max(card1.GetTexasHoldemPoint(), card2.GetTexasHoldemPoint());
+        int lessPoint = Math.Min(card1.GetTexasHoldemPoint(), card2.GetTexasHoldemPoint());
         bool isColorSame = card1.eM_CardFlower == card2.eM_CardFlower;
-        // The ace is not converted to 14 here, unlike the five-card path. So an A held pre-flop
-        // counts by its raw Point. A suited bonus of 15 exceeds any kicker difference. K-Q suited
-        // gives 13*100+12+15=1327.
+        // The ace counts as 14 here, as in the five-card path. A suited bonus of 15 exceeds any
+        // kicker difference. K-Q suited gives 13*100+12+15=1327.
         int highPointScore = (maxPoint * 100) + lessPoint + (isColorSame ? 15 : 0);
 
         dicTypeScore[EM_PokerType.HighCard] = highPointScore;

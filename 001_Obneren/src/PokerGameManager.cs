@@ -162,10 +162,13 @@ public class PokerGameManager : UIPanel
                     lstPlayers[4].Pass();
                     break;
                 }
-            // Folding ends the hand at once, without waiting for the remaining AI turns.
+            // Folding ends the hand at once, without waiting for the remaining AI turns: the pot
+            // goes to the best remaining hand, and the betting loop waiting on this turn stops.
             case EM_PokerAction.Fold:
                 {
                     lstPlayers[4].GiveUp();
+                    lstPlayers[4].hasActedThisRound = true;
+                    CalcCard();
                     GameOver();
                     return;
                 }
@@ -926,6 +929,8 @@ public class PokerGameManager : UIPanel
                     playerl.GiveUp();
                     if (playerl.index == 4)
                     {
+                        // The small blind already posted goes to the best remaining hand.
+                        CalcCard();
                         GameOver();
                         SetCloseInteractable(true);
                         return;

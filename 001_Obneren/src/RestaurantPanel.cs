@@ -195,7 +195,7 @@ public class RestaurantPanel : ItemPanelBase
             }
 
             obj.GetComponent<NormalItem>()
-                .Init(pair.Value, OnClickItem, OnClickUse, itemId: _curTableIndex);
+                .Init(pair.Value, OnClickItem, OnClickUse, index: _curTableIndex);
             _tableItems.Add(obj.GetComponent<NormalItem>());
             obj.gameObject.SetActive(true);
             index++;
@@ -285,7 +285,7 @@ public class RestaurantPanel : ItemPanelBase
             }
 
             obj.GetComponent<NormalItem>()
-                .Init(pair.Value, OnClickItem, OnClickUse, itemId: _curOtherIndex);
+                .Init(pair.Value, OnClickItem, OnClickUse, index: _curOtherIndex);
             _seatItems.Add(obj.GetComponent<NormalItem>());
             obj.gameObject.SetActive(true);
             index++;

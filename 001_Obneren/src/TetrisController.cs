@@ -110,6 +110,10 @@ public class TetrisController : MonoBehaviour
     private bool isGameOver;
     private Vector2 gridOffset;
 
+    public int Score => score;
+    public float FallSpeed => fallSpeed;
+    public bool IsOver => isGameOver;
+
     void Start()
     {
         restartButton.onClick.AddListener(RestartGame);
@@ -305,8 +309,8 @@ public class TetrisController : MonoBehaviour
     {
         int linesCleared = 0;
         
-        // Row y is the top of the board because pieces move toward larger y. Clearing a row shifts
-        // the rows with larger y, which are nearer the bottom, down by one index.
+        // Row y is the top of the board because pieces move toward larger y. Clearing a row moves
+        // the rows with smaller y, which are above it, one row down.
         for (int y = 0; y < HEIGHT; y++)
         {
             bool isLineFull = true;
@@ -329,17 +333,17 @@ public class TetrisController : MonoBehaviour
                 }
                 
                 // Move lines above down
-                for (int moveY = y + 1; moveY < HEIGHT; moveY++)
+                for (int moveY = y; moveY > 0; moveY--)
                 {
                     for (int x = 0; x < WIDTH; x++)
                     {
-                        // Each row takes the contents of the next higher index and that source is
-                        // then emptied. As a result, the last row (HEIGHT - 1) ends up empty.
-                        grid[x, moveY - 1] = grid[x, moveY];
-                        gridCells[x, moveY - 1].color = grid[x, moveY] == 0 
+                        // Each row takes the contents of the row above it and that source is then
+                        // emptied. As a result, the top row (0) ends up empty.
+                        grid[x, moveY] = grid[x, moveY - 1];
+                        gridCells[x, moveY].color = grid[x, moveY] == 0 
                             ? new Color(0.2f, 0.2f, 0.2f, 0.5f) 
                             : tetrominoColors[(TetrominoType)(grid[x, moveY] - 1)];
-                        grid[x, moveY] = 0;
+                        grid[x, moveY - 1] = 0;
                     }
                 }
                 
@@ -376,7 +380,7 @@ public class TetrisController : MonoBehaviour
     {
         foreach (var pos in currentTetromino.GetCells())
         {
-            if (pos.y >= HEIGHT - 1 && grid[pos.x, HEIGHT - 1] != 0)
+            if (pos.y <= 0 && grid[pos.x, 0] != 0)
             {
                 return true;
             }

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class ThemeEffect : MonoBehaviour
 {
+    public enum EffectType { StolenLimit, BonusLimit, BonusTicket, BoardBonus }
     [SerializeField] private TextMeshProUGUI nameTxt;
     [SerializeField] private TextMeshProUGUI countTxt;
     [SerializeField] private GameObject check;

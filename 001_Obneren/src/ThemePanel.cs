@@ -95,19 +95,19 @@ public class ThemePanel : UIPanel
         var themeEffectIndex = 0;
         if (theme.ThemeConfig.BoostCount > 0)
         {
-            effects[themeEffectIndex].Init((int)EffectType.StolenLimit, theme.ThemeConfig.BoostCount, false, _isCheck);
+            effects[themeEffectIndex].Init((int)ThemeEffect.EffectType.StolenLimit, theme.ThemeConfig.BoostCount, false, _isCheck);
             themeEffectIndex++;
         }
 
         if (theme.ThemeConfig.BoostTicketLimit > 0)
         {
-            effects[themeEffectIndex].Init((int)EffectType.BonusLimit, theme.ThemeConfig.BoostTicketLimit, false, _isCheck);
+            effects[themeEffectIndex].Init((int)ThemeEffect.EffectType.BonusLimit, theme.ThemeConfig.BoostTicketLimit, false, _isCheck);
             themeEffectIndex++;
         }
 
         if (theme.ThemeConfig.BoostTicketRatio > 0)
         {
-            effects[themeEffectIndex].Init((int)EffectType.BonusTicket, theme.ThemeConfig.BoostTicketRatio, true, _isCheck);
+            effects[themeEffectIndex].Init((int)ThemeEffect.EffectType.BonusTicket, theme.ThemeConfig.BoostTicketRatio, true, _isCheck);
             themeEffectIndex++;
         }
 
@@ -117,7 +117,7 @@ public class ThemePanel : UIPanel
             if (theme.ThemeConfig.BoostBoardRatio > 0)
             {
                 effects[themeEffectIndex]
-                    .Init((int)EffectType.BoardBonus, theme.ThemeConfig.BoostBoardRatio, true, _isCheck);
+                    .Init((int)ThemeEffect.EffectType.BoardBonus, theme.ThemeConfig.BoostBoardRatio, true, _isCheck);
             }
         }
 

@@ -34,7 +34,7 @@ public class ZhaoCaiMao : NormalQController {
         if (!AudioManager.Instance.IsPlaying(AudioType.ClickCat)) {
           AudioManager.Instance.PlayAudio(AudioType.ClickCat);
         }
-      } else if (this.clickObjType == EM_ClickObjType.CustomerHeaderIcon) {
+      } else if (this.clickObjType == EM_ClickObjType.Customer) {
         if (!AudioManager.Instance.IsPlaying(AudioType.ClickCustomer)) {
           AudioManager.Instance.PlayAudio(AudioType.ClickCustomer);
         }

@@ -1,7 +1,26 @@
-// Stand-in for TextMesh Pro (TMPro): skeleton.
+// Stand-in for TextMesh Pro (TMPro): text components keeping their text and colour.
+using UnityEngine.UI;
+
 namespace TMPro
 {
-    public class TMP_Text : UnityEngine.UI.Graphic { }
-    public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        private string m_Text = "";
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set { m_Text = value; }
+        }
+    }
+
+    /// <summary>TextMesh Pro text on a UI canvas.</summary>
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    /// <summary>TextMesh Pro text in the world.</summary>
+    public class TextMeshPro : TMP_Text
+    {
+    }
 }

@@ -1,29 +1,224 @@
-// Stand-in for UnityEngine.Object (Unity engine API): skeleton, filled by the engine stand-in.
+// Stand-in for UnityEngine.Object (Unity engine API): names, Instantiate, Destroy, Find, and "destroyed equals null".
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    public class Object { public string name { get; set; } }
-    public class GameObject : Object { }
-    public class Component : Object { }
-    public class Behaviour : Component { }
-    public class MonoBehaviour : Behaviour { }
-    public class Transform : Component { }
-    public class RectTransform : Transform { }
-    public class ScriptableObject : Object { }
-    public class Sprite : Object { }
-    public class Material : Object { }
-    public class AudioClip : Object { }
-    public class TextAsset : Object { }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class RenderTexture : Texture { }
-    public class RuntimeAnimatorController : Object { }
-    public class Coroutine { }
-    public class SerializeField : System.Attribute { }
-    public class HeaderAttribute : System.Attribute { public HeaderAttribute(string h) { } }
-    public class HideInInspector : System.Attribute { }
-    public class ContextMenu : System.Attribute { public ContextMenu(string n) { } }
-    public class RequireComponent : System.Attribute { public RequireComponent(System.Type t) { } }
-    public class CreateAssetMenuAttribute : System.Attribute { public string fileName; public string menuName; public int order; }
-    public class RangeAttribute : System.Attribute { public RangeAttribute(float a, float b) { } }
-    public class ExecuteAlways : System.Attribute { }
+    public class Object
+    {
+        private string _name = "";
+
+        // Set when the object is really destroyed (end of frame after Destroy, Quit, Reset).
+        internal bool destroyed;
+
+        public string name
+        {
+            get { return GetName(); }
+            set { SetName(value); }
+        }
+
+        internal virtual string GetName()
+        {
+            return _name;
+        }
+
+        internal virtual void SetName(string value)
+        {
+            _name = value;
+        }
+
+        internal bool IsAlive
+        {
+            get { return !destroyed; }
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        public override bool Equals(object other)
+        {
+            return base.Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        private static bool IsNull(Object o)
+        {
+            return ReferenceEquals(o, null) || o.destroyed;
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !IsNull(o);
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a);
+            bool bn = IsNull(b);
+            if (an || bn)
+            {
+                return an && bn;
+            }
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        // ---- Instantiate ----
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)ObjectCloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)ObjectCloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)ObjectCloner.Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)ObjectCloner.Clone(original, null, false, true, position, rotation);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return (T)ObjectCloner.Clone(original, parent, false, true, position, rotation);
+        }
+
+        // ---- Destroy ----
+
+        /// <summary>Destroys the object at the end of the current frame (EngineLoop.Step), as Unity does.</summary>
+        public static void Destroy(Object obj)
+        {
+            if (ReferenceEquals(obj, null) || obj.destroyed)
+            {
+                return;
+            }
+            EngineLoop.ScheduleDestroy(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            // No scenes are loaded in the stand-in, so every object already outlives scene loads.
+        }
+
+        // ---- Find ----
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (Object o in EngineLoop.FindLive(type))
+            {
+                return o;
+            }
+            return null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (Object o in EngineLoop.FindLive(typeof(T)))
+            {
+                list.Add((T)o);
+            }
+            return list.ToArray();
+        }
+    }
+
+    // ---- Assets ----
+
+    public class Sprite : Object
+    {
+    }
+
+    public class Material : Object
+    {
+    }
+
+    public class AudioClip : Object
+    {
+        // A blank clip holds no samples.
+        public float length { get; internal set; }
+    }
+
+    public class TextAsset : Object
+    {
+        private string _text = "";
+
+        public string text
+        {
+            get { return _text; }
+            internal set { _text = value ?? ""; }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    public class Texture2D : Texture
+    {
+    }
+
+    public class RenderTexture : Texture
+    {
+        private int _width;
+        private int _height;
+        private int _depth;
+
+        internal RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            _width = width;
+            _height = height;
+            _depth = depth;
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            EngineLoop.SendToScriptable(so, "Awake");
+            EngineLoop.SendToScriptable(so, "OnEnable");
+            return so;
+        }
+    }
 }

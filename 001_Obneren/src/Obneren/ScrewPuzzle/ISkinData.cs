@@ -2,5 +2,6 @@ namespace Obneren.ScrewPuzzle
 {
     public interface ISkinData
     {
+        bool IsUnlocked { get; }
     }
 }

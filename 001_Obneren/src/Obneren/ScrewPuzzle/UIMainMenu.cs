@@ -1,8 +1,6 @@
-using UnityEngine;
-
 namespace Obneren.ScrewPuzzle
 {
-    public class UIMainMenu : MonoBehaviour
+    public class UIMainMenu : UIPage
     {
     }
 }
