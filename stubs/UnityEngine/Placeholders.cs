@@ -128,7 +128,10 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                return NewPlaceholderObject(name, depth, false, owner).AddComponent(t);
+                // A blank game script behind a field stands for a prefab reference: an asset with no lifecycle
+                // until it is instantiated.
+                bool prefab = typeof(MonoBehaviour).IsAssignableFrom(t) && !IsEngineType(t);
+                return NewPlaceholderObject(name, depth, false, prefab ? null : owner, prefab).AddComponent(t);
             }
             if (t == typeof(Object) || t.IsAbstract || t.ContainsGenericParameters)
             {
@@ -153,10 +156,15 @@ namespace UnityEngine
             return obj;
         }
 
-        private static GameObject NewPlaceholderObject(string name, int depth, bool rect, object owner)
+        private static bool IsEngineType(Type t)
+        {
+            return t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
+        }
+
+        private static GameObject NewPlaceholderObject(string name, int depth, bool rect, object owner, bool prefab = false)
         {
             var ownerComponent = owner as Component;
-            bool asset = owner is ScriptableObject || (ownerComponent != null && ownerComponent._gameObject.isAsset);
+            bool asset = prefab || owner is ScriptableObject || (ownerComponent != null && ownerComponent._gameObject.isAsset);
             var go = new GameObject(name, rect, asset);
             go.isPlaceholder = true;
             go.placeholderDepth = depth;
