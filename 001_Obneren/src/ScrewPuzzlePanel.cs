@@ -214,10 +214,10 @@ public class ScrewPuzzlePanel : UIPanel, IDragHandler
                     ScrewPUController.UsePowerUp(PUType.AddExtraHole);
                     break;
                 default:
-                    puUIController.UIBehaviors[type - 1].OnButtonClicked();
                     // OnRedraw is replaced on each click, so only the selection markers for
                     // indices 0 and 2 are kept in sync.
                     puUIController.UIBehaviors[type - 1].OnRedraw = () => UpdateSelected();
+                    puUIController.UIBehaviors[type - 1].OnButtonClicked();
                     break;
             }
         }

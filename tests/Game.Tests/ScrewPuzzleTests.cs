@@ -35,12 +35,21 @@ namespace Game.Tests
             TestEnv.Create<AudioManager>();
 
             panel = TestEnv.Create<ScrewPuzzlePanel>();
+            // The puzzle's stage object of the scene, which the panel's gameController refers to.
+            SetField("gameController", TestEnv.Create<ScrewGameController>());
             EngineLoop.Step();
 
             model = GameArchitecture.Interface.GetModel<ScrewPuzzleModel>();
             gameModel = GameArchitecture.Interface.GetModel<GameModel>();
             ScrewGameController.OnGameSuccess += () => successCount++;
             ScrewGameController.OnGameFailed += () => failCount++;
+        }
+
+        private void SetField(string name, object value)
+        {
+            typeof(ScrewPuzzlePanel)
+                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(panel, value);
         }
 
         private T Field<T>(string name)
@@ -126,6 +135,32 @@ namespace Game.Tests
             Assert.True(ScrewLevelController.Planks[1].IsOnBoard);
         }
 
+        private static void ClickOnScreen(Vector3 worldPosition)
+        {
+            Camera camera = GameManager.Instance.screwPuzzleCamera.GetComponent<Camera>();
+            Input.mousePosition = camera.WorldToScreenPoint(worldPosition);
+            Input.SetMouseButton(0, true);
+            EngineLoop.Step();
+            Input.SetMouseButton(0, false);
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void MouseClicksPickAScrewAndPutItInAHole()
+        {
+            Open();
+            ScrewGameController.LoadLevel(0);
+            ScrewBehavior screw = ScrewIn(0);
+            BoardHoleBehavior hole = ScrewLevelController.Holes[2];
+
+            ClickOnScreen(screw.Position);
+            Assert.True(screw.IsSelected);
+
+            ClickOnScreen(hole.Position);
+            Assert.Same(screw, hole.Screw);
+            Assert.Null(ScrewIn(0));
+        }
+
         [Fact]
         public void UnscrewingTheLastScrewOfAPlankDropsIt()
         {
@@ -187,6 +222,7 @@ namespace Game.Tests
 
             Field<Button>("destroyPlankSkillBtn").onClick.Invoke();
             Assert.True(Field<PUUIController>("puUIController").UIBehaviors[0].Behavior.IsSelected);
+            Assert.True(Field<GameObject>("destroyPlankSelected").activeSelf);
 
             bottom.OnObjectClicked(bottom.Position);
 
@@ -195,6 +231,7 @@ namespace Game.Tests
             Assert.Null(ScrewIn(3));
             Assert.Equal(2, ScrewLevelController.Screws.Count);
             Assert.False(Field<PUUIController>("puUIController").UIBehaviors[0].Behavior.IsSelected);
+            Assert.False(Field<GameObject>("destroyPlankSelected").activeSelf);
             Assert.Equal(1, model.GetSkillUseCount(1));
             Assert.Equal(1000 - cost, gameModel.Money.Value);
 

@@ -132,9 +132,7 @@ namespace CombatSkillSystem
 
         protected virtual void Update()
         {
-            // Effects tick before skill cooldowns each frame.
-            UpdateEffects(Time.deltaTime);
-            UpdateSkills(Time.deltaTime);
+            // Effects and cooldowns are ticked once a frame by EffectManager and SkillManager.
         }
 
         #region 战斗行为

@@ -221,11 +221,8 @@ namespace CombatSkillSystem
                 return;
             }
 
-            // 使用技能（会自动处理冷却）
+            // 使用技能（会自动处理冷却和效果）
             skill.Use(caster, target);
-            
-            // 应用技能效果到目标
-            ApplySkillEffects(skill, caster, target);
         }
         
         /// <summary>

@@ -22,15 +22,11 @@ namespace Obneren.ScrewPuzzle
                         new PUUIBehavior(PUType.AddExtraHole),
                         new PUUIBehavior(PUType.RemoveScrew)
                     };
+                    ScrewPUController.SelectionChanged += Redraw;
                 }
 
                 return uiBehaviors;
             }
-        }
-
-        private void Awake()
-        {
-            ScrewPUController.SelectionChanged += Redraw;
         }
 
         private void OnDestroy()

@@ -38,7 +38,6 @@ namespace Obneren.ScrewPuzzle
         private ScrewBehavior selectedScrew;
         private bool isLevelFinished;
 
-        public static ScrewLevelData CurrentLevel { get; private set; }
         public static IReadOnlyList<BoardHoleBehavior> Holes => levelController.holes;
         public static IReadOnlyList<ScrewBehavior> Screws => levelController.screws;
         public static IReadOnlyList<PlankBehavior> Planks => levelController.planks;
@@ -57,8 +56,7 @@ namespace Obneren.ScrewPuzzle
             UnloadLevel();
 
             DisplayedLevelIndex = index;
-            CurrentLevel = Database.GetLevel(index);
-            BuildLevel(CurrentLevel);
+            BuildLevel(Database.GetLevel(index));
 
             isLevelFinished = false;
             IsRaycastEnabled = true;
