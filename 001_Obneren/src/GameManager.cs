@@ -528,7 +528,7 @@ public class GameManager : NormalQController
         long nowTime = DateTime.Now.Ticks;
         if (nowTime/10000000 > model.ADTime.Value)
         {
-            model.ADTime.Value = (int)(nowTime / 10000000) + (int)ConfigLoader.GetConfig<ConstConfig>(32).Value;
+            model.ADTime.Value = nowTime / 10000000 + (int)ConfigLoader.GetConfig<ConstConfig>(32).Value;
             return true;
         }
         return false;

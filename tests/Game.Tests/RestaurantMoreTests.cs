@@ -1,0 +1,495 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Kirurobo;
+using QFramework;
+using Steamworks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Restaurant jobs 8-15 as the program joins them: the first scene (Host.Scene) on
+    /// GameArchitecture, its models and the game's own tables; clicks go through the buttons and
+    /// the scene clickables as the player's would.
+    /// </summary>
+    public class RestaurantMoreTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        private readonly List<string> errors = new List<string>();
+
+        private static T M<T>() where T : class, IModel => GameArchitecture.Interface.GetModel<T>();
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var f = type.GetField(name, Any);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(name);
+        }
+
+        private static T F<T>(object obj, string name) => (T)Field(obj.GetType(), name).GetValue(obj);
+        private static void Set(object obj, string name, object value) => Field(obj.GetType(), name).SetValue(obj, value);
+        private static void Click(object obj, string button) => F<Button>(obj, button).onClick.Invoke();
+        private static T Panel<T>(GameObject go) where T : Component => go.GetComponent<T>();
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception) errors.Add(condition + "\n" + stackTrace);
+        }
+
+        private void NoErrors()
+        {
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        }
+
+        private static GameObject Child(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            foreach (Type type in components) go.AddComponent(type);
+            return go;
+        }
+
+        private static List<GameObject> Points(int count, string name) =>
+            Enumerable.Range(0, count).Select(i => new GameObject(name + i)).ToList();
+
+        /// <summary>
+        /// Boots the first scene as the program does; a second run keeps the save folder.
+        /// beforeStart adds scene objects before the first frame runs Start.
+        /// </summary>
+        private void Boot(bool secondRun = false, Action beforeStart = null)
+        {
+            if (secondRun)
+            {
+                EngineLoop.Reset();
+                TestEnv.ClearStatics(typeof(Architecture<GameArchitecture>));
+                TestEnv.ClearStatics(typeof(LocalizationManager));
+            }
+            else
+            {
+                TestEnv.Reset();
+            }
+            Application.logMessageReceived -= OnLog;
+            Application.logMessageReceived += OnLog;
+            errors.Clear();
+            Host.Scene.Load();
+            BuildRestaurant();
+            beforeStart?.Invoke();
+            EngineLoop.Step();
+        }
+
+        /// <summary>
+        /// The scene content the blank placeholders leave out: eight tables of two seats, two
+        /// stations, the park spots, the employees' places, the money label's "0", the BGM source shared by AudioManager
+        /// and CrossFadeMusic, a button-click source and the two maps.
+        /// </summary>
+        private static void BuildRestaurant()
+        {
+            var tables = new List<GameObject>();
+            for (int t = 0; t < 8; t++)
+            {
+                var table = TestEnv.Create<Table>("Table" + t);
+                Child(F<Transform>(table, "dishParent1"), "0", typeof(SpriteRenderer));
+                Child(F<Transform>(table, "dishParent2"), "0", typeof(SpriteRenderer));
+                Child(F<Transform>(table, "trashParent"), "0", typeof(SpriteRenderer), typeof(DishTrash));
+                for (int s = 0; s < 2; s++)
+                {
+                    var seat = Child(table.transform, "Seat" + s).AddComponent<TableSeat>();
+                    seat.seatIndex = s;
+                    seat.Table = table;
+                    table.seats.Add(seat);
+                }
+                tables.Add(table.gameObject);
+            }
+            var operations = new List<GameObject>();
+            for (int o = 0; o < 2; o++)
+            {
+                var operation = TestEnv.Create<Operation>("Operation" + o);
+                Child(F<Transform>(operation, "dishParent"), "0", typeof(SpriteRenderer));
+                operations.Add(operation.gameObject);
+            }
+            Set(GameManager.Instance, "tables", tables);
+            Set(GameManager.Instance, "operations", operations);
+            var customers = CustomerManager.Instance;
+            customers.OutPoses = Points(2, "Out");
+            customers.OutParkPoses = Points(8, "OutPark");
+            customers.BoostCustomerPaths = Points(2, "BoostPath");
+            Set(customers, "parkPlayPoses", Points(9, "Park"));
+            Set(customers, "parkPlayJumpPoses", Points(9, "ParkJump"));
+            Set(customers, "parkPlayJumpOutPoses", Points(9, "ParkJumpOut"));
+            F<TextMeshProUGUI>(Panel<MainPanel>(UIManager.Instance.MainPanel), "moneyText").text = "0";
+            AudioManager.Instance.audioSources[AudioType.BGM] = CrossFadeMusic.Instance.audioSource;
+            var click = TestEnv.Create<AudioSource>("ButtonClickSound");
+            click.loop = true; // a blank clip has no length: only a looping source is seen playing
+            click.clip = ResManager.Instance.Load<AudioClip>("Audio/ButtonClick");
+            AudioManager.Instance.audioSources[AudioType.ButtonClick] = click;
+            foreach (EmployeeType type in Enum.GetValues(typeof(EmployeeType)))
+            {
+                GameManager.Instance.employeParents[type] = new GameObject(type + "Place");
+            }
+            var map2 = new GameObject("Map2");
+            map2.transform.position = new Vector3(25.96f, 0, 0);
+            var settings = Panel<SettingPanel>(UIManager.Instance.SettingPanel);
+            F<Button>(settings, "testPxLeftButton").transform.SetParent(new GameObject("DebugRow").transform);
+            Set(Map.Instance, "maps", new[] { new GameObject("Map1").transform, map2.transform });
+        }
+
+        private static void StartGame()
+        {
+            Click(Panel<StartPanel>(UIManager.Instance.StartPanel), "startButton");
+        }
+
+        [Fact]
+        public void Job8_TaskProgressClaimPaysAndUnlocksFeature()
+        {
+            Boot();
+            var tasks = M<TaskModel>();
+            var game = M<GameModel>();
+            var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
+            Assert.Equal(1, tasks.CurTaskSort.Value);
+            UIManager.Instance.TaskPanel.SetActive(true);
+            var panel = Panel<TaskPanel>(UIManager.Instance.TaskPanel);
+            Assert.Equal("Open the mailbox.(0/1)", F<TextMeshProUGUI>(panel, "describeText").text);
+            Assert.False(F<Button>(panel, "getBtn").interactable);
+            Click(panel, "getBtn");
+            Assert.Equal(1, tasks.CurTaskSort.Value);
+            Assert.Equal(0L, game.Money.Value);
+
+            tasks.TaskProgress(TaskType.ClickMail, 1);
+            Assert.True(F<Button>(panel, "getBtn").interactable);
+            Assert.Equal("Open the mailbox.(1/1)", F<TextMeshProUGUI>(panel, "describeText").text);
+            Click(panel, "getBtn");
+            Assert.Equal(100L, game.Money.Value);
+            Assert.Equal(2, tasks.CurTaskSort.Value);
+            Assert.Equal("100", F<RewardPanel>(panel, "rewardPanel").rewardGoldCountText.text);
+            Assert.False(F<Button>(panel, "getBtn").interactable);
+
+            // Task 2 (skip a cook) unlocks the recipe book: its lock overlay goes once claimed.
+            Assert.True(F<Button>(main, "recipeLockBtn").gameObject.activeSelf);
+            Assert.False(tasks.IsFeatureUnlock(UnlockFeatureType.Dish));
+            tasks.TaskProgress(TaskType.SkipCook, 1);
+            Click(panel, "getBtn");
+            Assert.Equal(300L, game.Money.Value);
+            Assert.True(tasks.IsFeatureUnlock(UnlockFeatureType.Dish));
+            Assert.False(F<Button>(main, "recipeLockBtn").gameObject.activeSelf);
+            Assert.True(F<Button>(main, "themeLockBtn").gameObject.activeSelf);
+            Assert.False(string.IsNullOrEmpty(F<TextMeshProUGUI>(panel, "describeText").text));
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job9_ReachedStatSetsSteamAchievement()
+        {
+            SteamUserStats.ClearAchievement("ACH_UNLOCKPLANT");
+            SteamUserStats.ClearAchievement("ACH_FISHINGLEVEL");
+            Boot();
+            EngineLoop.Run(0.5f);
+            var items = M<ItemModel>();
+            ItemInfo plant = items.FrontInfos.Values.Concat(items.FrontOtherInfos.Values).First(x => x.ID == 4005);
+            Assert.False(items.TryUnlockItem(plant, out FailTip tip, false));
+            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            SteamUserStats.GetAchievement("ACH_UNLOCKPLANT", out bool achieved);
+            Assert.False(achieved);
+            M<GameModel>().Money.Value = plant.ItemConfig.UnlockMoney;
+            Assert.True(items.TryUnlockItem(plant, out tip, false));
+            SteamUserStats.GetAchievement("ACH_UNLOCKPLANT", out achieved);
+            Assert.True(achieved);
+
+            // A saved fishing level of 10 grants its achievement at the next start.
+            SteamUserStats.GetAchievement("ACH_FISHINGLEVEL", out achieved);
+            Assert.False(achieved);
+            M<FishingModel>().FishingLevel.Value = 10;
+            Boot(secondRun: true);
+            EngineLoop.Run(1f);
+            SteamUserStats.GetAchievement("ACH_FISHINGLEVEL", out achieved);
+            Assert.True(achieved);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job10_CoinsTipJarBellPublicizeAndBoostCustomer()
+        {
+            CashRegister register = null;
+            Boot(false, () => register = TestEnv.Create<CashRegister>());
+            var game = M<GameModel>();
+            var gm = GameManager.Instance;
+
+            // A paid coin drops, can be taken once it lands, and goes to the money.
+            var spot = new GameObject("Spot");
+            gm.ShowMoney(50, spot.transform);
+            Assert.Equal(50, game.DropMoney.Value);
+            var coin = gm.GetDropMoneys().Single();
+            Assert.False(coin.GetComponent<DropMoney>().CanClick);
+            EngineLoop.Run(3f);
+            Assert.True(coin.GetComponent<DropMoney>().CanClick);
+            EngineLoop.SendMessage(coin, "OnMouseOver");
+            Assert.Equal(50L, game.Money.Value);
+            Assert.Equal(0, game.DropMoney.Value);
+            EngineLoop.Run(1.1f);
+            Assert.Empty(gm.GetDropMoneys());
+
+            // The counter bell drops one coin.
+            var bell = TestEnv.Create<Animator>("Bell");
+            bell.gameObject.AddComponent<PickUpCounterBell>();
+            EngineLoop.SendMessage(bell.gameObject, "OnMouseDown");
+            Assert.Equal(1, game.DropMoney.Value);
+            Assert.Single(gm.GetDropMoneys());
+
+            // The tip jar fills up to its cap and pays into the money when clicked.
+            int max = M<ItemModel>().CalculateMaxTip();
+            Assert.True(max > 0);
+            for (int i = 0; i < 1000 && game.Tip.Value < max; i++) game.GetTip();
+            int tip = game.Tip.Value;
+            game.GetTip();
+            Assert.Equal(tip, game.Tip.Value);
+            Assert.Equal(tip.ToString(), F<TextMeshProUGUI>(register, "tipText").text);
+            Click(register, "tipBtn");
+            Assert.Equal(50L + tip, game.Money.Value);
+            Assert.Equal(0, game.Tip.Value);
+            Assert.Equal("0", F<TextMeshProUGUI>(register, "tipText").text);
+
+            // Publicize: every ConstConfig 1 clicks bring one customer.
+            var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
+            var pool = F<ObjectPool>(CustomerManager.Instance, "_customerPool");
+            int need = (int)ConfigLoader.GetConfig<ConstConfig>(1).Value;
+            for (int i = 1; i < need; i++) Click(main, "publicizeBtn");
+            Assert.Equal((need - 1f) / need, F<Image>(main, "publicizeProgressFill").fillAmount, 3);
+            Assert.Empty(pool.ActiveObjects);
+            Click(main, "publicizeBtn");
+            Assert.Single(pool.ActiveObjects);
+            Assert.Equal(0f, F<Image>(main, "publicizeProgressFill").fillAmount);
+            Assert.False(F<GameObject>(main, "publicizeProgress").activeSelf);
+
+            // A boost customer brings Attr2 customers each Attr1 seconds for its Time.
+            var boost = CustomerManager.Instance.SpawnCustomer(CustomerType.Boost);
+            Assert.NotNull(boost.GetComponent<BoostCustomer>());
+            CharacterEffectConfig effect = ConfigLoader.GetConfig<CharacterEffectConfig>(ConfigLoader.GetConfigsList<CustomerConfig>()
+                .First(x => x.Type == (int)CustomerType.Boost).CustomerEffID);
+            EngineLoop.Run(effect.Attr1 + 0.1f);
+            Assert.Equal(1 + effect.Attr2, pool.ActiveObjects.Count);
+            EngineLoop.Run(effect.Time + 1f);
+            Assert.True(boost == null);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job11_LuckyCatDrawPaysAndStartsCooldown()
+        {
+            ZhaoCaiMao cat = null;
+            Boot(false, () => cat = TestEnv.Create<ZhaoCaiMao>());
+            var game = M<GameModel>();
+            EngineLoop.SendMessage(cat.gameObject, "OnMouseDown");
+            EngineLoop.SendMessage(cat.gameObject, "OnMouseUp");
+            Assert.True(UIManager.Instance.CatLuckPanel.activeSelf);
+            var panel = Panel<CatLuckPanel>(UIManager.Instance.CatLuckPanel);
+            Click(panel, "btn");
+            EngineLoop.Run(1.5f);
+            // Until the ClickCat task is done, the draw is the task's luck (id 1: 500 coins).
+            LuckConfig luck = ConfigLoader.GetConfig<LuckConfig>(1);
+            Assert.Equal(1, game.CatLuckId.Value);
+            Assert.Equal((long)luck.Money, game.Money.Value);
+            Assert.Equal(luck.Money.ToString(), F<TextMeshProUGUI>(panel, "rewardCountTxt").text);
+            Assert.True(F<GameObject>(panel, "rewardPanel").activeSelf);
+            int cooldown = (int)ConfigLoader.GetConfig<ConstConfig>(101).Value;
+            Assert.InRange(game.CatCoolDownTime.Value, cooldown - 2, cooldown);
+            Assert.True(M<TaskModel>().IsTaskComplete(TaskType.ClickCat, out _));
+
+            // No second draw during the cooldown; it counts down and then clears the luck.
+            Click(panel, "btn");
+            EngineLoop.Run(1.5f);
+            Assert.Equal((long)luck.Money, game.Money.Value);
+            int left = game.CatCoolDownTime.Value;
+            EngineLoop.Run(2f);
+            Assert.InRange(game.CatCoolDownTime.Value, left - 2, left - 1);
+            game.CatCoolDownTime.Value = 1;
+            EngineLoop.Run(1.1f);
+            Assert.Equal(0, game.CatCoolDownTime.Value);
+            Assert.Equal(0, game.CatLuckId.Value);
+            Assert.Equal(string.Empty, F<TextMeshProUGUI>(panel, "timeTxt").text);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job12_MailboxRewardThenCooldown()
+        {
+            Boot();
+            var game = M<GameModel>();
+            var fishing = M<FishingModel>();
+            var mail = PostMail.Instance;
+            game.ADTime.Value = DateTime.Now.Ticks / 10000000 - 1; // as saved by a run whose cooldown ran out
+            EngineLoop.SendMessage(mail.gameObject, "OnMouseDown");
+            Assert.False(UIManager.Instance.ADPanel.activeSelf); // not over the start menu
+            StartGame();
+            // The mailbox is outlined while the current task is to open it.
+            Assert.Same(F<Material>(mail, "outlineMaterial"), mail.spriteRenderer.material);
+            EngineLoop.SendMessage(mail.gameObject, "OnMouseDown");
+            var ad = Panel<ADPanel1>(UIManager.Instance.ADPanel);
+            Assert.True(ad.gameObject.activeSelf);
+            Assert.True(ad.IsOpen);
+
+            int tickets = fishing.BoostTicket.Value, boost = game.BoostTime.Value;
+            Click(ad, "btnReward");
+            Assert.Equal(tickets + (int)ConfigLoader.GetConfig<ConstConfig>(31).Value, fishing.BoostTicket.Value);
+            Assert.Equal(boost + (int)ConfigLoader.GetConfig<ConstConfig>(33).Value * 60, game.BoostTime.Value);
+            long now = DateTime.Now.Ticks / 10000000;
+            Assert.InRange(game.ADTime.Value - now, 290, 300);
+            Assert.True(M<TaskModel>().IsCurTaskComplete());
+
+            // During the cooldown a click pays nothing and the countdown shows.
+            EngineLoop.Step();
+            tickets = fishing.BoostTicket.Value;
+            Click(ad, "btnReward");
+            Assert.Equal(tickets, fishing.BoostTicket.Value);
+            Assert.True(F<TextMeshProUGUI>(ad, "txtTime").gameObject.activeSelf);
+            Assert.StartsWith("Next in ", F<TextMeshProUGUI>(ad, "txtTime").text);
+            Click(ad, "Close");
+            Assert.False(ad.gameObject.activeSelf);
+            Assert.False(ad.IsOpen);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job13_SettingsPanelChangesLanguageVolumesWindow()
+        {
+            Boot();
+            var game = M<GameModel>();
+            UIManager.Instance.TaskPanel.SetActive(true);
+            var tipsText = F<TextMeshProUGUI>(Panel<TaskPanel>(UIManager.Instance.TaskPanel), "tipsText");
+            Assert.Equal("Complete the task to get the reward.", tipsText.text);
+            Click(Panel<MainPanel>(UIManager.Instance.MainPanel), "settingBtn");
+            var panel = Panel<SettingPanel>(UIManager.Instance.SettingPanel);
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal("English", F<TextMeshProUGUI>(panel, "languageTxt").text);
+
+            Click(panel, "languageLeftButton");
+            Assert.Equal("繁體中文", F<TextMeshProUGUI>(panel, "languageTxt").text);
+            Assert.Equal(SystemLanguage.ChineseTraditional, LocalizationManager.Instance.GetLanguage());
+            Assert.Equal("完成任务领取奖励。", tipsText.text);
+
+            F<Slider>(panel, "audioSlider").value = 0.5f;
+            Assert.Equal(0.5f, game.AudioVolume.Value);
+            Assert.Equal(0.5f, AudioManager.Instance.audioSources[AudioType.ButtonClick].volume);
+            F<Slider>(panel, "bgmSlider").value = 0.25f;
+            Assert.Equal(0.25f, game.BgmVolume.Value);
+
+            F<Toggle>(panel, "topWindowToggle").isOn = false;
+            Assert.False(game.IsTopmost.Value);
+            Assert.False(UniWindowController.current.isTopmost);
+
+            Click(panel, "changeScreenRightButton");
+            Assert.Equal(1, game.MonitorToFit.Value);
+            Assert.Equal(1, UniWindowController.current.monitorToFit);
+            Assert.False(F<GameObject>(panel, "changeScreen").activeSelf); // one monitor
+
+            int pos = game.WindowPos.Value;
+            Click(panel, "pxRightPlusButton");
+            Click(panel, "pxLeftButton");
+            Assert.Equal(pos + 9, game.WindowPos.Value);
+            Assert.Equal($"{pos + 9} px", F<TextMeshProUGUI>(panel, "pxTxt").text);
+            Assert.Equal(pos + 9f, UniWindowController.current.windowPosition.y);
+            NoErrors();
+
+            // The next run reads them all back.
+            Boot(secondRun: true);
+            game = M<GameModel>();
+            Assert.Equal(SystemLanguage.ChineseTraditional, LocalizationManager.Instance.GetLanguage());
+            Assert.Equal(0.5f, game.AudioVolume.Value);
+            Assert.Equal(0.25f, game.BgmVolume.Value);
+            Assert.False(game.IsTopmost.Value);
+            Assert.Equal(1, game.MonitorToFit.Value);
+            Assert.Equal(pos + 9, game.WindowPos.Value);
+            Assert.Equal(pos + 9f, UniWindowController.current.windowPosition.y);
+        }
+
+        [Fact]
+        public void Job14_MusicPanelPlaysTracksAndSoundsPlay()
+        {
+            Boot();
+            var music = UIManager.Instance.MusicPanel;
+            var panel = Panel<MusicPanel>(music);
+            var content = F<Transform>(panel, "content");
+            var row = Child(content, "0", typeof(Button), typeof(MusicItem)).GetComponent<MusicItem>();
+            row.txt = Child(row.transform, "txt", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            row.txt2 = Child(row.transform, "txt2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Set(panel, "lstDiscs", Enumerable.Range(1, 21).Select(i => ResManager.Instance.Load<Sprite>("Disc/" + i)).ToList());
+            Assert.Equal(1, CrossFadeMusic.Instance.playIndex);
+            music.SetActive(true);
+            EngineLoop.Step();
+            Assert.Equal("Track 2", content.Find("2").Find("txt").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(22, content.childCount);
+
+            Click(panel, "btnRight");
+            Assert.Equal(2, CrossFadeMusic.Instance.playIndex);
+            Assert.Equal(2, M<GameModel>().nBGMPlayIndex.Value);
+            Assert.Equal("BGM/2", CrossFadeMusic.Instance.audioSource.clip.name);
+            Assert.True(content.Find("2").GetComponent<MusicItem>().txt2.gameObject.activeSelf);
+            Assert.False(content.Find("1").GetComponent<MusicItem>().txt2.gameObject.activeSelf);
+            Assert.True(GameManager.Instance.bIsBGMPlaying);
+
+            Click(panel, "btnPause");
+            Assert.False(GameManager.Instance.bIsBGMPlaying);
+            Assert.True(F<Button>(panel, "btnPlay").gameObject.activeSelf);
+            content.Find("5").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(5, CrossFadeMusic.Instance.playIndex);
+            F<Toggle>(panel, "btnLoopOne").isOn = true;
+            Assert.Equal((int)EM_MusicLoopType.OneLoop, M<GameModel>().nBGMLoopType.Value);
+
+            // Sound effects: a button click plays its source at the sound volume.
+            var click = AudioManager.Instance.audioSources[AudioType.ButtonClick];
+            Assert.False(click.isPlaying);
+            Click(Panel<MainPanel>(UIManager.Instance.MainPanel), "settingBtn");
+            Assert.True(click.isPlaying);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job15_SmallWindowModeAndMapSwitch()
+        {
+            ScreenScalePanel scale = null;
+            Boot(false, () => scale = TestEnv.Create<ScreenScalePanel>());
+            var game = M<GameModel>();
+            var gm = GameManager.Instance;
+            var text = F<TextMeshProUGUI>(scale, "scaleButtonText");
+            Assert.Equal("Small window", text.text);
+            game.DragPos.Value = new Vector2(120, 80);
+            Click(scale, "scaleButton");
+            Assert.True(gm.IsScaleSmall);
+            Assert.False(gm.mainCamera.activeSelf);
+            Assert.True(gm.middleCamera.activeSelf);
+            Assert.False(UIManager.Instance.MainPanel.activeSelf);
+            Assert.False(UIManager.Instance.TaskPanel.activeSelf);
+            Assert.Equal(new Vector2(120, 80), UniWindowController.current.windowPosition);
+            Assert.Equal("Full window", text.text);
+            UniWindowController.current.windowPosition = new Vector2(300, 200);
+            F<UniWindowMoveHandle>(scale, "moveHandle").EndDragCallback();
+            Assert.Equal(new Vector2(300, 200), game.DragPos.Value);
+            Click(scale, "scaleButton");
+            Assert.False(gm.IsScaleSmall);
+            Assert.True(gm.mainCamera.activeSelf);
+            Assert.True(UIManager.Instance.MainPanel.activeSelf);
+            Assert.Equal(game.WindowPos.Value, UniWindowController.current.windowPosition.y);
+
+            // The map switch moves the camera to the back yard and swaps the buttons.
+            var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
+            Assert.True(F<Button>(main, "changeMap2LockBtn").gameObject.activeSelf);
+            Click(main, "changeMap2Btn");
+            EngineLoop.Run(0.6f);
+            var camera = F<Camera>(Map.Instance, "mainCamera");
+            Assert.Equal(25.96f, camera.transform.position.x, 2);
+            Assert.True(F<Button>(main, "changeMap1Btn").gameObject.activeSelf);
+            Assert.False(F<Button>(main, "changeMap2Btn").gameObject.activeSelf);
+            Click(main, "changeMap1Btn");
+            EngineLoop.Run(0.6f);
+            Assert.Equal(0f, camera.transform.position.x, 2);
+            Assert.True(F<Button>(main, "changeMap2Btn").gameObject.activeSelf);
+            NoErrors();
+        }
+    }
+}

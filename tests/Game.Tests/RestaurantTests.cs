@@ -1,0 +1,437 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using QFramework;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Random = UnityEngine.Random;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Restaurant jobs 1-7 as the program joins them: the first scene (Host.Scene) on
+    /// GameArchitecture, its models and the game's own config tables.
+    /// </summary>
+    public class RestaurantTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        private readonly List<string> errors = new List<string>();
+
+        private static T M<T>() where T : class, IModel
+        {
+            return GameArchitecture.Interface.GetModel<T>();
+        }
+
+        private static T Get<T>(object obj, string field)
+        {
+            return (T)obj.GetType().GetField(field, Any).GetValue(obj);
+        }
+
+        private static void Set(object obj, string field, object value)
+        {
+            obj.GetType().GetField(field, Any).SetValue(obj, value);
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception)
+            {
+                errors.Add(condition + "\n" + stackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Boots the first scene. A first boot starts on an empty save folder; a second boot keeps
+        /// the folder, as the next run of the program would. beforeStart may add scene objects
+        /// before the first frame runs Start.
+        /// </summary>
+        private void Boot(bool secondRun = false, Action beforeStart = null)
+        {
+            if (secondRun)
+            {
+                EngineLoop.Reset();
+                TestEnv.ClearStatics(typeof(Architecture<GameArchitecture>));
+            }
+            else
+            {
+                TestEnv.Reset();
+            }
+            Application.logMessageReceived -= OnLog;
+            Application.logMessageReceived += OnLog;
+            Host.Scene.Load();
+            BuildRestaurant();
+            beforeStart?.Invoke();
+            EngineLoop.Step();
+        }
+
+        private static GameObject Child(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            foreach (Type type in components)
+            {
+                go.AddComponent(type);
+            }
+            return go;
+        }
+
+        private static List<GameObject> Points(int count, string name)
+        {
+            return Enumerable.Range(0, count).Select(i => new GameObject(name + i)).ToList();
+        }
+
+        /// <summary>
+        /// The scene content the blank placeholders leave out: eight tables of two seats
+        /// (GameManager.GetAvailableSeats reads tables 0-7), two kitchen stations, an audio source
+        /// for each sound, a place for each employee, a customer prefab (its sprite below full size,
+        /// as Customer.Big checks), the walk points, the nine park spots, and the money label's "0".
+        /// </summary>
+        private static void BuildRestaurant()
+        {
+            var tables = new List<GameObject>();
+            for (int t = 0; t < 8; t++)
+            {
+                var table = TestEnv.Create<Table>("Table" + t);
+                Child(Get<Transform>(table, "dishParent1"), "0", typeof(SpriteRenderer));
+                Child(Get<Transform>(table, "dishParent2"), "0", typeof(SpriteRenderer));
+                Child(Get<Transform>(table, "trashParent"), "0", typeof(SpriteRenderer), typeof(DishTrash));
+                for (int s = 0; s < 2; s++)
+                {
+                    var seat = Child(table.transform, "Seat" + s).AddComponent<TableSeat>();
+                    seat.seatIndex = s;
+                    seat.Table = table;
+                    seat.Customer = null;
+                    table.seats.Add(seat);
+                }
+                tables.Add(table.gameObject);
+            }
+            var operations = new List<GameObject>();
+            for (int o = 0; o < 2; o++)
+            {
+                var operation = TestEnv.Create<Operation>("Operation" + o);
+                Child(Get<Transform>(operation, "dishParent"), "0", typeof(SpriteRenderer));
+                operations.Add(operation.gameObject);
+            }
+            foreach (AudioType type in Enum.GetValues(typeof(AudioType)))
+            {
+                AudioManager.Instance.audioSources[type] = Child(AudioManager.Instance.transform, type.ToString(), typeof(AudioSource)).GetComponent<AudioSource>();
+            }
+            foreach (EmployeeType type in Enum.GetValues(typeof(EmployeeType)))
+            {
+                GameManager.Instance.employeParents[type] = new GameObject(type + "Place");
+            }
+            Set(GameManager.Instance, "tables", tables);
+            Set(GameManager.Instance, "operations", operations);
+            var customers = CustomerManager.Instance;
+            var prefab = new GameObject("Customer");
+            prefab.SetActive(false);
+            Get<SpriteRenderer>(prefab.AddComponent<Customer>(), "spriteRenderer").transform.localScale = Vector3.one * 0.8f;
+            Set(customers, "customerPrefab", prefab);
+            customers.OutPoses = Points(2, "Out");
+            customers.OutParkPoses = Points(8, "OutPark");
+            Set(customers, "parkPlayPoses", Points(9, "Park"));
+            Set(customers, "parkPlayJumpPoses", Points(9, "ParkJump"));
+            Set(customers, "parkPlayJumpOutPoses", Points(9, "ParkJumpOut"));
+            Get<TMPro.TextMeshProUGUI>(UIManager.Instance.MainPanel.GetComponent<MainPanel>(), "moneyText").text = "0";
+        }
+
+        private void NoErrors()
+        {
+            Application.logMessageReceived -= OnLog;
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        }
+
+        private static ObjectPool Customers => Get<ObjectPool>(CustomerManager.Instance, "_customerPool");
+
+        private static int PlayerScore()
+        {
+            return M<ItemModel>().GetTotalScore() + M<EmployeeModel>().GetTotalScore();
+        }
+
+        [Fact]
+        public void Job1_NewSaveGetsStarterKitAndStartButtonStartsFishingAndTips()
+        {
+            Boot();
+            var items = M<ItemModel>();
+            var game = M<GameModel>();
+            Assert.Equal(2, items.UnlockTableCount.Value);
+            Assert.Equal(1, items.UnlockOperationCount.Value);
+            Assert.Equal(new[] { 1001 }, items.DishInfos.Values.Where(d => d.IsUnlocked).Select(d => d.ID));
+            Assert.Equal(4001, items.GetUsingItemInfo(ItemType.CashRegister).ID);
+            Assert.Equal(new[] { 4, 5 }, M<EmployeeModel>().EmployeeInfos.Values.Where(e => e.IsUnlocked).Select(e => e.Config.Type));
+            int dlc = ConfigLoader.GetConfigsList<ThemeConfig>().Find(x => x.IsDlc).ID;
+            Assert.False(M<ThemeModel>().IsThemeUnlocked(dlc));
+            Assert.Equal(1, M<ThemeModel>().UsingThemeId.Value);
+            Assert.True(game.Score.Value > 0);
+            Assert.Equal(PlayerScore(), game.Score.Value);
+            Assert.True(GameManager.Instance.TableCount == 8 && Enumerable.Range(0, 8).All(i =>
+                Get<List<GameObject>>(GameManager.Instance, "tables")[i].activeSelf == i < 2));
+
+            TestEnv.Create<CashRegister>();
+            EngineLoop.Run(61f);
+            Assert.Equal(0, game.Tip.Value);
+            Assert.Empty(Customers.ActiveObjects);
+
+            Get<Button>(UIManager.Instance.StartPanel.GetComponent<StartPanel>(), "startButton").onClick.Invoke();
+            Assert.False(UIManager.Instance.StartPanel.activeSelf);
+            Assert.True(UIManager.Instance.TaskPanel.activeSelf);
+            EngineLoop.Run(61f);
+            Assert.NotEmpty(Customers.ActiveObjects);
+            Assert.True(M<FishingModel>().FishingCurExp.Value > 0 || M<FishingModel>().FishingLevel.Value > 1);
+            Assert.True(game.Tip.Value > 0);
+            Assert.Equal(items.CalculateTip(), game.Tip.Value);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job2_SecondBootReadsBackWhatTheFirstSaved()
+        {
+            Boot();
+            var items = M<ItemModel>();
+            var game = M<GameModel>();
+            game.Money.Value = 5000;
+            Assert.True(items.TryUnlockItem(items.FrontInfos[4005], out _, false));
+            Assert.True(items.TryUpgradeItem(items.FrontInfos[4005]));
+            Assert.True(items.TryUpgradeItem(items.TableInfos[2001], 1));
+            M<FishingModel>().FishingCurExp.Value = 7;
+            M<ThemeModel>().UseTheme(3); // the DLC theme and its table, as a save made with the DLC
+            items.UnlockTable(items.TableInfos[2301], 0);
+            game.BgmVolume.Value = 0.25f;
+            game.AudioVolume.Value = 0.5f;
+            game.IsTopmost.Value = false;
+            game.WindowPos.Value = 77;
+            GameManager.Instance.SetUIPos(EM_UIGroup.SettingPanel, new Vector2(12, -34));
+            long money = game.Money.Value;
+            int score = game.Score.Value;
+            Assert.Equal(PlayerScore(), score);
+            EngineLoop.Quit();
+
+            TestEnv.ClearStatics(typeof(ES3));
+            Boot(secondRun: true);
+            items = M<ItemModel>();
+            game = M<GameModel>();
+            Assert.Equal(money, game.Money.Value);
+            Assert.Equal(score, game.Score.Value);
+            Assert.Equal(2, items.UnlockTableCount.Value);
+            Assert.True(items.IsItemUnlocked(4005) && items.IsItemUsed(ItemType.Plant, 4005));
+            Assert.Equal(1, items.FrontInfos[4005].Star);
+            Assert.Equal(1, items.GetTableStar(1, 2001));
+            Assert.Equal(0, items.GetTableStar(0, 2001));
+            Assert.Equal(7, M<FishingModel>().FishingCurExp.Value);
+            // Without the DLC the next boot falls back to theme 1 and the table's own item.
+            Assert.Equal(1, M<ThemeModel>().UsingThemeId.Value);
+            Assert.True(items.IsTableItemUsed(0, 2001) && items.IsTableItemUnlocked(0, 2301));
+            Assert.Equal(0.25f, game.BgmVolume.Value);
+            Assert.Equal(0.5f, AudioManager.Instance.audioSources[AudioType.ButtonClick].volume);
+            Assert.False(Kirurobo.UniWindowController.current.isTopmost);
+            Assert.Equal(77, game.WindowPos.Value);
+            Assert.Equal(new Vector2(12, -34), GameManager.Instance.GetUIPos(EM_UIGroup.SettingPanel));
+            Assert.Equal(Vector2.zero, GameManager.Instance.GetUIPos(EM_UIGroup.MainPanel));
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job3_SeatedCustomerOrdersIsCookedForEatsPaysAndLeaves()
+        {
+            Boot();
+            Random.InitState(5);
+            var items = M<ItemModel>();
+            var game = M<GameModel>();
+            var paid = new List<int>();
+            int last = game.DropMoney.Value;
+            game.DropMoney.Register(v => { paid.Add(v - last); last = v; });
+            GameManager.Instance.DishPriceRatio = 2;
+
+            GameManager.Instance.Fishing(null);
+            EngineLoop.Run(3f);
+            var customer = Assert.Single(Customers.ActiveObjects).GetComponent<Customer>();
+            var seat = customer.TargetSeat.GetComponent<TableSeat>();
+            Assert.True(seat.IsTaken);
+            Assert.Same(customer, seat.Customer);
+            Assert.Equal(Customer.CustomerState.OnTable, customer.FSM.CurrentStateId);
+            var trash = Get<Transform>(seat.Table, "trashParent");
+            var station = Get<List<GameObject>>(GameManager.Instance, "operations")[0].GetComponent<Operation>();
+            bool cooked = false;
+            for (int i = 0; i < 60 * 90 && customer.TargetSeat != null; i++)
+            {
+                EngineLoop.Step();
+                cooked |= station.IsTaken;
+            }
+            Assert.Null(customer.TargetSeat);
+            // Leaving lets the fisherman fish (CustomerManager.CanFishing); this test follows one visit.
+            GameManager.Instance.fisherMan.GetComponent<FisherMan>().SetCanFishing(false);
+            var dish = customer.CustomerInfo.OrderItemInfo;
+            Assert.Equal(1001, dish.ID); // the one dish of the starter kit
+            Assert.True(cooked);
+            int count = items.GetMadeDishCount(dish.ID);
+            Assert.True(count >= 1);
+            Assert.Equal(Enumerable.Repeat(dish.Price * 2, count), paid);
+            Assert.Same(dish.ItemConfig, trash.Find("1").GetComponent<DishTrash>().Config);
+            EngineLoop.Run(10f);
+            Assert.False(seat.IsTaken, "the seat is freed once the table is cleaned");
+            Assert.False(seat.Table.IsCleaning);
+            Assert.All(Enumerable.Range(0, trash.childCount), c => Assert.False(trash.GetChild(c).gameObject.activeSelf));
+            Assert.False(station.IsTaken);
+            EngineLoop.Run(120f);
+            Assert.Empty(Customers.ActiveObjects);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job4_CastsAddExperienceBringCustomersAndLevelUpToTheCap()
+        {
+            Boot();
+            var fishing = M<FishingModel>();
+            var levels = ConfigLoader.GetConfigsList<FishingLevelConfig>();
+            int Need(int from, int to) => levels.Where(l => l.Level >= from && l.Level < to).Sum(l => l.Exp);
+            void Cast()
+            {
+                GameManager.Instance.Fishing(null);
+                EngineLoop.Run(2f);
+            }
+
+            fishing.FishingCurExp.Value = Need(1, 2) - 1;
+            Cast();
+            Assert.Equal(2, fishing.FishingLevel.Value);
+            Assert.Equal(1, fishing.FishingCurExp.Value);
+            var customer = Assert.Single(Customers.ActiveObjects).GetComponent<Customer>();
+            Assert.NotNull(customer.TargetSeat);
+
+            fishing.FishingCurExp.Value = Need(2, 10) + 48;
+            Cast();
+            Assert.Equal(10, fishing.FishingLevel.Value);
+            Assert.Equal(50, fishing.FishingCurExp.Value);
+            fishing.FishingCurExp.Value = Need(10, 11) + 5;
+            Cast();
+            Assert.Equal(10, fishing.FishingLevel.Value); // capped until the cap is broken
+            Assert.Equal(Need(10, 11) + 5, fishing.FishingCurExp.Value);
+            Assert.Equal(3, Customers.ActiveObjects.Count);
+
+            M<GameModel>().Money.Value = 1500;
+            Assert.True(fishing.BreakLevel(false));
+            Assert.Equal(11, fishing.FishingLevel.Value);
+            Assert.Equal(5, fishing.FishingCurExp.Value);
+            Assert.Equal(500, M<GameModel>().Money.Value);
+
+            fishing.BoostTicket.Value = fishing.GetBoostTicketCost();
+            GameManager.Instance.StartCoroutine(fishing.SuperFishing());
+            Assert.Equal(0, fishing.BoostTicket.Value);
+            Cast();
+            Assert.Equal(3 + ConfigLoader.GetConfigsList<FishingEffectConfig>()[0].BoostCustomerCount, Customers.ActiveObjects.Count);
+            Assert.Equal(0, fishing.SuperCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job5_ShopUnlocksSpendMoneyRaiseScoreUpgradeAndEquip()
+        {
+            Boot();
+            var items = M<ItemModel>();
+            var game = M<GameModel>();
+            game.Money.Value = 1000;
+            int score = game.Score.Value;
+
+            var notice = items.FrontInfos[4252];
+            Assert.False(items.TryUnlockItem(notice, out FailTip tip, false));
+            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            Assert.False(items.IsItemUnlocked(4252));
+            Assert.Equal(1000, game.Money.Value);
+            Assert.Equal(score, game.Score.Value);
+
+            var plant = items.FrontInfos[4005];
+            Assert.True(items.TryUnlockItem(plant, out tip, false));
+            Assert.Equal(1000 - plant.ItemConfig.UnlockMoney, game.Money.Value);
+            Assert.Equal(score + plant.ItemConfig.Score, game.Score.Value);
+            Assert.True(items.IsItemUsed(ItemType.Plant, 4005));
+
+            long money = game.Money.Value;
+            score = game.Score.Value;
+            Assert.True(items.TryUpgradeItem(plant));
+            Assert.Equal(1, plant.Star);
+            Assert.Equal(money - plant.StarEffectConfigs[0].Cost, game.Money.Value);
+            Assert.Equal(score + plant.CurStarEffectConfig.UpRating, game.Score.Value);
+
+            var table = items.TableInfos[2002];
+            game.Money.Value = 600;
+            Assert.True(items.TryUnlockItem(table, out tip, false));
+            items.UnlockTable(table, 0); // RestaurantPanel's unlock for the chosen table
+            Assert.Equal(100, game.Money.Value);
+            Assert.True(items.IsTableItemUsed(0, 2002));
+            items.SetTableUse(0, 2001);
+            Assert.True(items.IsTableItemUsed(0, 2001) && items.IsTableItemUnlocked(0, 2002));
+            Assert.False(items.TryUpgradeItem(table, 0));
+            Assert.Equal(100, game.Money.Value);
+            Assert.Equal(PlayerScore(), game.Score.Value);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job6_EmployeeUnlockAndUpgrade()
+        {
+            Boot();
+            var employees = M<EmployeeModel>();
+            var game = M<GameModel>();
+            var boost = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Boost);
+            var place = GameManager.Instance.employeParents[EmployeeType.Boost].transform;
+            game.Money.Value = boost.Config.UnlockMoney - 1;
+            Assert.False(employees.TryUnlockEmployee(boost, false, out FailTip tip));
+            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            Assert.Equal(0, place.childCount);
+
+            game.Money.Value = boost.Config.UnlockMoney + boost.UpgradeCost;
+            int score = game.Score.Value;
+            Assert.True(employees.TryUnlockEmployee(boost, false, out tip));
+            Assert.True(boost.IsUnlocked);
+            Assert.Equal(boost.UpgradeCost, game.Money.Value);
+            Assert.Equal(score + boost.Config.Score, game.Score.Value);
+            Assert.Equal(1, place.childCount);
+            Assert.Same(boost, place.GetChild(0).GetComponent<Employee>().Info);
+
+            Assert.True(employees.TryUpgradeEmployee(boost, out tip));
+            Assert.Equal(1, boost.Star);
+            Assert.Equal(0, game.Money.Value);
+            Assert.Equal(score + boost.Config.Score + boost.CurStarEffectConfig.UpRating, game.Score.Value);
+            Assert.False(employees.TryUpgradeEmployee(boost, out tip));
+            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            Assert.Equal(1, boost.Star);
+            NoErrors();
+        }
+
+        [Fact]
+        public void Job7_ThemeUnlockUseAndBonus()
+        {
+            SpriteRenderer roof = null;
+            Boot(beforeStart: () => roof = Child(null, "Roof", typeof(SpriteRenderer), typeof(Roof)).GetComponent<SpriteRenderer>());
+            var themes = M<ThemeModel>();
+            var game = M<GameModel>();
+            var fishing = M<FishingModel>();
+            Assert.EndsWith("1", roof.sprite.name);
+
+            game.Money.Value = 6000;
+            Assert.False(themes.TryUnlockTheme(2, out FailTip tip, false));
+            Assert.Equal(FailTip.LevelNotEnough, tip);
+            fishing.FishingLevel.Value = 5;
+            Assert.True(themes.TryUnlockTheme(2, out tip, false));
+            Assert.True(themes.IsThemeUnlocked(2));
+            Assert.Equal(1000, game.Money.Value);
+            themes.UseTheme(2);
+            Assert.True(themes.IsThemeUsing(2));
+            Assert.EndsWith("2", roof.sprite.name);
+
+            // Theme 1's bonus needs two of its dishes and six of its front items.
+            Assert.False(themes.IsThemeItemEffectUnlocked(1));
+            int limit = fishing.GetBoostTicketLimit();
+            var items = M<ItemModel>();
+            game.Money.Value = 1100;
+            Assert.True(items.TryUnlockItem(items.DishInfos[1003], out tip, false));
+            Assert.True(items.TryUnlockItem(items.FrontInfos[4005], out tip, false));
+            Assert.True(themes.IsThemeItemEffectUnlocked(1));
+            var theme1 = themes.ThemeConfigs[1];
+            Assert.Equal(limit + theme1.BoostTicketLimit, fishing.GetBoostTicketLimit());
+            Assert.Equal(theme1.BoostCount, themes.GetBoostCustomerCount());
+            NoErrors();
+        }
+    }
+}
