@@ -32,13 +32,26 @@ namespace Game.Tests
             TestEnv.Create<TipsManager>();
             TestEnv.Create<AudioManager>();
 
-            panel = TestEnv.Create<SheepMatchPanel>();
+            // The panel's board and power-ups are scene objects beside it.
+            var panelObject = new GameObject("SheepMatchPanel");
+            panelObject.SetActive(false);
+            panel = panelObject.AddComponent<SheepMatchPanel>();
+            SetField("gameController", TestEnv.Create<GameController>());
+            SetField("puController", TestEnv.Create<PUController>());
+            panelObject.SetActive(true);
             EngineLoop.Step();
 
             model = GameArchitecture.Interface.GetModel<SheepMatchModel>();
             game = Field<GameController>("gameController");
             GameController.OnGameSuccess += () => successCount++;
             GameController.OnGameFailed += () => failCount++;
+        }
+
+        private void SetField(string name, object value)
+        {
+            typeof(SheepMatchPanel)
+                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(panel, value);
         }
 
         private T Field<T>(string name)
