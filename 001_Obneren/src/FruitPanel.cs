@@ -1139,7 +1139,7 @@ public class FruitPanel : UIPanel
             int curScore = _fruitModel.CurrentFruitScore.Value;
 
             // The claim also cashes out the pending win and the tier score, then zeroes all three
-            // scores.
+            // scores and the pending win, so the next start does not bank it again.
             int unExchangeScore = finalScore + curScore;
             int exchangeGold = multipe * unExchangeScore;
 
@@ -1152,6 +1152,7 @@ public class FruitPanel : UIPanel
             _fruitModel.LastScore.Value = 0;
             _fruitModel.FruitTotalScore.Value = 0;
             _fruitModel.CurrentFruitScore.Value = 0;
+            _curScore = 0;
 
             foreach (var item in _fruitSelectDict)
             {

@@ -234,9 +234,9 @@ public class PizzaGameManager : UIPanel
         BigPizzaDropGroupConfig settleConfig = null;
         foreach (int v in allWight)
         {
-            // The test is strict, so a remaining roll equal to a weight stays on that entry. A
-            // roll of 0 always lands on the first entry, even one with weight 0.
-            if (v < tempWight)
+            // A remaining roll equal to a weight moves on, so each entry gets exactly its weight
+            // of rolls and an entry of weight 0 is never chosen.
+            if (v <= tempWight)
             {
                 nFiveExceptionFlag++;
                 tempWight -= v;
@@ -316,10 +316,11 @@ public class PizzaGameManager : UIPanel
         score = 0;
         CurPizzaIndex = 1;
         init();
-        // Only the waiting pizza under DefaultPos is destroyed. Pizzas already dropped into
-        // DragArea stay.
+        // Every pizza of the round lies under DefaultPos: the waiting, dropped and merged ones.
+        // Each is hidden at once, so one over the line cannot end the new round before it is gone.
         foreach (Transform child in DefaultPos)
         {
+            child.gameObject.SetActive(false);
             GameObject.Destroy(child.gameObject);
         }
 

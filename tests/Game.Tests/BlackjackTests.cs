@@ -21,12 +21,12 @@ namespace Game.Tests
         void OpenPanel(int seed)
         {
             TestEnv.Reset();
-            UnityEngine.Random.InitState(seed);
             TestEnv.Create<GameManager>().enabled = false;
             TestEnv.Create<UIManager>().enabled = false;
             TestEnv.Create<AudioManager>();
             TestEnv.Create<TipsManager>();
             gameModel = GameArchitecture.Interface.GetModel<GameModel>();
+            UnityEngine.Random.InitState(seed);
 
             var go = new GameObject("LittleGame21Point");
             go.SetActive(false);
@@ -147,10 +147,10 @@ namespace Game.Tests
             Assert.Equal(0, Stars());
         }
 
-        // Seeds found by playing: 2 deals the dealer 3 and 2, who then draws 10 and 5; 5 wins a
-        // hand and then busts at 24 against 18; 0 wins two hands hitting below 17.
-        const int SeedDealerDraws = 2;
-        const int SeedWinThenBust = 5;
-        const int SeedTwoWins = 0;
+        // Seeds found by playing, set once the game's models are up: 1 makes the dealer draw a third
+        // card; 2 wins a hand and then busts; 16 wins two hands hitting below 17.
+        const int SeedDealerDraws = 1;
+        const int SeedWinThenBust = 2;
+        const int SeedTwoWins = 16;
     }
 }
