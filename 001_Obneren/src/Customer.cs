@@ -519,7 +519,7 @@ public class Customer : NormalQController
     {
         var tableSeat = TargetSeat.GetComponent<TableSeat>();
         // The seat's own order step runs to completion before the dish is chosen.
-        yield return StartCoroutine(tableSeat.Order(this.CustomerInfo.Config.WaitCookTime));
+        yield return StartCoroutine(tableSeat.Order(ConfigLoader.GetConfig<ConstConfig>(2).Value));
         if (this.CustomerInfo.OrderItemInfo == null)
         {
             this.CustomerInfo.SetOrderItemInfo(this.GetModel<GameModel>(), this.GetModel<ItemModel>());
