@@ -630,15 +630,10 @@ public class Customer : NormalQController
         orderDish.SetActive(false);
         spriteRenderer.flipX = false;
         animator.SetInteger(State, Walking);
-        // Without a seat the customer only switches to the walking animation and does not head out
-        // here.
-        if (TargetSeat == null)
+        // A customer still in line (the wait timed out) has no seat and heads out from the line.
+        if (TargetSeat == null && setTable)
         {
-            if (setTable)
-            {
-                Debug.LogError("LeaveRestaurant 离开座位时座位为null", this);
-            }
-
+            Debug.LogError("LeaveRestaurant 离开座位时座位为null", this);
             return;
         }
 

@@ -280,6 +280,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job3_QueuedCustomerLeavesTheLineAfterItsWaitTime()
+        {
+            Boot();
+            foreach (GameObject table in Get<List<GameObject>>(GameManager.Instance, "tables"))
+            {
+                table.GetComponent<Table>().seats.ForEach(seat => seat.IsTaken = true);
+            }
+            var line = Get<List<Customer>>(CustomerManager.Instance, "_waitCustomers");
+
+            GameManager.Instance.Fishing(null);
+            EngineLoop.Run(3f);
+            GameManager.Instance.fisherMan.GetComponent<FisherMan>().SetCanFishing(false);
+            var customer = Assert.Single(line);
+            Assert.Equal(Customer.CustomerState.Waiting, customer.FSM.CurrentStateId);
+            EngineLoop.Run(customer.CustomerInfo.WaitTime - 5f);
+            Assert.Contains(customer, line);
+
+            EngineLoop.Run(5f);
+            Assert.Empty(line);
+            NoErrors();
+        }
+
+        [Fact]
         public void Job4_CastsAddExperienceBringCustomersAndLevelUpToTheCap()
         {
             Boot();
