@@ -448,7 +448,8 @@ public class GameManager : NormalQController
         }.FindAll(x => !x.GetComponent<Table>().IsTaken && x.GetComponent<Table>().IsUnlock);
         foreach (var table in filters)
         {
-            ret = table.GetComponent<Table>().GetAvailableSeats();
+            ret ??= new List<GameObject>();
+            ret.AddRange(table.GetComponent<Table>().GetAvailableSeats());
         }
         return ret;
     }

@@ -303,6 +303,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job3_FreedSeatsOfEveryTableGoToTheLine()
+        {
+            Boot();
+            var tables = Get<List<GameObject>>(GameManager.Instance, "tables").Select(t => t.GetComponent<Table>()).Where(t => t.IsUnlock).ToList();
+            Assert.Equal(2, tables.Count);
+            tables.ForEach(table => table.seats.ForEach(seat => seat.IsTaken = true));
+            var line = Get<List<Customer>>(CustomerManager.Instance, "_waitCustomers");
+            GameManager.Instance.Fishing(null);
+            GameManager.Instance.Fishing(null);
+            EngineLoop.Run(3f);
+            GameManager.Instance.fisherMan.GetComponent<FisherMan>().SetCanFishing(false);
+            Assert.Equal(2, line.Count);
+
+            tables.ForEach(table => table.seats[0].IsTaken = false);
+            CustomerManager.Instance.WaitCustomerToTable();
+
+            Assert.Empty(line);
+            Assert.All(tables, table => Assert.True(table.seats[0].IsTaken));
+        }
+
+        [Fact]
         public void Job4_CastsAddExperienceBringCustomersAndLevelUpToTheCap()
         {
             Boot();
