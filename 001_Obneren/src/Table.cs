@@ -120,6 +120,7 @@ public class Table : NormalQController {
   }
 
   public void SpeedUpCleanPercent(int percent) {
+    this._speedUpCleanPercent = percent;
     foreach (TableSeat tableSeat in this.seats) {
       tableSeat.SpeedUpCleanPercent(percent);
     }

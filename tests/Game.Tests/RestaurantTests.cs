@@ -444,6 +444,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job6_EmployeesApplyTheirStarEffect()
+        {
+            Boot();
+            var employees = M<EmployeeModel>();
+            var cook = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Cook);
+            M<GameModel>().Money.Value = cook.Config.UnlockMoney;
+            Assert.True(employees.TryUnlockEmployee(cook, false, out _));
+            var stations = Get<List<GameObject>>(GameManager.Instance, "operations").Select(o => o.GetComponent<Operation>()).ToList();
+            EngineLoop.Run(cook.EffectConfig.Time - 1f);
+            Assert.All(stations, station => Assert.Equal(0f, Get<float>(station, "_speedUpPercent")));
+
+            EngineLoop.Run(2f);
+
+            Assert.All(stations, station => Assert.Equal(cook.EffectConfig.Attr1, Get<float>(station, "_speedUpPercent")));
+            var cleaner = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Cleaner);
+            var speededUp = Get<List<GameObject>>(GameManager.Instance, "tables")
+                .Count(table => Get<int>(table.GetComponent<Table>(), "_speedUpCleanPercent") == cleaner.EffectConfig.Attr1);
+            Assert.Equal(cleaner.EffectConfig.Attr2, speededUp);
+            NoErrors();
+        }
+
+        [Fact]
         public void Job7_ThemeUnlockUseAndBonus()
         {
             SpriteRenderer roof = null;
