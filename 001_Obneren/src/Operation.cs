@@ -62,9 +62,9 @@ public class Operation : NormalQController
         customTime *= 1f - unlockInfo.GetMakeEffectPercent(info.ID) / 100f;
         if (_speedUpPercent > 0)
         {
-            // A positive speed-up percent multiplies the time by 1 + percent/100, e.g. 8 seconds
-            // with 25 gives 10.
-            customTime *= 1f + _speedUpPercent / 100;
+            // A positive speed-up percent shortens the time by that percent, e.g. 8 seconds with
+            // 25 gives 6.
+            customTime *= 1f - _speedUpPercent / 100;
         }
 
         // Runs one step per frame; the bar width goes from 0 to 1 in x.

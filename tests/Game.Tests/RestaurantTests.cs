@@ -458,6 +458,17 @@ namespace Game.Tests
             EngineLoop.Run(2f);
 
             Assert.All(stations, station => Assert.Equal(cook.EffectConfig.Attr1, Get<float>(station, "_speedUpPercent")));
+            var items = M<ItemModel>();
+            var dish = items.DishInfos[1001];
+            int made = items.GetMadeDishCount(dish.ID);
+            float start = Time.time;
+            GameManager.Instance.StartCoroutine(GameManager.Instance.CookDish(dish, stations[0].gameObject, 1));
+            while (items.GetMadeDishCount(dish.ID) == made)
+            {
+                EngineLoop.Step();
+            }
+            float normal = dish.MakeTime * (1f - items.UnlockOperationInfos[0].GetMakeEffectPercent(dish.ID) / 100f);
+            Assert.InRange(Time.time - start, 0f, normal * (1f - cook.EffectConfig.Attr1 / 100f) + 0.05f);
             var cleaner = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Cleaner);
             var speededUp = Get<List<GameObject>>(GameManager.Instance, "tables")
                 .Count(table => Get<int>(table.GetComponent<Table>(), "_speedUpCleanPercent") == cleaner.EffectConfig.Attr1);
