@@ -430,14 +430,13 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>A timeline of tweens and callbacks played as one tween.</summary>
+    /// <summary>A timeline of tweens played as one tween.</summary>
     public sealed class Sequence : Tween
     {
         private sealed class Item
         {
             public float start;
             public Tween tween;
-            public TweenCallback callback;
             public bool done;
         }
 
@@ -474,18 +473,6 @@ namespace DG.Tweening
             return this;
         }
 
-        public Sequence AppendInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            _items.Add(new Item { start = duration, callback = callback });
-            return this;
-        }
-
         internal override void ApplyAt(int loop, float local)
         {
             float pos = EasedFraction(loop, local) * duration;
@@ -495,12 +482,6 @@ namespace DG.Tweening
                 {
                     if (item.done || item.start > pos)
                     {
-                        continue;
-                    }
-                    if (item.callback != null)
-                    {
-                        item.done = true;
-                        item.callback();
                         continue;
                     }
                     float ct = pos - item.start - item.tween.delay;
@@ -520,10 +501,6 @@ namespace DG.Tweening
                     if (item.tween != null)
                     {
                         item.tween.Seek(pos - item.start - item.tween.delay);
-                        item.done = false;
-                    }
-                    else if (item.start > pos)
-                    {
                         item.done = false;
                     }
                 }
@@ -701,12 +678,6 @@ namespace DG.Tweening
                 p.y = y;
                 target.position = p;
             }, endValue, duration, Lerps.F), target);
-        }
-
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
-        {
-            return Setup(new ValueTweener<Vector3>(() => target.localPosition, v => target.localPosition = v,
-                endValue, duration, Lerps.V3), target);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)

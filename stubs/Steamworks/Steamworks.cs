@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET (the Steam service): SteamAPI, in-memory SteamUserStats, SteamApps DLC answers, SteamFriends overlay logging.
+// Stand-in for Steamworks.NET (the Steam service): SteamAPI, in-memory SteamUserStats, SteamApps answering no DLC installed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,19 +30,13 @@ namespace Steamworks
     }
 
     /// <summary>
-    /// The stand-in Steam client is always there: Init succeeds and no restart through Steam is
-    /// needed.
+    /// The stand-in Steam client is always there: Init succeeds.
     /// </summary>
     public static class SteamAPI
     {
         public static bool Init()
         {
             return true;
-        }
-
-        public static bool RestartAppIfNecessary(AppId_t ownAppId)
-        {
-            return false;
         }
 
         public static void RunCallbacks()
@@ -62,11 +56,6 @@ namespace Steamworks
         private static readonly HashSet<string> Achievements = new HashSet<string>();
         private static readonly Dictionary<string, int> IntStats = new Dictionary<string, int>();
         private static readonly Dictionary<string, float> FloatStats = new Dictionary<string, float>();
-
-        public static bool RequestCurrentStats()
-        {
-            return true;
-        }
 
         public static bool SetAchievement(string pchName)
         {
@@ -118,59 +107,12 @@ namespace Steamworks
 
     public static class SteamApps
     {
-        private static readonly HashSet<uint> InstalledDlcs = new HashSet<uint>();
-
         /// <summary>
-        /// No DLC is installed unless a test has said so through SetDlcInstalledForTest.
+        /// No DLC is installed.
         /// </summary>
         public static bool BIsDlcInstalled(AppId_t appID)
         {
-            return InstalledDlcs.Contains(appID.m_AppId);
-        }
-
-        /// <summary>
-        /// For tests only: marks a DLC as installed or not installed.
-        /// </summary>
-        public static void SetDlcInstalledForTest(AppId_t appID, bool installed)
-        {
-            if (installed)
-            {
-                InstalledDlcs.Add(appID.m_AppId);
-            }
-            else
-            {
-                InstalledDlcs.Remove(appID.m_AppId);
-            }
-        }
-    }
-
-    public enum EOverlayToStoreFlag
-    {
-        k_EOverlayToStoreFlag_None = 0,
-        k_EOverlayToStoreFlag_AddToCart = 1,
-        k_EOverlayToStoreFlag_AddToCartAndShow = 2,
-    }
-
-    public enum EActivateGameOverlayToWebPageMode
-    {
-        k_EActivateGameOverlayToWebPageMode_Default = 0,
-        k_EActivateGameOverlayToWebPageMode_Modal = 1,
-    }
-
-    /// <summary>
-    /// There is no overlay: the requests are logged.
-    /// </summary>
-    public static class SteamFriends
-    {
-        public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag)
-        {
-            Debug.Log($"Steam overlay: store page of app {nAppID} ({eFlag})");
-        }
-
-        public static void ActivateGameOverlayToWebPage(string pchURL,
-            EActivateGameOverlayToWebPageMode eMode = EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default)
-        {
-            Debug.Log($"Steam overlay: web page {pchURL}");
+            return false;
         }
     }
 }

@@ -18,8 +18,6 @@ namespace Kirurobo
 
         public bool isTopmost { get; set; }
 
-        public bool isTransparent { get; set; }
-
         public Vector2 windowPosition { get; set; }
 
         public Vector2 windowSize { get; set; }

@@ -12,8 +12,6 @@ namespace UnityEngine
         public float length;
         public float normalizedTime;
         public float speed;
-
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public class Animator : Behaviour

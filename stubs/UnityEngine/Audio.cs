@@ -13,7 +13,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         private float ClipLength => clip != null ? clip.length : 0f;
 

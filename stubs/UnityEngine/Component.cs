@@ -102,11 +102,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour

@@ -269,18 +269,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>For the host and tests: sends a message (e.g. "OnApplicationFocus", true) to every live behaviour.</summary>
-        public static void Broadcast(string methodName, params object[] args)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.live && !mb.destroyed)
-                {
-                    Send(mb, methodName, args);
-                }
-            }
-        }
-
         internal static void RequestQuit()
         {
             quitRequested = true;

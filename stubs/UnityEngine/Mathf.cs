@@ -7,7 +7,6 @@ namespace UnityEngine
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Epsilon = float.Epsilon;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) => System.Math.Abs(f);
         public static int Abs(int value) => System.Math.Abs(value);
@@ -48,12 +47,8 @@ namespace UnityEngine
         /// <summary>Rounds half to even, as Unity's RoundToInt does.</summary>
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
         public static float Round(float f) => (float)System.Math.Round(f);
         public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static float Ceil(float f) => (float)System.Math.Ceiling(f);
-
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
         /// <summary>True when a and b differ by less than a tiny amount relative to their size.</summary>
         public static bool Approximately(float a, float b)

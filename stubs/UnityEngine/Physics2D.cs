@@ -59,21 +59,12 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D
-    {
-        Dynamic = 0,
-        Kinematic = 1,
-        Static = 2,
-    }
-
     public class Rigidbody2D : Component
     {
-        public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
         public float gravityScale { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         /// <summary>Degrees per second.</summary>
         public float angularVelocity { get; set; }
-        public bool simulated { get; set; } = true;
     }
 
     public struct ContactPoint2D
@@ -86,7 +77,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
         public Rigidbody2D rigidbody { get; set; }
         public Vector2 relativeVelocity { get; set; }
         public ContactPoint2D[] contacts { get; set; } = new ContactPoint2D[0];

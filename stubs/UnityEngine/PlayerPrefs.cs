@@ -106,14 +106,6 @@ namespace UnityEngine
             return Current.strings.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static void SetInt(string key, int value)
-        {
-            Store s = Current;
-            s.floats.Remove(key);
-            s.strings.Remove(key);
-            s.ints[key] = value;
-        }
-
         public static void SetFloat(string key, float value)
         {
             Store s = Current;
@@ -134,22 +126,6 @@ namespace UnityEngine
         {
             Store s = Current;
             return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Store s = Current;
-            s.ints.Remove(key);
-            s.floats.Remove(key);
-            s.strings.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Store s = Current;
-            s.ints.Clear();
-            s.floats.Clear();
-            s.strings.Clear();
         }
 
         public static void Save()

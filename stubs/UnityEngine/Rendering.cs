@@ -7,13 +7,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material material { get; set; }
-        public Material sharedMaterial
-        {
-            get => material;
-            set => material = value;
-        }
     }
 
     public class SpriteRenderer : Renderer
@@ -21,7 +15,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         /// <summary>Drawn size for sliced/tiled sprites.</summary>
         public Vector2 size { get; set; }
     }
@@ -56,7 +49,6 @@ namespace UnityEngine
         /// <summary>Half the view height in world units.</summary>
         public float orthographicSize { get; set; } = 5f;
         public RenderTexture targetTexture { get; set; }
-        public Color backgroundColor { get; set; }
         public float depth { get; set; }
 
         /// <summary>
@@ -116,17 +108,6 @@ namespace UnityEngine
                 cam.y + (position.y / pixelHeight * 2f - 1f) * halfHeight,
                 cam.z + position.z);
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 screen = WorldToScreenPoint(position);
-            return new Vector3(screen.x / pixelWidth, screen.y / pixelHeight, screen.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-        }
     }
 
     public enum RenderMode
@@ -141,8 +122,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public float planeDistance { get; set; } = 100f;
 
         /// <summary>There is no layout to bring up to date.</summary>
         public static void ForceUpdateCanvases()
