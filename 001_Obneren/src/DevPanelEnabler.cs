@@ -1,15 +1,12 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the developer overlays of the mini-games, for a developer switch to show.
+/// Where the mini-games hand over their developer overlays. This build has no developer switch to
+/// show them, so they stay as their panel left them.
 /// </summary>
 public static class DevPanelEnabler
 {
-    private static readonly List<GameObject> Panels = new List<GameObject>();
-
     public static void RegisterPanel(GameObject panel)
     {
-        Panels.Add(panel);
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Attr1 percent, a waiter speeds up ordering and a cleaner cleaning at Attr2 random unlocked
 /// tables by Attr1 percent (the tables of the previous round go back to normal first).
 /// </summary>
-public class Employee : NormalQController
+public class Employee : MonoBehaviour
 {
     [SerializeField] private Animator animator;
 

@@ -45,7 +45,7 @@ public class TigerMinesweeperGameManager : UIPanel
     /// <summary>
     /// Builds the grid on first use, then hides every cell and places the mines anew.
     /// </summary>
-    public void NewGame()
+    private void NewGame()
     {
         if (cells == null)
         {

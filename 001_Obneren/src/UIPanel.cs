@@ -1,5 +1,4 @@
 using System;
-using QFramework;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -8,23 +7,13 @@ using UnityEngine.EventSystems;
 /// Each drag reports its offset through OnDragCallback; the position is saved under the panel's
 /// group when a drag ends and restored at Start.
 /// </summary>
-public class UIPanel : MonoBehaviour, IController, IBeginDragHandler, IDragHandler, IEndDragHandler
+public class UIPanel : NormalQController, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     [SerializeField] protected EM_UIGroup uiGroup;
 
     public Action<Vector3> OnDragCallback;
 
     private Vector2 _lastDragPos;
-
-    public IArchitecture GetArchitecture()
-    {
-        return GameArchitecture.Interface;
-    }
-
-    public T GetModel<T>() where T : class, IModel
-    {
-        return GameArchitecture.Interface.GetModel<T>();
-    }
 
     public virtual void Start()
     {

@@ -26,58 +26,44 @@ namespace DG.Tweening
     {
         Restart,
         Yoyo,
-        Incremental,
     }
 
     public enum PathType
     {
-        Linear,
         CatmullRom,
     }
 
     public enum RotateMode
     {
-        // Shortest way per axis, never beyond 360 degrees.
-        Fast,
         // Straight from the current euler angles to the given ones, so -720 spins twice.
         FastBeyond360,
     }
 
     /// <summary>
     /// Base of every tween. Runs on its own EngineLoop ticker from the frame after it is created
-    /// (unless it has been put into a Sequence, which then drives it).
+    /// (unless it has been put into a Sequence, which then drives it). Nothing pauses a tween.
     /// </summary>
     public abstract class Tween
     {
         internal object target;
         internal float duration;
         internal int loops = 1;
-        internal LoopType loopType = LoopType.Restart;
-        internal Ease easeType;
-        internal float delay;
         internal bool isIndependentUpdate;
         internal TweenCallback onComplete;
         internal Sequence sequenceParent;
 
         internal bool active = true;
-        internal bool isPlaying = true;
         internal bool startedUp;
         internal bool isComplete;
-        internal int renderedLoop;
 
-        private float _delayElapsed;
         private float _elapsed;
 
-        protected Tween(Ease defaultEase)
+        protected Tween()
         {
-            easeType = defaultEase;
             EngineLoop.AddTicker(Tick);
         }
 
         internal int LoopCount => loops == 0 ? 1 : loops;
-
-        // Time from the start of the delay to the end of the last loop (infinite loops count once).
-        internal float Span => delay + duration * (loops < 0 ? 1 : LoopCount);
 
         internal bool TargetGone()
         {
@@ -95,24 +81,8 @@ namespace DG.Tweening
                 KillQuietly();
                 return false;
             }
-            if (!isPlaying)
-            {
-                return true;
-            }
 
-            float dt = isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
-            if (_delayElapsed < delay)
-            {
-                _delayElapsed += dt;
-                if (_delayElapsed < delay)
-                {
-                    return true;
-                }
-                dt = _delayElapsed - delay;
-                _delayElapsed = delay;
-            }
-
-            _elapsed += dt;
+            _elapsed += isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
             try
             {
                 Render(_elapsed);
@@ -123,23 +93,20 @@ namespace DG.Tweening
                 KillQuietly();
                 throw;
             }
-            if (isComplete && active)
+            if (isComplete)
             {
                 KillQuietly();
             }
             return active;
         }
 
-        // Captures the start values (first render after the delay).
+        // Captures the start values (first render).
         internal virtual void Startup() { }
 
         // Puts the target where it is at "local" seconds into loop "loop".
         internal abstract void ApplyAt(int loop, float local);
 
-        // Called when loop "loop" (> 0) begins.
-        internal virtual void BeginLoop(int loop) { }
-
-        // Moves to t seconds after the delay, firing the completion once the last loop ends.
+        // Moves to t seconds after the start, firing the completion once the last loop ends.
         internal void Render(float t)
         {
             if (!startedUp)
@@ -168,12 +135,6 @@ namespace DG.Tweening
                 local = t - loop * duration;
             }
 
-            while (renderedLoop < loop)
-            {
-                ApplyAt(renderedLoop, duration);
-                renderedLoop++;
-                BeginLoop(renderedLoop);
-            }
             ApplyAt(loop, local);
 
             if (end && !isComplete)
@@ -183,38 +144,29 @@ namespace DG.Tweening
             }
         }
 
-        // Puts the tween at t seconds after its delay without firing anything (used when a Sequence goes backwards).
-        internal void Seek(float t)
+        internal virtual void KillQuietly()
         {
-            if (!startedUp)
-            {
-                return;
-            }
-            if (t < 0f)
-            {
-                t = 0f;
-            }
-            int loop;
-            float local;
-            if (loops >= 0 && t >= duration * LoopCount)
-            {
-                loop = LoopCount - 1;
-                local = duration;
-            }
-            else if (duration <= 0f)
-            {
-                loop = 0;
-                local = 0f;
-            }
-            else
-            {
-                loop = (int)(t / duration);
-                local = t - loop * duration;
-            }
-            renderedLoop = loop;
-            isComplete = false;
-            ApplyAt(loop, local);
+            active = false;
         }
+
+        /// <summary>Stops the tween where it is, without OnComplete (a tween inside a Sequence goes on with it).</summary>
+        public void Kill()
+        {
+            if (sequenceParent == null)
+            {
+                KillQuietly();
+            }
+        }
+
+        // Tweens play from the frame after they are made, so there is nothing to start.
+        public void Play() { }
+    }
+
+    /// <summary>A tween of one target value; only Tweeners take an ease and loops.</summary>
+    public abstract class Tweener : Tween
+    {
+        internal LoopType loopType = LoopType.Restart;
+        internal Ease easeType = Ease.OutQuad;
 
         // Eased fraction of the loop; odd Yoyo loops run backwards.
         internal float EasedFraction(int loop, float local)
@@ -230,35 +182,6 @@ namespace DG.Tweening
             }
             return EaseEvaluator.Evaluate(easeType, f);
         }
-
-        internal virtual void KillQuietly()
-        {
-            active = false;
-        }
-
-        /// <summary>Stops the tween; with complete = true it first jumps to its end and calls OnComplete.</summary>
-        public void Kill(bool complete = false)
-        {
-            if (!active || sequenceParent != null)
-            {
-                return;
-            }
-            if (complete && loops >= 0)
-            {
-                Render(duration * LoopCount);
-            }
-            KillQuietly();
-        }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-    }
-
-    public abstract class Tweener : Tween
-    {
-        protected Tweener() : base(Ease.OutQuad) { }
     }
 
     /// <summary>Tweens one value of type T from its value at startup to an end value through a setter.</summary>
@@ -267,28 +190,22 @@ namespace DG.Tweening
         private readonly DOGetter<T> _getter;
         private readonly DOSetter<T> _setter;
         private readonly Func<T, T, float, T> _lerp;
-        private readonly Func<T, T, T> _adjustEnd;
+        private readonly T _end;
         private T _start;
-        private T _end;
 
         public ValueTweener(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration,
-            Func<T, T, float, T> lerp, Func<T, T, T> adjustEnd = null)
+            Func<T, T, float, T> lerp)
         {
             _getter = getter;
             _setter = setter;
             _end = endValue;
             _lerp = lerp;
-            _adjustEnd = adjustEnd;
             this.duration = duration;
         }
 
         internal override void Startup()
         {
             _start = _getter();
-            if (_adjustEnd != null)
-            {
-                _end = _adjustEnd(_start, _end);
-            }
         }
 
         internal override void ApplyAt(int loop, float local)
@@ -297,32 +214,26 @@ namespace DG.Tweening
             {
                 return;
             }
-            float f = EasedFraction(loop, local);
-            if (loopType == LoopType.Incremental)
-            {
-                f += loop;
-            }
-            _setter(_lerp(_start, _end, f));
+            _setter(_lerp(_start, _end, EasedFraction(loop, local)));
         }
     }
 
-    /// <summary>Moves a Transform from its position at startup through the waypoints at constant speed.</summary>
+    /// <summary>
+    /// Moves a Transform from its world position at startup along a Catmull-Rom curve through the
+    /// waypoints, at constant speed.
+    /// </summary>
     internal sealed class PathTweener : Tweener
     {
         private const int SamplesPerSegment = 16;
         private readonly Transform _transform;
         private readonly Vector3[] _waypoints;
-        private readonly PathType _pathType;
-        private readonly bool _local;
         private List<Vector3> _samples;
         private List<float> _distances;
 
-        public PathTweener(Transform transform, Vector3[] waypoints, float duration, PathType pathType, bool local)
+        public PathTweener(Transform transform, Vector3[] waypoints, float duration)
         {
             _transform = transform;
             _waypoints = waypoints;
-            _pathType = pathType;
-            _local = local;
             target = transform;
             this.duration = duration;
         }
@@ -330,7 +241,7 @@ namespace DG.Tweening
         internal override void Startup()
         {
             // The current position opens the path; repeated points are dropped so that no segment has zero length.
-            var points = new List<Vector3> { _local ? _transform.localPosition : _transform.position };
+            var points = new List<Vector3> { _transform.position };
             foreach (var p in _waypoints)
             {
                 if (Dist(points[points.Count - 1], p) > 1e-5f)
@@ -342,20 +253,13 @@ namespace DG.Tweening
             _samples = new List<Vector3> { points[0] };
             for (int i = 0; i < points.Count - 1; i++)
             {
-                if (_pathType == PathType.CatmullRom)
+                Vector3 p0 = points[i > 0 ? i - 1 : i];
+                Vector3 p1 = points[i];
+                Vector3 p2 = points[i + 1];
+                Vector3 p3 = points[i + 2 < points.Count ? i + 2 : i + 1];
+                for (int s = 1; s <= SamplesPerSegment; s++)
                 {
-                    Vector3 p0 = points[i > 0 ? i - 1 : i];
-                    Vector3 p1 = points[i];
-                    Vector3 p2 = points[i + 1];
-                    Vector3 p3 = points[i + 2 < points.Count ? i + 2 : i + 1];
-                    for (int s = 1; s <= SamplesPerSegment; s++)
-                    {
-                        _samples.Add(CatmullRom(p0, p1, p2, p3, (float)s / SamplesPerSegment));
-                    }
-                }
-                else
-                {
-                    _samples.Add(points[i + 1]);
+                    _samples.Add(CatmullRom(p0, p1, p2, p3, (float)s / SamplesPerSegment));
                 }
             }
 
@@ -372,16 +276,7 @@ namespace DG.Tweening
             {
                 return;
             }
-            float f = EasedFraction(loop, local);
-            Vector3 pos = PointAt(f);
-            if (_local)
-            {
-                _transform.localPosition = pos;
-            }
-            else
-            {
-                _transform.position = pos;
-            }
+            _transform.position = PointAt(EasedFraction(loop, local));
         }
 
         private Vector3 PointAt(float f)
@@ -430,33 +325,23 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>A timeline of tweens played as one tween.</summary>
+    /// <summary>
+    /// Tweens played one after another as one tween. A Sequence neither loops nor eases
+    /// (SetLoops and SetEase take Tweeners), so its time only goes forward.
+    /// </summary>
     public sealed class Sequence : Tween
     {
         private sealed class Item
         {
             public float start;
             public Tween tween;
-            public bool done;
         }
 
         private readonly List<Item> _items = new List<Item>();
-        private float _lastStart;
-        private float _lastPos;
 
-        internal Sequence() : base(Ease.Linear) { }
+        internal Sequence() { }
 
         public Sequence Append(Tween t)
-        {
-            return Insert(duration, t);
-        }
-
-        public Sequence Join(Tween t)
-        {
-            return Insert(_lastStart, t);
-        }
-
-        public Sequence Insert(float atPosition, Tween t)
         {
             if (t == null || !t.active || t.sequenceParent != null)
             {
@@ -467,64 +352,20 @@ namespace DG.Tweening
             {
                 t.loops = 1;
             }
-            _items.Add(new Item { start = atPosition, tween = t });
-            _lastStart = atPosition;
-            duration = Math.Max(duration, atPosition + t.Span);
+            _items.Add(new Item { start = duration, tween = t });
+            duration += t.duration * t.LoopCount;
             return this;
         }
 
         internal override void ApplyAt(int loop, float local)
         {
-            float pos = EasedFraction(loop, local) * duration;
-            if (pos >= _lastPos)
+            foreach (var item in _items.ToArray())
             {
-                foreach (var item in _items.ToArray())
+                if (!item.tween.isComplete && item.start <= local)
                 {
-                    if (item.done || item.start > pos)
-                    {
-                        continue;
-                    }
-                    float ct = pos - item.start - item.tween.delay;
-                    if (ct < 0f)
-                    {
-                        continue;
-                    }
-                    item.tween.Render(ct);
-                    item.done = item.tween.isComplete;
+                    item.tween.Render(local - item.start);
                 }
             }
-            else
-            {
-                for (int i = _items.Count - 1; i >= 0; i--)
-                {
-                    var item = _items[i];
-                    if (item.tween != null)
-                    {
-                        item.tween.Seek(pos - item.start - item.tween.delay);
-                        item.done = false;
-                    }
-                }
-            }
-            _lastPos = pos;
-        }
-
-        internal override void BeginLoop(int loop)
-        {
-            if (loopType == LoopType.Yoyo)
-            {
-                return;
-            }
-            // Restart: everything goes back to its start and plays again.
-            for (int i = _items.Count - 1; i >= 0; i--)
-            {
-                var item = _items[i];
-                if (item.tween != null && item.tween.startedUp)
-                {
-                    item.tween.Seek(0f);
-                }
-                item.done = false;
-            }
-            _lastPos = 0f;
         }
 
         internal override void KillQuietly()
@@ -532,10 +373,7 @@ namespace DG.Tweening
             base.KillQuietly();
             foreach (var item in _items)
             {
-                if (item.tween != null)
-                {
-                    item.tween.KillQuietly();
-                }
+                item.tween.KillQuietly();
             }
         }
     }
@@ -563,7 +401,7 @@ namespace DG.Tweening
         }
     }
 
-    // Unclamped interpolation (t may pass 1 for incremental loops).
+    // Unclamped interpolation (OutBack takes t past 1).
     internal static class Lerps
     {
         public static float F(float a, float b, float t) => a + (b - a) * t;
@@ -581,11 +419,6 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-        {
-            return new ValueTweener<float>(getter, setter, endValue, duration, Lerps.F);
-        }
-
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
         {
             return new ValueTweener<int>(getter, setter, endValue, duration, Lerps.I);
@@ -604,28 +437,19 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        public static T SetEase<T>(this T t, Ease ease) where T : Tweener
         {
             t.easeType = ease;
             return t;
         }
 
         /// <summary>loops = -1 repeats forever.</summary>
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tweener
         {
             if (!t.startedUp)
             {
                 t.loops = loops;
                 t.loopType = loopType;
-            }
-            return t;
-        }
-
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (!t.startedUp)
-            {
-                t.delay = delay;
             }
             return t;
         }
@@ -715,39 +539,19 @@ namespace DG.Tweening
 
         // Transform rotation (world euler angles)
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration,
-            RotateMode mode = RotateMode.Fast)
+        // FastBeyond360 is the only mode: straight from the current angles to the given ones.
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
-            Func<Vector3, Vector3, Vector3> adjust = null;
-            if (mode == RotateMode.Fast)
-            {
-                adjust = (start, end) => new Vector3(start.x + DeltaAngle(start.x, end.x),
-                    start.y + DeltaAngle(start.y, end.y), start.z + DeltaAngle(start.z, end.z));
-            }
             return Setup(new ValueTweener<Vector3>(() => target.eulerAngles, v => target.eulerAngles = v,
-                endValue, duration, Lerps.V3, adjust), target);
-        }
-
-        private static float DeltaAngle(float from, float to)
-        {
-            float d = (to - from) % 360f;
-            if (d > 180f)
-            {
-                d -= 360f;
-            }
-            else if (d < -180f)
-            {
-                d += 360f;
-            }
-            return d;
+                endValue, duration, Lerps.V3), target);
         }
 
         // Path
 
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration,
-            PathType pathType = PathType.Linear)
+        // CatmullRom is the only path type.
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType)
         {
-            return new PathTweener(target, path, duration, pathType, false);
+            return new PathTweener(target, path, duration);
         }
 
         // Colors

@@ -6,10 +6,6 @@ namespace QFramework
 {
     public interface IArchitecture
     {
-        void RegisterModel<T>(T model) where T : IModel;
-
-        void RegisterUtility<T>(T utility) where T : IUtility;
-
         T GetModel<T>() where T : class, IModel;
 
         T GetUtility<T>() where T : class, IUtility;
@@ -17,7 +13,8 @@ namespace QFramework
 
     /// <summary>
     /// One instance per game, made on the first read of Interface: Init registers the models and
-    /// utilities, then every registered model is initialised once, in registration order.
+    /// utilities, then every registered model is initialised once, in registration order (models
+    /// are registered only from Init).
     /// </summary>
     public abstract class Architecture<T> : IArchitecture where T : Architecture<T>, new()
     {
@@ -25,7 +22,6 @@ namespace QFramework
 
         private readonly Dictionary<Type, object> _instances = new Dictionary<Type, object>();
         private readonly List<IModel> _models = new List<IModel>();
-        private bool _inited;
 
         public static IArchitecture Interface
         {
@@ -45,12 +41,10 @@ namespace QFramework
             // Set before the models start, so their OnInit can already reach the other models.
             _architecture = architecture;
             architecture.Init();
-            foreach (var model in architecture._models.ToArray())
+            foreach (var model in architecture._models)
             {
                 model.Init();
             }
-            architecture._models.Clear();
-            architecture._inited = true;
         }
 
         protected abstract void Init();
@@ -59,14 +53,7 @@ namespace QFramework
         {
             model.SetArchitecture(this);
             _instances[typeof(TModel)] = model;
-            if (_inited)
-            {
-                model.Init();
-            }
-            else
-            {
-                _models.Add(model);
-            }
+            _models.Add(model);
         }
 
         public void RegisterUtility<TUtility>(TUtility utility) where TUtility : IUtility

@@ -1,6 +1,5 @@
 // Stand-in for Steamworks.NET (the Steam service): SteamAPI, in-memory SteamUserStats, SteamApps answering no DLC installed.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Steamworks
 {
@@ -11,21 +10,6 @@ namespace Steamworks
         public AppId_t(uint value)
         {
             m_AppId = value;
-        }
-
-        public static explicit operator AppId_t(uint value)
-        {
-            return new AppId_t(value);
-        }
-
-        public static explicit operator uint(AppId_t that)
-        {
-            return that.m_AppId;
-        }
-
-        public override string ToString()
-        {
-            return m_AppId.ToString();
         }
     }
 
@@ -55,7 +39,6 @@ namespace Steamworks
     {
         private static readonly HashSet<string> Achievements = new HashSet<string>();
         private static readonly Dictionary<string, int> IntStats = new Dictionary<string, int>();
-        private static readonly Dictionary<string, float> FloatStats = new Dictionary<string, float>();
 
         public static bool SetAchievement(string pchName)
         {
@@ -81,21 +64,9 @@ namespace Steamworks
             return true;
         }
 
-        public static bool SetStat(string pchName, float fData)
-        {
-            FloatStats[pchName] = fData;
-            return true;
-        }
-
         public static bool GetStat(string pchName, out int pData)
         {
             IntStats.TryGetValue(pchName, out pData);
-            return true;
-        }
-
-        public static bool GetStat(string pchName, out float pData)
-        {
-            FloatStats.TryGetValue(pchName, out pData);
             return true;
         }
 

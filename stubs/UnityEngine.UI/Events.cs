@@ -17,12 +17,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        // Every registered call with the same target and method goes.
-        protected void RemoveDelegate(System.Delegate call)
-        {
-            listeners.RemoveAll(d => d.Equals(call));
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
@@ -43,11 +37,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke()
         {
             foreach (var d in Snapshot())
@@ -63,11 +52,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke(T0 arg0)

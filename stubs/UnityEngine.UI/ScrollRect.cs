@@ -31,29 +31,24 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition
         {
             get { return m_Horizontal; }
-            set
-            {
-                if (value == m_Horizontal)
-                {
-                    return;
-                }
-                m_Horizontal = value;
-                onValueChanged.Invoke(new Vector2 { x = m_Horizontal, y = m_Vertical });
-            }
+            set { SetPosition(ref m_Horizontal, value); }
         }
 
         public float verticalNormalizedPosition
         {
             get { return m_Vertical; }
-            set
+            set { SetPosition(ref m_Vertical, value); }
+        }
+
+        // A change fires onValueChanged with both positions.
+        private void SetPosition(ref float axis, float value)
+        {
+            if (value == axis)
             {
-                if (value == m_Vertical)
-                {
-                    return;
-                }
-                m_Vertical = value;
-                onValueChanged.Invoke(new Vector2 { x = m_Horizontal, y = m_Vertical });
+                return;
             }
+            axis = value;
+            onValueChanged.Invoke(new Vector2 { x = m_Horizontal, y = m_Vertical });
         }
 
         // The wheel moves the content by pixels; the stand-in has no content sizes to turn that into a

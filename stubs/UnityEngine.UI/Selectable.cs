@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Selectable, Button, Toggle, ToggleGroup and Slider (Unity UI): values and their events.
-using System.Collections.Generic;
+// Stand-in for UnityEngine.UI.Selectable, Button, Toggle and Slider (Unity UI): values and their events.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -24,6 +23,12 @@ namespace UnityEngine.UI
         public virtual void Select()
         {
         }
+
+        // A left click on an active, interactable selectable.
+        internal bool TakesClick(PointerEventData eventData)
+        {
+            return eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable();
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -43,15 +48,10 @@ namespace UnityEngine.UI
         /// <summary>A left click on an active, interactable button runs onClick.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left)
+            if (TakesClick(eventData))
             {
-                return;
+                onClick.Invoke();
             }
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            onClick.Invoke();
         }
     }
 
@@ -61,11 +61,7 @@ namespace UnityEngine.UI
         {
         }
 
-        // Active, enabled toggles; a group's members are the ones among them that name it.
-        private static readonly List<Toggle> activeToggles = new List<Toggle>();
-
         private bool m_IsOn;
-        private ToggleGroup m_Group;
 
         // A copy made by Instantiate starts with its own empty event: listeners added at run time are not copied.
         private readonly ToggleEvent m_OnValueChanged = new ToggleEvent();
@@ -75,28 +71,7 @@ namespace UnityEngine.UI
             get { return m_OnValueChanged; }
         }
 
-        internal static List<Toggle> ActiveToggles
-        {
-            get { return activeToggles; }
-        }
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                m_Group = value;
-                if (m_IsOn && InLiveGroup())
-                {
-                    m_Group.TurnOthersOff(this);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Setting a different value fires onValueChanged. In a group, turning this on turns the others off
-        /// first, and a group that does not allow switching off keeps its last toggle on.
-        /// </summary>
+        /// <summary>Setting a different value fires onValueChanged.</summary>
         public bool isOn
         {
             get { return m_IsOn; }
@@ -107,83 +82,16 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_IsOn = value;
-                if (InLiveGroup())
-                {
-                    if (m_IsOn)
-                    {
-                        m_Group.TurnOthersOff(this);
-                    }
-                    else if (!m_Group.allowSwitchOff && !m_Group.AnyTogglesOn())
-                    {
-                        m_IsOn = true;
-                    }
-                }
                 onValueChanged.Invoke(m_IsOn);
             }
-        }
-
-        private bool InLiveGroup()
-        {
-            return m_Group != null && m_Group.IsActive() && IsActive();
-        }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            activeToggles.Add(this);
-        }
-
-        protected override void OnDisable()
-        {
-            activeToggles.Remove(this);
-            base.OnDisable();
         }
 
         /// <summary>A left click on an active, interactable toggle flips isOn.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left)
+            if (TakesClick(eventData))
             {
-                return;
-            }
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            isOn = !isOn;
-        }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        private bool m_AllowSwitchOff;
-
-        public bool allowSwitchOff
-        {
-            get { return m_AllowSwitchOff; }
-            set { m_AllowSwitchOff = value; }
-        }
-
-        public bool AnyTogglesOn()
-        {
-            foreach (var t in Toggle.ActiveToggles)
-            {
-                if (t.group == this && t.isOn)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        internal void TurnOthersOff(Toggle keep)
-        {
-            foreach (var t in Toggle.ActiveToggles.ToArray())
-            {
-                if (t != keep && t.group == this)
-                {
-                    t.isOn = false;
-                }
+                isOn = !isOn;
             }
         }
     }
@@ -194,9 +102,6 @@ namespace UnityEngine.UI
         {
         }
 
-        private float m_MinValue;
-        private float m_MaxValue = 1f;
-        private bool m_WholeNumbers;
         private float m_Value;
 
         // A copy made by Instantiate starts with its own empty event: listeners added at run time are not copied.
@@ -207,37 +112,16 @@ namespace UnityEngine.UI
             get { return m_OnValueChanged; }
         }
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; this.value = m_Value; }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; this.value = m_Value; }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; this.value = m_Value; }
-        }
-
-        /// <summary>Kept within minValue..maxValue (rounded when wholeNumbers); a change fires onValueChanged.</summary>
+        /// <summary>
+        /// Kept within the slider's range, Unity's default 0..1 (nothing here sets another); a change fires
+        /// onValueChanged.
+        /// </summary>
         public float value
         {
             get { return m_Value; }
             set
             {
-                float lo = m_MinValue < m_MaxValue ? m_MinValue : m_MaxValue;
-                float hi = m_MinValue < m_MaxValue ? m_MaxValue : m_MinValue;
-                float v = value < lo ? lo : (value > hi ? hi : value);
-                if (m_WholeNumbers)
-                {
-                    v = (float)System.Math.Round(v, System.MidpointRounding.ToEven);
-                }
+                float v = Mathf.Clamp01(value);
                 if (v == m_Value)
                 {
                     return;

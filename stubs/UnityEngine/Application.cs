@@ -37,7 +37,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Asks EngineLoop to quit at the end of the current frame (EngineLoop.QuitRequested / HasQuit).</summary>
+        /// <summary>Asks EngineLoop to quit at the end of the current frame (then EngineLoop.HasQuit is true).</summary>
         public static void Quit()
         {
             EngineLoop.RequestQuit();

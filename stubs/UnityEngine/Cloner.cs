@@ -18,8 +18,7 @@ namespace UnityEngine
     {
         private const int MaxNesting = 7;
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool setPose,
-            Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, Transform parent, bool setPose, Vector3 position, Quaternion rotation)
         {
             if (ReferenceEquals(original, null))
             {
@@ -54,7 +53,6 @@ namespace UnityEngine
                         continue;
                     }
                     GameObject copy = CloneTree(owned, map, pairs);
-                    copy.placeholderOwner = dst;
                     dst.ownedPlaceholders.Add(copy);
                     extraRoots.Add(copy);
                 }
@@ -71,11 +69,6 @@ namespace UnityEngine
             {
                 rt._parent = parent;
                 parent._children.Add(rt);
-                if (worldPositionStays)
-                {
-                    rt.position = srcT.position;
-                    rt.rotation = srcT.rotation;
-                }
             }
             else if (!ReferenceEquals(srcT._parent, null))
             {

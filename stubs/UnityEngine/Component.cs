@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (Unity engine API): owner object, enabled, coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -39,25 +38,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
         }
 
         public bool TryGetComponent<T>(out T component)
@@ -117,11 +100,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine)
-        {
-            Coroutines.Stop(this, routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
         {
             Coroutines.Stop(this, routine);
         }

@@ -12,7 +12,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
 
@@ -148,7 +147,6 @@ namespace UnityEngine
             }
             var co = new Coroutine();
             co.owner = owner;
-            co.root = routine;
             co.stack.Push(routine);
             running.Add(co);
             Advance(co);
@@ -160,21 +158,6 @@ namespace UnityEngine
             if (co != null && ReferenceEquals(co.owner, owner))
             {
                 Finish(co);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (routine == null)
-            {
-                return;
-            }
-            foreach (Coroutine co in running.ToArray())
-            {
-                if (ReferenceEquals(co.owner, owner) && co.root == routine)
-                {
-                    Finish(co);
-                }
             }
         }
 
@@ -309,12 +292,12 @@ namespace UnityEngine
                 if (nested != null)
                 {
                     var custom = nested as CustomYieldInstruction;
-                    if (custom != null && !custom.keepWaiting)
-                    {
-                        continue;
-                    }
                     if (custom != null)
                     {
+                        if (!custom.keepWaiting)
+                        {
+                            continue;
+                        }
                         co.stack.Push(custom);
                         co.wait = WaitKind.NextFrame;
                         return;

@@ -34,11 +34,6 @@ namespace UnityEngine
             Write(LogType.Warning, Text(message), "");
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, Text(message), "");
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, Text(message), "");

@@ -19,7 +19,8 @@ namespace UnityEngine
         private static readonly List<Func<bool>> tickers = new List<Func<bool>>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly HashSet<Object> pendingSet = new HashSet<Object>();
-        private static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> messageCache =
+            new Dictionary<(Type, string, int), MethodInfo>();
 
         private static bool inStep;
         private static bool quitRequested;
@@ -38,12 +39,6 @@ namespace UnityEngine
 
         /// <summary>True after Quit() ran (Application.Quit asks for it at the end of the frame).</summary>
         public static bool HasQuit { get; private set; }
-
-        /// <summary>True when Application.Quit() was called and the quit has not run yet.</summary>
-        public static bool QuitRequested
-        {
-            get { return quitRequested; }
-        }
 
         // ---- the frame ----
 
@@ -72,13 +67,7 @@ namespace UnityEngine
                         Send(mb, "Start");
                     }
                 }
-                foreach (MonoBehaviour mb in snap)
-                {
-                    if (mb.live && mb.started && !mb.destroyed)
-                    {
-                        Send(mb, "Update");
-                    }
-                }
+                SendToStarted(snap, "Update");
 
                 Coroutines.RunFrame();
 
@@ -101,13 +90,7 @@ namespace UnityEngine
                 }
                 context.RunPosted();
 
-                foreach (MonoBehaviour mb in snap)
-                {
-                    if (mb.live && mb.started && !mb.destroyed)
-                    {
-                        Send(mb, "LateUpdate");
-                    }
-                }
+                SendToStarted(snap, "LateUpdate");
 
                 Coroutines.RunEndOfFrame();
                 ProcessDestroys();
@@ -119,6 +102,17 @@ namespace UnityEngine
             if (quitRequested)
             {
                 Quit();
+            }
+        }
+
+        private static void SendToStarted(MonoBehaviour[] snap, string message)
+        {
+            foreach (MonoBehaviour mb in snap)
+            {
+                if (mb.live && mb.started && !mb.destroyed)
+                {
+                    Send(mb, message);
+                }
             }
         }
 
@@ -327,35 +321,45 @@ namespace UnityEngine
                     return;
                 }
             }
-            if (mb._enabled && !mb.live)
-            {
-                mb.live = true;
-                Send(mb, "OnEnable");
-            }
+            Enable(mb);
         }
 
+        // The object goes inactive or is destroyed: its coroutines stop too.
         private static void Deactivate(MonoBehaviour mb)
         {
             Coroutines.StopAll(mb);
-            if (mb.live)
-            {
-                mb.live = false;
-                Send(mb, "OnDisable");
-            }
+            Disable(mb);
         }
 
+        // Only the behaviour is switched: its coroutines go on.
         internal static void EnabledChanged(MonoBehaviour mb)
         {
             if (mb.destroyed || !mb.awoken || !mb._gameObject.activeInHierarchy)
             {
                 return;
             }
+            if (mb._enabled)
+            {
+                Enable(mb);
+            }
+            else
+            {
+                Disable(mb);
+            }
+        }
+
+        private static void Enable(MonoBehaviour mb)
+        {
             if (mb._enabled && !mb.live)
             {
                 mb.live = true;
                 Send(mb, "OnEnable");
             }
-            else if (!mb._enabled && mb.live)
+        }
+
+        private static void Disable(MonoBehaviour mb)
+        {
+            if (mb.live)
             {
                 mb.live = false;
                 Send(mb, "OnDisable");
@@ -401,8 +405,14 @@ namespace UnityEngine
             }
         }
 
+        // Objects are only destroyed here (or by Quit and Reset, which empty the lists), so the lists are swept
+        // only after a batch.
         private static void ProcessDestroys()
         {
+            if (pendingDestroy.Count == 0)
+            {
+                return;
+            }
             while (pendingDestroy.Count > 0)
             {
                 Object[] batch = pendingDestroy.ToArray();
@@ -417,7 +427,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
         }
 
-        internal static void DestroyNow(Object o)
+        private static void DestroyNow(Object o)
         {
             if (o.destroyed)
             {
@@ -441,12 +451,7 @@ namespace UnityEngine
                 var mb = c as MonoBehaviour;
                 if (mb != null)
                 {
-                    Coroutines.StopAll(mb);
-                    if (mb.live)
-                    {
-                        mb.live = false;
-                        Send(mb, "OnDisable");
-                    }
+                    Deactivate(mb);
                     if (mb.awoken)
                     {
                         Send(mb, "OnDestroy");
@@ -474,12 +479,7 @@ namespace UnityEngine
                     var mb = c as MonoBehaviour;
                     if (mb != null)
                     {
-                        Coroutines.StopAll(mb);
-                        if (mb.live)
-                        {
-                            mb.live = false;
-                            Send(mb, "OnDisable");
-                        }
+                        Deactivate(mb);
                     }
                 }
             }
@@ -584,7 +584,7 @@ namespace UnityEngine
 
         private static MethodInfo FindMessage(Type type, string name, int argc, Type stopAt)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + argc;
+            var key = (type, name, argc);
             MethodInfo found;
             if (messageCache.TryGetValue(key, out found))
             {

@@ -13,24 +13,16 @@ namespace UnityEngine
 
         // Blank placeholder (scene content the stand-in does not have): GetComponent<T>() adds a blank T.
         internal bool isPlaceholder;
-        internal int placeholderDepth;
-        internal Component placeholderOwner;
+        internal int placeholderDepth; // 0 for objects that are not placeholders
 
         // A loaded prefab asset (Resources.Load): not in the scene, gets no lifecycle messages.
         internal bool isAsset;
 
-        public GameObject() : this("New Game Object")
+        public GameObject(string name) : this(name, false, false)
         {
         }
 
-        public GameObject(string name)
-        {
-            SetName(name);
-            AttachTransform(new Transform());
-            EngineLoop.Register(this);
-        }
-
-        // Used by the cloner and by asset loading: no registration, caller decides.
+        // An asset (a loaded or blank prefab) is not registered in the scene.
         internal GameObject(string name, bool rectTransform, bool asset)
         {
             SetName(name);
@@ -95,6 +87,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Calls the method of that name on every live behaviour of this object.</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            EngineLoop.SendMessage(this, methodName, value);
+        }
+
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -146,11 +144,11 @@ namespace UnityEngine
             {
                 EngineLoop.RegisterBehaviour(mb);
             }
-            if (!isPlaceholder || placeholderDepth <= 1)
+            if (placeholderDepth <= Placeholders.MaxDepth)
             {
-                Placeholders.FillFields(c, isPlaceholder ? placeholderDepth : 0);
+                Placeholders.FillFields(c, placeholderDepth);
             }
-            if (mb != null && activeInHierarchy && !mb.destroyed)
+            if (mb != null)
             {
                 EngineLoop.Activate(mb);
             }

@@ -29,8 +29,6 @@ namespace UnityEngine
         /// <summary>Pointer position in screen pixels, origin bottom-left.</summary>
         public static Vector3 mousePosition { get; set; }
 
-        public static bool GetKey(KeyCode key) => GetKey(KeyName(key));
-        public static bool GetKey(string name) => _heldKeys.Contains(name);
         public static bool GetKeyDown(KeyCode key) => GetKeyDown(KeyName(key));
         public static bool GetKeyDown(string name) => _downFrame.TryGetValue(name, out int f) && f == Time.frameCount;
         public static bool GetKeyUp(KeyCode key) => GetKeyUp(KeyName(key));
@@ -41,8 +39,8 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => _buttonUpFrame[button] == Time.frameCount;
 
         /// <summary>
-        /// Presses or releases a key. GetKey answers at once; GetKeyDown / GetKeyUp answer true during the
-        /// next frame (EngineLoop.Step), as Unity reads input at the start of a frame.
+        /// Presses or releases a key. GetKeyDown / GetKeyUp answer true during the next frame (EngineLoop.Step),
+        /// as Unity reads input at the start of a frame.
         /// </summary>
         public static void SetKey(KeyCode key, bool pressed) => SetKey(KeyName(key), pressed);
 

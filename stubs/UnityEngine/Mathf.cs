@@ -37,17 +37,12 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
 
         public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
-        public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
-        public static float Sin(float f) => (float)System.Math.Sin(f);
-        public static float Cos(float f) => (float)System.Math.Cos(f);
 
         /// <summary>Rounds half to even, as Unity's RoundToInt does.</summary>
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        public static float Round(float f) => (float)System.Math.Round(f);
         public static float Floor(float f) => (float)System.Math.Floor(f);
 
         /// <summary>True when a and b differ by less than a tiny amount relative to their size.</summary>

@@ -27,11 +27,6 @@ namespace UnityEngine
             _name = value;
         }
 
-        internal bool IsAlive
-        {
-            get { return !destroyed; }
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -77,27 +72,17 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
+            return (T)ObjectCloner.Clone(original, null, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, null, false, true, position, rotation);
+            return (T)ObjectCloner.Clone(original, parent, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, parent, false, true, position, rotation);
+            return (T)ObjectCloner.Clone(original, parent, true, position, rotation);
         }
 
         // ---- Destroy ----
@@ -118,20 +103,6 @@ namespace UnityEngine
         }
 
         // ---- Find ----
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in EngineLoop.FindLive(type))
-            {
-                return o;
-            }
-            return null;
-        }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -177,10 +148,6 @@ namespace UnityEngine
     }
 
     public class Texture : Object
-    {
-    }
-
-    public class Texture2D : Texture
     {
     }
 

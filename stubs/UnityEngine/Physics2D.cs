@@ -62,14 +62,12 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float gravityScale { get; set; } = 1f;
-        public Vector2 velocity { get; set; }
         /// <summary>Degrees per second.</summary>
         public float angularVelocity { get; set; }
     }
 
     public struct ContactPoint2D
     {
-        public Vector2 point;
         public Vector2 normal;
     }
 
@@ -91,10 +89,10 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
             var hits = new List<Collider2D>();
+            // FindObjectsOfType gives only live components on active objects.
             foreach (Collider2D collider in Object.FindObjectsOfType<Collider2D>())
             {
-                if (collider != null && collider.enabled && collider.gameObject.activeInHierarchy &&
-                    collider.OverlapsCircle(point, radius))
+                if (collider.enabled && collider.OverlapsCircle(point, radius))
                 {
                     hits.Add(collider);
                 }

@@ -13,7 +13,7 @@ namespace UnityEngine
     /// </summary>
     internal static class Placeholders
     {
-        private const int MaxDepth = 1;      // components on placeholders deeper than this are left unfilled
+        internal const int MaxDepth = 1;     // components on placeholders deeper than this are left unfilled
         private const int MaxNesting = 7;    // [Serializable] classes inside [Serializable] classes
 
         internal const BindingFlags FieldFlags =
@@ -170,7 +170,6 @@ namespace UnityEngine
             go.placeholderDepth = depth;
             if (ownerComponent != null)
             {
-                go.placeholderOwner = ownerComponent;
                 ownerComponent.ownedPlaceholders.Add(go);
             }
             return go;

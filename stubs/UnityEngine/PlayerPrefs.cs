@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         private sealed class Store
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -54,8 +52,6 @@ namespace UnityEngine
                 {
                     return new Store();
                 }
-                s.ints = s.ints ?? new Dictionary<string, int>();
-                s.floats = s.floats ?? new Dictionary<string, float>();
                 s.strings = s.strings ?? new Dictionary<string, string>();
                 return s;
             }
@@ -73,28 +69,6 @@ namespace UnityEngine
             loadedDir = null;
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            int v;
-            return Current.ints.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            float v;
-            return Current.floats.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
         public static string GetString(string key)
         {
             return GetString(key, "");
@@ -106,26 +80,14 @@ namespace UnityEngine
             return Current.strings.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Store s = Current;
-            s.ints.Remove(key);
-            s.strings.Remove(key);
-            s.floats[key] = value;
-        }
-
         public static void SetString(string key, string value)
         {
-            Store s = Current;
-            s.ints.Remove(key);
-            s.floats.Remove(key);
-            s.strings[key] = value;
+            Current.strings[key] = value;
         }
 
         public static bool HasKey(string key)
         {
-            Store s = Current;
-            return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
+            return Current.strings.ContainsKey(key);
         }
 
         public static void Save()

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public Material material { get; set; }
     }
@@ -45,11 +44,9 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         /// <summary>Half the view height in world units.</summary>
         public float orthographicSize { get; set; } = 5f;
         public RenderTexture targetTexture { get; set; }
-        public float depth { get; set; }
 
         /// <summary>
         /// The enabled camera on an active object tagged "MainCamera"; failing that the first enabled
@@ -60,9 +57,10 @@ namespace UnityEngine
             get
             {
                 Camera first = null;
+                // FindObjectsOfType gives only live components on active objects.
                 foreach (Camera camera in Object.FindObjectsOfType<Camera>())
                 {
-                    if (camera == null || !camera.enabled || !camera.gameObject.activeInHierarchy)
+                    if (!camera.enabled)
                     {
                         continue;
                     }
@@ -121,7 +119,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
 
         /// <summary>There is no layout to bring up to date.</summary>
         public static void ForceUpdateCanvases()

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Screen and Resolution (Unity engine API): no window; sizes held as values
-// (1920x1080 unless SetResolution is called).
+// (1920x1080).
 namespace UnityEngine
 {
     public struct Resolution
@@ -14,19 +14,11 @@ namespace UnityEngine
     public static class Screen
     {
         /// <summary>Window size in pixels.</summary>
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; }
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
 
         /// <summary>The monitor's resolution (not the window's size).</summary>
         public static Resolution currentResolution { get; set; } =
             new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-
-        public static void SetResolution(int newWidth, int newHeight, bool newFullScreen)
-        {
-            width = newWidth;
-            height = newHeight;
-            fullScreen = newFullScreen;
-        }
     }
 }

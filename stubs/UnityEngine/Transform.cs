@@ -249,10 +249,10 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        private Vector2 _sizeDelta = new Vector2(100f, 100f);
-        private Vector2 _pivot = new Vector2(0.5f, 0.5f);
-        private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         // The anchored position is kept as the local position (anchors at the parent's pivot).
         public Vector2 anchoredPosition
@@ -267,34 +267,10 @@ namespace UnityEngine
             set { _localPosition = value; }
         }
 
-        public Vector2 sizeDelta
-        {
-            get { return _sizeDelta; }
-            set { _sizeDelta = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return _pivot; }
-            set { _pivot = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { _anchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { _anchorMax = value; }
-        }
-
         /// <summary>The local rectangle: size from sizeDelta, placed around the pivot.</summary>
         public Rect rect
         {
-            get { return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y); }
+            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
         }
 
         internal override void CopyPoseFrom(Transform src)
@@ -303,10 +279,10 @@ namespace UnityEngine
             var r = src as RectTransform;
             if (r != null)
             {
-                _sizeDelta = r._sizeDelta;
-                _pivot = r._pivot;
-                _anchorMin = r._anchorMin;
-                _anchorMax = r._anchorMax;
+                sizeDelta = r.sizeDelta;
+                pivot = r.pivot;
+                anchorMin = r.anchorMin;
+                anchorMax = r.anchorMax;
             }
         }
     }

@@ -20,9 +20,7 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
         public static Vector2 left => new Vector2(-1f, 0f);
-        public static Vector2 right => new Vector2(1f, 0f);
 
         [JsonIgnore]
         public float sqrMagnitude => x * x + y * y;
@@ -39,19 +37,6 @@ namespace UnityEngine
                 return m > kEpsilon ? new Vector2(x / m, y / m) : zero;
             }
         }
-
-        public void Set(float newX, float newY)
-        {
-            x = newX;
-            y = newY;
-        }
-
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) =>
-            new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -99,11 +84,9 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 down => new Vector3(0f, -1f, 0f);
         public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
 
         [JsonIgnore]
         public float sqrMagnitude => x * x + y * y + z * z;
@@ -119,13 +102,6 @@ namespace UnityEngine
                 float m = magnitude;
                 return m > kEpsilon ? new Vector3(x / m, y / m, z / m) : zero;
             }
-        }
-
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
         }
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -146,12 +122,7 @@ namespace UnityEngine
         /// </summary>
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime,
-            float maxSpeed, float deltaTime)
-        {
+            float deltaTime = Time.deltaTime;
             smoothTime = Mathf.Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime;
             float k = omega * deltaTime;
@@ -159,22 +130,15 @@ namespace UnityEngine
             float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
 
             Vector3 offset = current - target;
-            float maxOffset = maxSpeed * smoothTime;
-            if (offset.sqrMagnitude > maxOffset * maxOffset)
-            {
-                offset = offset.normalized * maxOffset;
-            }
-            Vector3 goal = current - offset;
-
             Vector3 temp = (currentVelocity + omega * offset) * deltaTime;
             currentVelocity = (currentVelocity - omega * temp) * decay;
-            Vector3 result = goal + (offset + temp) * decay;
+            Vector3 result = target + (offset + temp) * decay;
 
-            // Never pass the target.
+            // Never pass the target: stop on it.
             if (Dot(target - current, result - target) > 0f)
             {
                 result = target;
-                currentVelocity = (result - target) / Mathf.Max(deltaTime, 0.0001f);
+                currentVelocity = zero;
             }
             return result;
         }
@@ -208,8 +172,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2Int zero => new Vector2Int(0, 0);
-        public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int up => new Vector2Int(0, 1);
         public static Vector2Int down => new Vector2Int(0, -1);
         public static Vector2Int left => new Vector2Int(-1, 0);

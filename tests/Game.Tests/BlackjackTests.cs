@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
@@ -21,10 +21,7 @@ namespace Game.Tests
         void OpenPanel(int seed)
         {
             TestEnv.Reset();
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<AudioManager>();
-            TestEnv.Create<TipsManager>();
+            TestEnv.CreateManagers();
             gameModel = GameArchitecture.Interface.GetModel<GameModel>();
             UnityEngine.Random.InitState(seed);
 
@@ -37,11 +34,6 @@ namespace Game.Tests
             }
             go.SetActive(true);
             EngineLoop.Step();
-        }
-
-        static void Click(Button button)
-        {
-            button.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
         }
 
         static int Points(string text)

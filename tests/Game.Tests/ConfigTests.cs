@@ -11,15 +11,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [CollectionDefinition("Config", DisableParallelization = true)]
-    public class ConfigCollection
-    {
-    }
-
     /// <summary>
     /// The shipped tables, ConfigLoader's error path, and LocalizationManager.
     /// </summary>
-    [Collection("Config")]
     public class ConfigTests
     {
         static string ConfigDir => Path.Combine(AppContext.BaseDirectory, "Resources", "Configs");
@@ -121,38 +115,25 @@ namespace Game.Tests
         [Fact]
         public void LocalizationGivesTextInChosenLanguage()
         {
-            string oldDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-            string dir = Path.Combine(Path.GetTempPath(), "obneren-config-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            TestEnv.Reset();
             var manager = LocalizationManager.Instance;
-            SystemLanguage oldLanguage = manager.GetLanguage();
-            try
-            {
-                int changes = 0;
-                manager.OnChangeLanguage.Register(() => changes++);
-                var label = new GameObject("label").AddComponent<TextMeshProUGUI>();
+            int changes = 0;
+            manager.OnChangeLanguage.Register(() => changes++);
+            var label = new GameObject("label").AddComponent<TextMeshProUGUI>();
 
-                manager.ChangeLanguage(SystemLanguage.English);
-                Assert.Equal("Score: ", manager.Get(8001));
-                Assert.Equal("{0} min", manager.Get(57, label, null, "5"));
-                Assert.Equal("5 min", label.text);
+            manager.ChangeLanguage(SystemLanguage.English);
+            Assert.Equal("Score: ", manager.Get(8001));
+            Assert.Equal("{0} min", manager.Get(57, label, null, "5"));
+            Assert.Equal("5 min", label.text);
 
-                manager.ChangeLanguage(SystemLanguage.ChineseSimplified);
-                Assert.Equal(SystemLanguage.ChineseSimplified, manager.GetLanguage());
-                Assert.Equal("分数：", manager.Get(8001));
-                // The label given earlier is written again in the new language.
-                Assert.Equal("5分钟", label.text);
-                Assert.Equal(2, changes);
-                Assert.Equal(0, LocalizationUtility.GetLanguageTextIndex(SystemLanguage.ChineseSimplified));
-                Assert.Equal(SystemLanguage.English, LocalizationUtility.GetSystemLanguageByIndex(2));
-            }
-            finally
-            {
-                manager.ChangeLanguage(oldLanguage);
-                Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDir);
-                Directory.Delete(dir, true);
-            }
+            manager.ChangeLanguage(SystemLanguage.ChineseSimplified);
+            Assert.Equal(SystemLanguage.ChineseSimplified, manager.GetLanguage());
+            Assert.Equal("分数：", manager.Get(8001));
+            // The label given earlier is written again in the new language.
+            Assert.Equal("5分钟", label.text);
+            Assert.Equal(2, changes);
+            Assert.Equal(0, LocalizationUtility.GetLanguageTextIndex(SystemLanguage.ChineseSimplified));
+            Assert.Equal(SystemLanguage.English, LocalizationUtility.GetSystemLanguageByIndex(2));
         }
     }
 }

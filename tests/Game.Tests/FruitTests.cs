@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -39,10 +38,7 @@ namespace Game.Tests
             TestEnv.Reset();
             // The skills drawn at boot and the spins follow one seeded sequence.
             Random.InitState(7);
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<TipsManager>();
-            TestEnv.Create<AudioManager>();
+            TestEnv.CreateManagers();
 
             var root = new GameObject("LittleGameFruit");
             root.SetActive(false);
@@ -81,29 +77,24 @@ namespace Game.Tests
 
         private T Field<T>(string name)
         {
-            return (T)typeof(FruitPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-        }
-
-        private static void Click(Selectable target)
-        {
-            ((IPointerClickHandler)target).OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            return TestEnv.Get<T>(panel, name);
         }
 
         private void Click(string button)
         {
-            Click(Field<Selectable>(button));
+            TestEnv.Click(Field<IPointerClickHandler>(button));
         }
 
         private static Button ButtonOf(FruitSelect select)
         {
-            return (Button)typeof(FruitSelect).GetField("button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(select);
+            return TestEnv.Get<Button>(select, "button");
         }
 
         private void BetOneOnEach()
         {
             foreach (FruitSelect select in selects)
             {
-                Click(ButtonOf(select));
+                TestEnv.Click(ButtonOf(select));
             }
         }
 
@@ -124,7 +115,7 @@ namespace Game.Tests
 
             for (int i = 0; i < 3; i++)
             {
-                Click(ButtonOf(apple));
+                TestEnv.Click(ButtonOf(apple));
             }
             Assert.Equal(3, apple.Count);
             Assert.Equal(2, model.FruitTotalScore.Value);
@@ -161,7 +152,7 @@ namespace Game.Tests
             Assert.True(win > 0);
             Assert.Equal(win, model.CurrentFruitScore.Value);
             // The light stays on where the spin stopped.
-            Assert.Contains(items, x => ((Transform)typeof(FruitItem).GetField("_highlight", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(x)).gameObject.activeSelf);
+            Assert.Contains(items, x => TestEnv.Get<Transform>(x, "_highlight").gameObject.activeSelf);
 
             // Start banks the pending win into the points, once.
             Click("startBtn");
@@ -180,7 +171,7 @@ namespace Game.Tests
             FruitScoreConfig ten = ConfigLoader.GetConfigsList<FruitScoreConfig>().Find(x => x.Ratio == 10);
             gameModel.Money.Value = ten.Coin * 2 + 5;
 
-            Click(Field<Toggle>("exchange10Btn"));
+            Click("exchange10Btn");
             Click("exchangeBtn");
             Click("exchangeBtn");
             Assert.Equal(5, gameModel.Money.Value);

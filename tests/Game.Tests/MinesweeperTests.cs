@@ -22,21 +22,11 @@ namespace Game.Tests
             panel.SetActive(false);
             var game = panel.AddComponent<TigerMinesweeperGameManager>();
             // The face's sprites are the scene's art: one blank sprite per EM_Face.
-            var face = (TigerMinesFace)Private(game, "face");
-            Private(face, "lstFaces", Enumerable.Range(0, 5).Select(i => new Sprite()).ToList());
+            var face = TestEnv.Get<TigerMinesFace>(game, "face");
+            TestEnv.Set(face, "lstFaces", Enumerable.Range(0, 5).Select(i => new Sprite()).ToList());
             panel.SetActive(true);
             EngineLoop.Step();
             return game;
-        }
-
-        private static object Private(object target, string name, object value = null)
-        {
-            var field = target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            if (value != null)
-            {
-                field.SetValue(target, value);
-            }
-            return field.GetValue(target);
         }
 
         private static List<Cell> Cells(TigerMinesweeperGameManager game)
@@ -117,7 +107,7 @@ namespace Game.Tests
         public void FlagChangesTheRemainingMines()
         {
             var game = Open();
-            var counter = (UnityEngine.UI.Text)Private(game, "txtRemainingMines");
+            var counter = TestEnv.Get<UnityEngine.UI.Text>(game, "txtRemainingMines");
             var cell = game.GetCell(0, 0);
 
             Click(cell, PointerEventData.InputButton.Right);

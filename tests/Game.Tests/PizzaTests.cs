@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,10 +25,7 @@ namespace Game.Tests
             TestEnv.Reset();
             TestEnv.ClearStatics(typeof(PizzaGameManager));
             Random.InitState(3);
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<TipsManager>();
-            TestEnv.Create<AudioManager>();
+            TestEnv.CreateManagers();
 
             var canvas = new GameObject("Canvas");
             canvas.AddComponent<RectTransform>();
@@ -71,7 +67,7 @@ namespace Game.Tests
 
         private T Field<T>(string name)
         {
-            return (T)typeof(PizzaGameManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+            return TestEnv.Get<T>(game, name);
         }
 
         private static PointerEventData Pointer(float x)

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
@@ -24,21 +23,11 @@ namespace Game.Tests
         static int BuyIn => ConfigLoader.GetConfig<PokeConfig>(1).PlayerMaxMoney;
         static PokeChipConfig Chips => ConfigLoader.GetConfigsList<PokeChipConfig>().Find(x => x.HardGroupID == ConfigLoader.GetConfig<PokeConfig>(1).RewardID && x.Star == 0);
 
-        static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-        }
-
         static Transform Child(Transform parent, string name)
         {
             var t = new GameObject(name).transform;
             t.SetParent(parent);
             return t;
-        }
-
-        static void Click(Button button)
-        {
-            button.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
         }
 
         /// <summary>
@@ -49,10 +38,7 @@ namespace Game.Tests
         {
             TestEnv.Reset();
             UnityEngine.Random.InitState(seed);
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<AudioManager>();
-            TestEnv.Create<TipsManager>();
+            TestEnv.CreateManagers();
             gameModel = GameArchitecture.Interface.GetModel<GameModel>();
             gameModel.Money.Value = 2 * BuyIn;
 
@@ -67,9 +53,9 @@ namespace Game.Tests
                 var p = pgo.AddComponent<PokePlayer>();
                 p.index = i;
                 p.isBackCard = i != 4;
-                Field<TextMeshProUGUI>(p, "txtCardType").transform.SetParent(Child(pgo.transform, "CardType"));
-                Child(Field<Transform>(p, "ActionShow"), "Text").gameObject.AddComponent<TextMeshProUGUI>();
-                var piles = Field<List<Sprite>>(p, "lstMoneyPileSprites");
+                Get<TextMeshProUGUI>(p, "txtCardType").transform.SetParent(Child(pgo.transform, "CardType"));
+                Child(Get<Transform>(p, "ActionShow"), "Text").gameObject.AddComponent<TextMeshProUGUI>();
+                var piles = Get<List<Sprite>>(p, "lstMoneyPileSprites");
                 for (int k = 0; k < 5; k++)
                 {
                     piles.Add(Resources.Load<Sprite>("Pile" + k));
@@ -77,21 +63,21 @@ namespace Game.Tests
                 pgo.SetActive(true);
                 game.lstPlayers.Add(p);
             }
-            var toggles = Field<List<Toggle>>(game, "togDifflst");
+            var toggles = Get<List<Toggle>>(game, "togDifflst");
             for (int i = 0; i < 3; i++)
             {
                 var tog = new GameObject("Diff" + i).AddComponent<Toggle>();
                 Child(tog.transform, "image");
                 toggles.Add(tog);
             }
-            Child(Field<Transform>(game, "CardDeck"), "Card0");
-            Child(Field<Transform>(game, "CardDeck"), "Card1");
+            Child(Get<Transform>(game, "CardDeck"), "Card0");
+            Child(Get<Transform>(game, "CardDeck"), "Card1");
             for (int i = 0; i < 5; i++)
             {
-                Child(Field<Transform>(game, "tranPublicCards"), "Public" + i).gameObject.AddComponent<Image>();
+                Child(Get<Transform>(game, "tranPublicCards"), "Public" + i).gameObject.AddComponent<Image>();
             }
-            Child(Field<Button>(game, "btnStart").transform, "Text").gameObject.AddComponent<TextMeshProUGUI>();
-            var follow = Field<Button>(game, "btnFollow").transform;
+            Child(Get<Button>(game, "btnStart").transform, "Text").gameObject.AddComponent<TextMeshProUGUI>();
+            var follow = Get<Button>(game, "btnFollow").transform;
             for (int i = 0; i < 3; i++)
             {
                 Child(follow, "Part" + i);
@@ -103,7 +89,7 @@ namespace Game.Tests
 
         Button Btn(string name)
         {
-            return Field<Button>(game, name);
+            return Get<Button>(game, name);
         }
 
         /// <summary>Steps frames until the condition holds (at most 60 s of game time).</summary>

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Kirurobo;
-using QFramework;
 using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
@@ -17,135 +16,8 @@ namespace Game.Tests
     /// GameArchitecture, its models and the game's own tables; clicks go through the buttons and
     /// the scene clickables as the player's would.
     /// </summary>
-    public class RestaurantMoreTests
+    public class RestaurantMoreTests : RestaurantScene
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        private readonly List<string> errors = new List<string>();
-
-        private static T M<T>() where T : class, IModel => GameArchitecture.Interface.GetModel<T>();
-
-        private static FieldInfo Field(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                var f = type.GetField(name, Any);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static T F<T>(object obj, string name) => (T)Field(obj.GetType(), name).GetValue(obj);
-        private static void Set(object obj, string name, object value) => Field(obj.GetType(), name).SetValue(obj, value);
-        private static void Click(object obj, string button) => F<Button>(obj, button).onClick.Invoke();
-        private static T Panel<T>(GameObject go) where T : Component => go.GetComponent<T>();
-
-        private void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception) errors.Add(condition + "\n" + stackTrace);
-        }
-
-        private void NoErrors()
-        {
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
-
-        private static GameObject Child(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            foreach (Type type in components) go.AddComponent(type);
-            return go;
-        }
-
-        private static List<GameObject> Points(int count, string name) =>
-            Enumerable.Range(0, count).Select(i => new GameObject(name + i)).ToList();
-
-        /// <summary>
-        /// Boots the first scene as the program does; a second run keeps the save folder.
-        /// beforeStart adds scene objects before the first frame runs Start.
-        /// </summary>
-        private void Boot(bool secondRun = false, Action beforeStart = null)
-        {
-            if (secondRun)
-            {
-                EngineLoop.Reset();
-                TestEnv.ClearStatics(typeof(Architecture<GameArchitecture>));
-                TestEnv.ClearStatics(typeof(LocalizationManager));
-            }
-            else
-            {
-                TestEnv.Reset();
-            }
-            Application.logMessageReceived -= OnLog;
-            Application.logMessageReceived += OnLog;
-            errors.Clear();
-            Host.Scene.Load();
-            BuildRestaurant();
-            beforeStart?.Invoke();
-            EngineLoop.Step();
-        }
-
-        /// <summary>
-        /// The scene content the blank placeholders leave out: eight tables of two seats, two
-        /// stations, the park spots, the employees' places, the money label's "0", the BGM source shared by AudioManager
-        /// and CrossFadeMusic, a button-click source and the two maps.
-        /// </summary>
-        private static void BuildRestaurant()
-        {
-            var tables = new List<GameObject>();
-            for (int t = 0; t < 8; t++)
-            {
-                var table = TestEnv.Create<Table>("Table" + t);
-                Child(F<Transform>(table, "dishParent1"), "0", typeof(SpriteRenderer));
-                Child(F<Transform>(table, "dishParent2"), "0", typeof(SpriteRenderer));
-                Child(F<Transform>(table, "trashParent"), "0", typeof(SpriteRenderer), typeof(DishTrash));
-                for (int s = 0; s < 2; s++)
-                {
-                    var seat = Child(table.transform, "Seat" + s).AddComponent<TableSeat>();
-                    seat.seatIndex = s;
-                    seat.Table = table;
-                    table.seats.Add(seat);
-                }
-                tables.Add(table.gameObject);
-            }
-            var operations = new List<GameObject>();
-            for (int o = 0; o < 2; o++)
-            {
-                var operation = TestEnv.Create<Operation>("Operation" + o);
-                Child(F<Transform>(operation, "dishParent"), "0", typeof(SpriteRenderer));
-                operations.Add(operation.gameObject);
-            }
-            Set(GameManager.Instance, "tables", tables);
-            Set(GameManager.Instance, "operations", operations);
-            var customers = CustomerManager.Instance;
-            customers.OutPoses = Points(2, "Out");
-            customers.OutParkPoses = Points(8, "OutPark");
-            customers.BoostCustomerPaths = Points(2, "BoostPath");
-            Set(customers, "parkPlayPoses", Points(9, "Park"));
-            Set(customers, "parkPlayJumpPoses", Points(9, "ParkJump"));
-            Set(customers, "parkPlayJumpOutPoses", Points(9, "ParkJumpOut"));
-            F<TextMeshProUGUI>(Panel<MainPanel>(UIManager.Instance.MainPanel), "moneyText").text = "0";
-            AudioManager.Instance.audioSources[AudioType.BGM] = CrossFadeMusic.Instance.audioSource;
-            var click = TestEnv.Create<AudioSource>("ButtonClickSound");
-            click.loop = true; // a blank clip has no length: only a looping source is seen playing
-            click.clip = ResManager.Instance.Load<AudioClip>("Audio/ButtonClick");
-            AudioManager.Instance.audioSources[AudioType.ButtonClick] = click;
-            foreach (EmployeeType type in Enum.GetValues(typeof(EmployeeType)))
-            {
-                GameManager.Instance.employeParents[type] = new GameObject(type + "Place");
-            }
-            var map2 = new GameObject("Map2");
-            map2.transform.position = new Vector3(25.96f, 0, 0);
-            var settings = Panel<SettingPanel>(UIManager.Instance.SettingPanel);
-            F<Button>(settings, "testPxLeftButton").transform.SetParent(new GameObject("DebugRow").transform);
-            Set(Map.Instance, "maps", new[] { new GameObject("Map1").transform, map2.transform });
-        }
-
-        private static void StartGame()
-        {
-            Click(Panel<StartPanel>(UIManager.Instance.StartPanel), "startButton");
-        }
-
         [Fact]
         public void Job8_TaskProgressClaimPaysAndUnlocksFeature()
         {
@@ -156,31 +28,31 @@ namespace Game.Tests
             Assert.Equal(1, tasks.CurTaskSort.Value);
             UIManager.Instance.TaskPanel.SetActive(true);
             var panel = Panel<TaskPanel>(UIManager.Instance.TaskPanel);
-            Assert.Equal("Open the mailbox.(0/1)", F<TextMeshProUGUI>(panel, "describeText").text);
-            Assert.False(F<Button>(panel, "getBtn").interactable);
+            Assert.Equal("Open the mailbox.(0/1)", Get<TextMeshProUGUI>(panel, "describeText").text);
+            Assert.False(Get<Button>(panel, "getBtn").interactable);
             Click(panel, "getBtn");
             Assert.Equal(1, tasks.CurTaskSort.Value);
             Assert.Equal(0L, game.Money.Value);
 
             tasks.TaskProgress(TaskType.ClickMail, 1);
-            Assert.True(F<Button>(panel, "getBtn").interactable);
-            Assert.Equal("Open the mailbox.(1/1)", F<TextMeshProUGUI>(panel, "describeText").text);
+            Assert.True(Get<Button>(panel, "getBtn").interactable);
+            Assert.Equal("Open the mailbox.(1/1)", Get<TextMeshProUGUI>(panel, "describeText").text);
             Click(panel, "getBtn");
             Assert.Equal(100L, game.Money.Value);
             Assert.Equal(2, tasks.CurTaskSort.Value);
-            Assert.Equal("100", F<RewardPanel>(panel, "rewardPanel").rewardGoldCountText.text);
-            Assert.False(F<Button>(panel, "getBtn").interactable);
+            Assert.Equal("100", Get<RewardPanel>(panel, "rewardPanel").rewardGoldCountText.text);
+            Assert.False(Get<Button>(panel, "getBtn").interactable);
 
             // Task 2 (skip a cook) unlocks the recipe book: its lock overlay goes once claimed.
-            Assert.True(F<Button>(main, "recipeLockBtn").gameObject.activeSelf);
+            Assert.True(Get<Button>(main, "recipeLockBtn").gameObject.activeSelf);
             Assert.False(tasks.IsFeatureUnlock(UnlockFeatureType.Dish));
             tasks.TaskProgress(TaskType.SkipCook, 1);
             Click(panel, "getBtn");
             Assert.Equal(300L, game.Money.Value);
             Assert.True(tasks.IsFeatureUnlock(UnlockFeatureType.Dish));
-            Assert.False(F<Button>(main, "recipeLockBtn").gameObject.activeSelf);
-            Assert.True(F<Button>(main, "themeLockBtn").gameObject.activeSelf);
-            Assert.False(string.IsNullOrEmpty(F<TextMeshProUGUI>(panel, "describeText").text));
+            Assert.False(Get<Button>(main, "recipeLockBtn").gameObject.activeSelf);
+            Assert.True(Get<Button>(main, "themeLockBtn").gameObject.activeSelf);
+            Assert.False(string.IsNullOrEmpty(Get<TextMeshProUGUI>(panel, "describeText").text));
             NoErrors();
         }
 
@@ -249,23 +121,22 @@ namespace Game.Tests
             int tip = game.Tip.Value;
             game.GetTip();
             Assert.Equal(tip, game.Tip.Value);
-            Assert.Equal(tip.ToString(), F<TextMeshProUGUI>(register, "tipText").text);
+            Assert.Equal(tip.ToString(), Get<TextMeshProUGUI>(register, "tipText").text);
             Click(register, "tipBtn");
             Assert.Equal(50L + tip, game.Money.Value);
             Assert.Equal(0, game.Tip.Value);
-            Assert.Equal("0", F<TextMeshProUGUI>(register, "tipText").text);
+            Assert.Equal("0", Get<TextMeshProUGUI>(register, "tipText").text);
 
             // Publicize: every ConstConfig 1 clicks bring one customer.
             var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
-            var pool = F<ObjectPool>(CustomerManager.Instance, "_customerPool");
             int need = (int)ConfigLoader.GetConfig<ConstConfig>(1).Value;
             for (int i = 1; i < need; i++) Click(main, "publicizeBtn");
-            Assert.Equal((need - 1f) / need, F<Image>(main, "publicizeProgressFill").fillAmount, 3);
-            Assert.Empty(pool.ActiveObjects);
+            Assert.Equal((need - 1f) / need, Get<Image>(main, "publicizeProgressFill").fillAmount, 3);
+            Assert.Empty(Customers.ActiveObjects);
             Click(main, "publicizeBtn");
-            Assert.Single(pool.ActiveObjects);
-            Assert.Equal(0f, F<Image>(main, "publicizeProgressFill").fillAmount);
-            Assert.False(F<GameObject>(main, "publicizeProgress").activeSelf);
+            Assert.Single(Customers.ActiveObjects);
+            Assert.Equal(0f, Get<Image>(main, "publicizeProgressFill").fillAmount);
+            Assert.False(Get<GameObject>(main, "publicizeProgress").activeSelf);
 
             // A boost customer brings Attr2 customers each Attr1 seconds for its Time.
             var boost = CustomerManager.Instance.SpawnCustomer(CustomerType.Boost);
@@ -273,7 +144,7 @@ namespace Game.Tests
             CharacterEffectConfig effect = ConfigLoader.GetConfig<CharacterEffectConfig>(ConfigLoader.GetConfigsList<CustomerConfig>()
                 .First(x => x.Type == (int)CustomerType.Boost).CustomerEffID);
             EngineLoop.Run(effect.Attr1 + 0.1f);
-            Assert.Equal(1 + effect.Attr2, pool.ActiveObjects.Count);
+            Assert.Equal(1 + effect.Attr2, Customers.ActiveObjects.Count);
             EngineLoop.Run(effect.Time + 1f);
             Assert.True(boost == null);
             NoErrors();
@@ -295,8 +166,8 @@ namespace Game.Tests
             LuckConfig luck = ConfigLoader.GetConfig<LuckConfig>(1);
             Assert.Equal(1, game.CatLuckId.Value);
             Assert.Equal((long)luck.Money, game.Money.Value);
-            Assert.Equal(luck.Money.ToString(), F<TextMeshProUGUI>(panel, "rewardCountTxt").text);
-            Assert.True(F<GameObject>(panel, "rewardPanel").activeSelf);
+            Assert.Equal(luck.Money.ToString(), Get<TextMeshProUGUI>(panel, "rewardCountTxt").text);
+            Assert.True(Get<GameObject>(panel, "rewardPanel").activeSelf);
             int cooldown = (int)ConfigLoader.GetConfig<ConstConfig>(101).Value;
             Assert.InRange(game.CatCoolDownTime.Value, cooldown - 2, cooldown);
             Assert.True(M<TaskModel>().IsTaskComplete(TaskType.ClickCat, out _));
@@ -312,7 +183,7 @@ namespace Game.Tests
             EngineLoop.Run(1.1f);
             Assert.Equal(0, game.CatCoolDownTime.Value);
             Assert.Equal(0, game.CatLuckId.Value);
-            Assert.Equal(string.Empty, F<TextMeshProUGUI>(panel, "timeTxt").text);
+            Assert.Equal(string.Empty, Get<TextMeshProUGUI>(panel, "timeTxt").text);
             NoErrors();
         }
 
@@ -328,7 +199,7 @@ namespace Game.Tests
             Assert.False(UIManager.Instance.ADPanel.activeSelf); // not over the start menu
             StartGame();
             // The mailbox is outlined while the current task is to open it.
-            Assert.Same(F<Material>(mail, "outlineMaterial"), mail.spriteRenderer.material);
+            Assert.Same(Get<Material>(mail, "outlineMaterial"), mail.spriteRenderer.material);
             EngineLoop.SendMessage(mail.gameObject, "OnMouseDown");
             var ad = Panel<ADPanel1>(UIManager.Instance.ADPanel);
             Assert.True(ad.gameObject.activeSelf);
@@ -347,8 +218,8 @@ namespace Game.Tests
             tickets = fishing.BoostTicket.Value;
             Click(ad, "btnReward");
             Assert.Equal(tickets, fishing.BoostTicket.Value);
-            Assert.True(F<TextMeshProUGUI>(ad, "txtTime").gameObject.activeSelf);
-            Assert.StartsWith("Next in ", F<TextMeshProUGUI>(ad, "txtTime").text);
+            Assert.True(Get<TextMeshProUGUI>(ad, "txtTime").gameObject.activeSelf);
+            Assert.StartsWith("Next in ", Get<TextMeshProUGUI>(ad, "txtTime").text);
             Click(ad, "Close");
             Assert.False(ad.gameObject.activeSelf);
             Assert.False(ad.IsOpen);
@@ -361,38 +232,38 @@ namespace Game.Tests
             Boot();
             var game = M<GameModel>();
             UIManager.Instance.TaskPanel.SetActive(true);
-            var tipsText = F<TextMeshProUGUI>(Panel<TaskPanel>(UIManager.Instance.TaskPanel), "tipsText");
+            var tipsText = Get<TextMeshProUGUI>(Panel<TaskPanel>(UIManager.Instance.TaskPanel), "tipsText");
             Assert.Equal("Complete the task to get the reward.", tipsText.text);
             Click(Panel<MainPanel>(UIManager.Instance.MainPanel), "settingBtn");
             var panel = Panel<SettingPanel>(UIManager.Instance.SettingPanel);
             Assert.True(panel.gameObject.activeSelf);
-            Assert.Equal("English", F<TextMeshProUGUI>(panel, "languageTxt").text);
+            Assert.Equal("English", Get<TextMeshProUGUI>(panel, "languageTxt").text);
 
             Click(panel, "languageLeftButton");
-            Assert.Equal("繁體中文", F<TextMeshProUGUI>(panel, "languageTxt").text);
+            Assert.Equal("繁體中文", Get<TextMeshProUGUI>(panel, "languageTxt").text);
             Assert.Equal(SystemLanguage.ChineseTraditional, LocalizationManager.Instance.GetLanguage());
             Assert.Equal("完成任务领取奖励。", tipsText.text);
 
-            F<Slider>(panel, "audioSlider").value = 0.5f;
+            Get<Slider>(panel, "audioSlider").value = 0.5f;
             Assert.Equal(0.5f, game.AudioVolume.Value);
             Assert.Equal(0.5f, AudioManager.Instance.audioSources[AudioType.ButtonClick].volume);
-            F<Slider>(panel, "bgmSlider").value = 0.25f;
+            Get<Slider>(panel, "bgmSlider").value = 0.25f;
             Assert.Equal(0.25f, game.BgmVolume.Value);
 
-            F<Toggle>(panel, "topWindowToggle").isOn = false;
+            Get<Toggle>(panel, "topWindowToggle").isOn = false;
             Assert.False(game.IsTopmost.Value);
             Assert.False(UniWindowController.current.isTopmost);
 
             Click(panel, "changeScreenRightButton");
             Assert.Equal(1, game.MonitorToFit.Value);
             Assert.Equal(1, UniWindowController.current.monitorToFit);
-            Assert.False(F<GameObject>(panel, "changeScreen").activeSelf); // one monitor
+            Assert.False(Get<GameObject>(panel, "changeScreen").activeSelf); // one monitor
 
             int pos = game.WindowPos.Value;
             Click(panel, "pxRightPlusButton");
             Click(panel, "pxLeftButton");
             Assert.Equal(pos + 9, game.WindowPos.Value);
-            Assert.Equal($"{pos + 9} px", F<TextMeshProUGUI>(panel, "pxTxt").text);
+            Assert.Equal($"{pos + 9} px", Get<TextMeshProUGUI>(panel, "pxTxt").text);
             Assert.Equal(pos + 9f, UniWindowController.current.windowPosition.y);
             NoErrors();
 
@@ -414,7 +285,7 @@ namespace Game.Tests
             Boot();
             var music = UIManager.Instance.MusicPanel;
             var panel = Panel<MusicPanel>(music);
-            var content = F<Transform>(panel, "content");
+            var content = Get<Transform>(panel, "content");
             var row = Child(content, "0", typeof(Button), typeof(MusicItem)).GetComponent<MusicItem>();
             row.txt = Child(row.transform, "txt", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             row.txt2 = Child(row.transform, "txt2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -435,10 +306,10 @@ namespace Game.Tests
 
             Click(panel, "btnPause");
             Assert.False(GameManager.Instance.bIsBGMPlaying);
-            Assert.True(F<Button>(panel, "btnPlay").gameObject.activeSelf);
+            Assert.True(Get<Button>(panel, "btnPlay").gameObject.activeSelf);
             content.Find("5").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(5, CrossFadeMusic.Instance.playIndex);
-            F<Toggle>(panel, "btnLoopOne").isOn = true;
+            Get<Toggle>(panel, "btnLoopOne").isOn = true;
             Assert.Equal((int)EM_MusicLoopType.OneLoop, M<GameModel>().nBGMLoopType.Value);
 
             // Sound effects: a button click plays its source at the sound volume.
@@ -456,7 +327,7 @@ namespace Game.Tests
             Boot(false, () => scale = TestEnv.Create<ScreenScalePanel>());
             var game = M<GameModel>();
             var gm = GameManager.Instance;
-            var text = F<TextMeshProUGUI>(scale, "scaleButtonText");
+            var text = Get<TextMeshProUGUI>(scale, "scaleButtonText");
             Assert.Equal("Small window", text.text);
             game.DragPos.Value = new Vector2(120, 80);
             Click(scale, "scaleButton");
@@ -468,7 +339,7 @@ namespace Game.Tests
             Assert.Equal(new Vector2(120, 80), UniWindowController.current.windowPosition);
             Assert.Equal("Full window", text.text);
             UniWindowController.current.windowPosition = new Vector2(300, 200);
-            F<UniWindowMoveHandle>(scale, "moveHandle").EndDragCallback();
+            Get<UniWindowMoveHandle>(scale, "moveHandle").EndDragCallback();
             Assert.Equal(new Vector2(300, 200), game.DragPos.Value);
             Click(scale, "scaleButton");
             Assert.False(gm.IsScaleSmall);
@@ -478,17 +349,17 @@ namespace Game.Tests
 
             // The map switch moves the camera to the back yard and swaps the buttons.
             var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
-            Assert.True(F<Button>(main, "changeMap2LockBtn").gameObject.activeSelf);
+            Assert.True(Get<Button>(main, "changeMap2LockBtn").gameObject.activeSelf);
             Click(main, "changeMap2Btn");
             EngineLoop.Run(0.6f);
-            var camera = F<Camera>(Map.Instance, "mainCamera");
+            var camera = Get<Camera>(Map.Instance, "mainCamera");
             Assert.Equal(25.96f, camera.transform.position.x, 2);
-            Assert.True(F<Button>(main, "changeMap1Btn").gameObject.activeSelf);
-            Assert.False(F<Button>(main, "changeMap2Btn").gameObject.activeSelf);
+            Assert.True(Get<Button>(main, "changeMap1Btn").gameObject.activeSelf);
+            Assert.False(Get<Button>(main, "changeMap2Btn").gameObject.activeSelf);
             Click(main, "changeMap1Btn");
             EngineLoop.Run(0.6f);
             Assert.Equal(0f, camera.transform.position.x, 2);
-            Assert.True(F<Button>(main, "changeMap2Btn").gameObject.activeSelf);
+            Assert.True(Get<Button>(main, "changeMap2Btn").gameObject.activeSelf);
             NoErrors();
         }
     }

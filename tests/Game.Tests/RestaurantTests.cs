@@ -1,11 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using QFramework;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 using Random = UnityEngine.Random;
 
 namespace Game.Tests
@@ -14,137 +11,8 @@ namespace Game.Tests
     /// Restaurant jobs 1-7 as the program joins them: the first scene (Host.Scene) on
     /// GameArchitecture, its models and the game's own config tables.
     /// </summary>
-    public class RestaurantTests
+    public class RestaurantTests : RestaurantScene
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        private readonly List<string> errors = new List<string>();
-
-        private static T M<T>() where T : class, IModel
-        {
-            return GameArchitecture.Interface.GetModel<T>();
-        }
-
-        private static T Get<T>(object obj, string field)
-        {
-            return (T)obj.GetType().GetField(field, Any).GetValue(obj);
-        }
-
-        private static void Set(object obj, string field, object value)
-        {
-            obj.GetType().GetField(field, Any).SetValue(obj, value);
-        }
-
-        private void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception)
-            {
-                errors.Add(condition + "\n" + stackTrace);
-            }
-        }
-
-        /// <summary>
-        /// Boots the first scene. A first boot starts on an empty save folder; a second boot keeps
-        /// the folder, as the next run of the program would. beforeStart may add scene objects
-        /// before the first frame runs Start.
-        /// </summary>
-        private void Boot(bool secondRun = false, Action beforeStart = null)
-        {
-            if (secondRun)
-            {
-                EngineLoop.Reset();
-                TestEnv.ClearStatics(typeof(Architecture<GameArchitecture>));
-            }
-            else
-            {
-                TestEnv.Reset();
-            }
-            Application.logMessageReceived -= OnLog;
-            Application.logMessageReceived += OnLog;
-            Host.Scene.Load();
-            BuildRestaurant();
-            beforeStart?.Invoke();
-            EngineLoop.Step();
-        }
-
-        private static GameObject Child(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            foreach (Type type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
-
-        private static List<GameObject> Points(int count, string name)
-        {
-            return Enumerable.Range(0, count).Select(i => new GameObject(name + i)).ToList();
-        }
-
-        /// <summary>
-        /// The scene content the blank placeholders leave out: eight tables of two seats
-        /// (GameManager.GetAvailableSeats reads tables 0-7), two kitchen stations, an audio source
-        /// for each sound, a place for each employee, a customer prefab (its sprite below full size,
-        /// as Customer.Big checks), the walk points, the nine park spots, and the money label's "0".
-        /// </summary>
-        private static void BuildRestaurant()
-        {
-            var tables = new List<GameObject>();
-            for (int t = 0; t < 8; t++)
-            {
-                var table = TestEnv.Create<Table>("Table" + t);
-                Child(Get<Transform>(table, "dishParent1"), "0", typeof(SpriteRenderer));
-                Child(Get<Transform>(table, "dishParent2"), "0", typeof(SpriteRenderer));
-                Child(Get<Transform>(table, "trashParent"), "0", typeof(SpriteRenderer), typeof(DishTrash));
-                for (int s = 0; s < 2; s++)
-                {
-                    var seat = Child(table.transform, "Seat" + s).AddComponent<TableSeat>();
-                    seat.seatIndex = s;
-                    seat.Table = table;
-                    seat.Customer = null;
-                    table.seats.Add(seat);
-                }
-                tables.Add(table.gameObject);
-            }
-            var operations = new List<GameObject>();
-            for (int o = 0; o < 2; o++)
-            {
-                var operation = TestEnv.Create<Operation>("Operation" + o);
-                Child(Get<Transform>(operation, "dishParent"), "0", typeof(SpriteRenderer));
-                operations.Add(operation.gameObject);
-            }
-            foreach (AudioType type in Enum.GetValues(typeof(AudioType)))
-            {
-                AudioManager.Instance.audioSources[type] = Child(AudioManager.Instance.transform, type.ToString(), typeof(AudioSource)).GetComponent<AudioSource>();
-            }
-            foreach (EmployeeType type in Enum.GetValues(typeof(EmployeeType)))
-            {
-                GameManager.Instance.employeParents[type] = new GameObject(type + "Place");
-            }
-            Set(GameManager.Instance, "tables", tables);
-            Set(GameManager.Instance, "operations", operations);
-            var customers = CustomerManager.Instance;
-            var prefab = new GameObject("Customer");
-            prefab.SetActive(false);
-            Get<SpriteRenderer>(prefab.AddComponent<Customer>(), "spriteRenderer").transform.localScale = Vector3.one * 0.8f;
-            Set(customers, "customerPrefab", prefab);
-            customers.OutPoses = Points(2, "Out");
-            customers.OutParkPoses = Points(8, "OutPark");
-            Set(customers, "parkPlayPoses", Points(9, "Park"));
-            Set(customers, "parkPlayJumpPoses", Points(9, "ParkJump"));
-            Set(customers, "parkPlayJumpOutPoses", Points(9, "ParkJumpOut"));
-            Get<TMPro.TextMeshProUGUI>(UIManager.Instance.MainPanel.GetComponent<MainPanel>(), "moneyText").text = "0";
-        }
-
-        private void NoErrors()
-        {
-            Application.logMessageReceived -= OnLog;
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
-
-        private static ObjectPool Customers => Get<ObjectPool>(CustomerManager.Instance, "_customerPool");
-
         private static int PlayerScore()
         {
             return M<ItemModel>().GetTotalScore() + M<EmployeeModel>().GetTotalScore();
@@ -167,14 +35,14 @@ namespace Game.Tests
             Assert.True(game.Score.Value > 0);
             Assert.Equal(PlayerScore(), game.Score.Value);
             Assert.True(GameManager.Instance.TableCount == 8 && Enumerable.Range(0, 8).All(i =>
-                Get<List<GameObject>>(GameManager.Instance, "tables")[i].activeSelf == i < 2));
+                Tables[i].activeSelf == i < 2));
 
             TestEnv.Create<CashRegister>();
             EngineLoop.Run(61f);
             Assert.Equal(0, game.Tip.Value);
             Assert.Empty(Customers.ActiveObjects);
 
-            Get<Button>(UIManager.Instance.StartPanel.GetComponent<StartPanel>(), "startButton").onClick.Invoke();
+            StartGame();
             Assert.False(UIManager.Instance.StartPanel.activeSelf);
             Assert.True(UIManager.Instance.TaskPanel.activeSelf);
             EngineLoop.Run(61f);
@@ -252,7 +120,7 @@ namespace Game.Tests
             Assert.Same(customer, seat.Customer);
             Assert.Equal(Customer.CustomerState.OnTable, customer.FSM.CurrentStateId);
             var trash = Get<Transform>(seat.Table, "trashParent");
-            var station = Get<List<GameObject>>(GameManager.Instance, "operations")[0].GetComponent<Operation>();
+            var station = Stations[0].GetComponent<Operation>();
             bool cooked = false;
             for (int i = 0; i < 60 * 90 && customer.TargetSeat != null; i++)
             {
@@ -283,7 +151,7 @@ namespace Game.Tests
         public void Job3_QueuedCustomerLeavesTheLineAfterItsWaitTime()
         {
             Boot();
-            foreach (GameObject table in Get<List<GameObject>>(GameManager.Instance, "tables"))
+            foreach (GameObject table in Tables)
             {
                 table.GetComponent<Table>().seats.ForEach(seat => seat.IsTaken = true);
             }
@@ -306,7 +174,7 @@ namespace Game.Tests
         public void Job3_FreedSeatsOfEveryTableGoToTheLine()
         {
             Boot();
-            var tables = Get<List<GameObject>>(GameManager.Instance, "tables").Select(t => t.GetComponent<Table>()).Where(t => t.IsUnlock).ToList();
+            var tables = Tables.Select(t => t.GetComponent<Table>()).Where(t => t.IsUnlock).ToList();
             Assert.Equal(2, tables.Count);
             tables.ForEach(table => table.seats.ForEach(seat => seat.IsTaken = true));
             var line = Get<List<Customer>>(CustomerManager.Instance, "_waitCustomers");
@@ -451,7 +319,7 @@ namespace Game.Tests
             var cook = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Cook);
             M<GameModel>().Money.Value = cook.Config.UnlockMoney;
             Assert.True(employees.TryUnlockEmployee(cook, false, out _));
-            var stations = Get<List<GameObject>>(GameManager.Instance, "operations").Select(o => o.GetComponent<Operation>()).ToList();
+            var stations = Stations.Select(o => o.GetComponent<Operation>()).ToList();
             EngineLoop.Run(cook.EffectConfig.Time - 1f);
             Assert.All(stations, station => Assert.Equal(0f, Get<float>(station, "_speedUpPercent")));
 
@@ -470,7 +338,7 @@ namespace Game.Tests
             float normal = dish.MakeTime * (1f - items.UnlockOperationInfos[0].GetMakeEffectPercent(dish.ID) / 100f);
             Assert.InRange(Time.time - start, 0f, normal * (1f - cook.EffectConfig.Attr1 / 100f) + 0.05f);
             var cleaner = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Cleaner);
-            var speededUp = Get<List<GameObject>>(GameManager.Instance, "tables")
+            var speededUp = Tables
                 .Count(table => Get<int>(table.GetComponent<Table>(), "_speedUpCleanPercent") == cleaner.EffectConfig.Attr1);
             Assert.Equal(cleaner.EffectConfig.Attr2, speededUp);
             NoErrors();

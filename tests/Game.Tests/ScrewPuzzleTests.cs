@@ -28,15 +28,11 @@ namespace Game.Tests
             TestEnv.ClearStatics(typeof(ScrewLevelController));
             TestEnv.ClearStatics(typeof(ScrewPUController));
 
-            // What the scene holds beside the panel; their Start (the restaurant's boot) is not run.
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<TipsManager>();
-            TestEnv.Create<AudioManager>();
+            TestEnv.CreateManagers();
 
             panel = TestEnv.Create<ScrewPuzzlePanel>();
             // The puzzle's stage object of the scene, which the panel's gameController refers to.
-            SetField("gameController", TestEnv.Create<ScrewGameController>());
+            TestEnv.Set(panel, "gameController", TestEnv.Create<ScrewGameController>());
             EngineLoop.Step();
 
             model = GameArchitecture.Interface.GetModel<ScrewPuzzleModel>();
@@ -45,18 +41,9 @@ namespace Game.Tests
             ScrewGameController.OnGameFailed += () => failCount++;
         }
 
-        private void SetField(string name, object value)
-        {
-            typeof(ScrewPuzzlePanel)
-                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(panel, value);
-        }
-
         private T Field<T>(string name)
         {
-            return (T)typeof(ScrewPuzzlePanel)
-                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(panel);
+            return TestEnv.Get<T>(panel, name);
         }
 
         private static ScrewBehavior ScrewIn(int holeIndex)

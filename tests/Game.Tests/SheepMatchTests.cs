@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
@@ -26,18 +26,14 @@ namespace Game.Tests
             TestEnv.ClearStatics(typeof(GameController));
             UnityEngine.Random.InitState(7);
 
-            // What the scene holds beside the panel; their Start (the restaurant's boot) is not run.
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<UIManager>().enabled = false;
-            TestEnv.Create<TipsManager>();
-            TestEnv.Create<AudioManager>();
+            TestEnv.CreateManagers();
 
             // The panel's board and power-ups are scene objects beside it.
             var panelObject = new GameObject("SheepMatchPanel");
             panelObject.SetActive(false);
             panel = panelObject.AddComponent<SheepMatchPanel>();
-            SetField("gameController", TestEnv.Create<GameController>());
-            SetField("puController", TestEnv.Create<PUController>());
+            TestEnv.Set(panel, "gameController", TestEnv.Create<GameController>());
+            TestEnv.Set(panel, "puController", TestEnv.Create<PUController>());
             panelObject.SetActive(true);
             EngineLoop.Step();
 
@@ -47,23 +43,9 @@ namespace Game.Tests
             GameController.OnGameFailed += () => failCount++;
         }
 
-        private void SetField(string name, object value)
-        {
-            typeof(SheepMatchPanel)
-                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(panel, value);
-        }
-
         private T Field<T>(string name)
         {
-            return (T)typeof(SheepMatchPanel)
-                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(panel);
-        }
-
-        private static void Click(MatchCard card)
-        {
-            card.OnPointerClick(new PointerEventData(null));
+            return TestEnv.Get<T>(panel, name);
         }
 
         private List<MatchCard> Pickable()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,17 +11,25 @@ namespace Game.Tests
 {
     /// <summary>
     /// Gives each test a fresh engine loop, an empty save folder and a new game architecture, as a
-    /// new run of the program would.
+    /// new run of the program would; and the ways a test reaches into the scene's objects.
     /// </summary>
     public static class TestEnv
     {
-        public static void Reset()
+        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// Starts afresh; keepSaveFolder keeps the save folder, as the next run of the program would.
+        /// </summary>
+        public static void Reset(bool keepSaveFolder = false)
         {
             EngineLoop.Reset();
             Input.ResetInputAxes();
-            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            if (!keepSaveFolder)
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            }
             ClearStatics(typeof(QFramework.Architecture<GameArchitecture>));
             ClearStatics(typeof(LocalizationManager));
         }
@@ -45,6 +54,55 @@ namespace Game.Tests
         public static T Create<T>(string name = null) where T : Component
         {
             return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+        }
+
+        /// <summary>
+        /// What the scene holds beside a little game's panel: the managers it calls, whose Start
+        /// (the restaurant's boot) is not run.
+        /// </summary>
+        public static void CreateManagers()
+        {
+            Create<GameManager>().enabled = false;
+            Create<UIManager>().enabled = false;
+            Create<TipsManager>();
+            Create<AudioManager>();
+        }
+
+        /// <summary>
+        /// The value of an instance field (of any access, declared on the object's type or a base).
+        /// </summary>
+        public static T Get<T>(object obj, string field)
+        {
+            return (T)Field(obj.GetType(), field).GetValue(obj);
+        }
+
+        /// <summary>
+        /// Sets an instance field, as the scene's serialized reference would.
+        /// </summary>
+        public static void Set(object obj, string field, object value)
+        {
+            Field(obj.GetType(), field).SetValue(obj, value);
+        }
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, AnyInstance);
+                if (field != null)
+                {
+                    return field;
+                }
+            }
+            throw new MissingFieldException(name);
+        }
+
+        /// <summary>
+        /// A left click on the target, as the event system delivers the player's.
+        /// </summary>
+        public static void Click(IPointerClickHandler target)
+        {
+            target.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Game.Tests
 
         private static int[,] Grid(TetrisController board)
         {
-            return (int[,])typeof(TetrisController).GetField("grid", Private).GetValue(board);
+            return TestEnv.Get<int[,]>(board, "grid");
         }
 
         [Fact]
@@ -112,24 +112,24 @@ namespace Game.Tests
             var mainObject = new GameObject("MainController");
             mainObject.SetActive(false);
             var main = mainObject.AddComponent<MainController>();
-            typeof(MainController).GetField("board", Private).SetValue(main, board);
+            TestEnv.Set(main, "board", board);
             mainObject.SetActive(true);
             var panel = TestEnv.Create<Tetris>();
-            typeof(Tetris).GetField("mainController", Private).SetValue(panel, main);
+            TestEnv.Set(panel, "mainController", main);
             EngineLoop.Step();
 
             var gameModel = GameArchitecture.Interface.GetModel<GameModel>();
             long money = gameModel.Money.Value;
             var boostTime = gameModel.BoostTime.Value;
-            var buttons = (UnityEngine.UI.Button)typeof(Tetris).GetField("btnStart", Private).GetValue(panel);
+            var buttons = TestEnv.Get<UnityEngine.UI.Button>(panel, "btnStart");
             buttons.onClick.Invoke();
             EngineLoop.Run(0.5f);
             Assert.False(board.IsOver);
 
             // NeedScore 100|500|1000 and Reward 100,5|500,10|1000,20: 500 points reach the tier paying 500 gold and 10 minutes.
-            typeof(TetrisController).GetField("score", Private).SetValue(board, 500);
+            TestEnv.Set(board, "score", 500);
             EngineLoop.Step();
-            var claim = (UnityEngine.UI.Button)typeof(Tetris).GetField("btnGetReward", Private).GetValue(panel);
+            var claim = TestEnv.Get<UnityEngine.UI.Button>(panel, "btnGetReward");
             Assert.True(claim.interactable);
             claim.onClick.Invoke();
 

@@ -4,14 +4,12 @@ namespace Obneren.ScrewPuzzle
 {
     public class GameLoading : MonoBehaviour
     {
-        public static bool IsReadyToHide { get; private set; }
-
         /// <summary>
-        /// The game is loaded; the loading screen may go.
+        /// The game is loaded; the loading screen may go. This build has no loading screen, so
+        /// there is nothing to hide.
         /// </summary>
         public static void MarkAsReadyToHide()
         {
-            IsReadyToHide = true;
         }
     }
 }

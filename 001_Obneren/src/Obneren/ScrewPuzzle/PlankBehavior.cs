@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Obneren.ScrewPuzzle
@@ -92,8 +91,7 @@ namespace Obneren.ScrewPuzzle
             // engine does, through its OnTriggerEnter2D message.
             if (position.y <= catcher.transform.position.y)
             {
-                MethodInfo onTriggerEnter = typeof(PlanksCatcherBehavior).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                onTriggerEnter.Invoke(catcher, new object[] { plankCollider });
+                catcher.gameObject.SendMessage("OnTriggerEnter2D", plankCollider);
             }
         }
 

@@ -10,7 +10,6 @@ namespace Obneren.ScrewPuzzle
 
         public BoardHoleBehavior Hole { get; private set; }
         public bool IsSelected { get; private set; }
-        public bool IsBeingRemoved { get; private set; }
 
         public void Init(ScrewLevelController levelController, BoardHoleBehavior hole)
         {
@@ -47,7 +46,6 @@ namespace Obneren.ScrewPuzzle
         /// </summary>
         public void UnscrewByPU()
         {
-            IsBeingRemoved = true;
             IsSelected = false;
             OnUnscrewPUAnimEnded();
         }

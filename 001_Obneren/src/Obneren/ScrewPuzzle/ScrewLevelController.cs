@@ -291,11 +291,21 @@ namespace Obneren.ScrewPuzzle
 
         public void OnScrewRemoved(ScrewBehavior screw)
         {
-            if (!screws.Remove(screw)) return;
+            if (!DropScrew(screw)) return;
+
+            OnLevelChanged();
+        }
+
+        /// <summary>
+        /// Takes the screw out of the level; false when it was not in it.
+        /// </summary>
+        private bool DropScrew(ScrewBehavior screw)
+        {
+            if (!screws.Remove(screw)) return false;
             if (selectedScrew == screw) selectedScrew = null;
 
             Destroy(screw.gameObject);
-            OnLevelChanged();
+            return true;
         }
 
         public void OnPlankDisabled(PlankBehavior plank)
@@ -324,9 +334,7 @@ namespace Obneren.ScrewPuzzle
                 if (screw == null) continue;
 
                 hole.Screw = null;
-                controller.screws.Remove(screw);
-                if (controller.selectedScrew == screw) controller.selectedScrew = null;
-                Destroy(screw.gameObject);
+                controller.DropScrew(screw);
             }
 
             plank.Fly();

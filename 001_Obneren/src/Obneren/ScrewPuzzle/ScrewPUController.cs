@@ -92,7 +92,7 @@ namespace Obneren.ScrewPuzzle
         public static bool TryApplyToScrew(ScrewBehavior screw)
         {
             PUBehavior behavior = GetBehavior(PUType.RemoveScrew);
-            if (behavior == null || !behavior.IsSelected || screw.IsBeingRemoved) return false;
+            if (behavior == null || !behavior.IsSelected) return false;
 
             OnTargetUsed(behavior);
             screw.UnscrewByPU();
