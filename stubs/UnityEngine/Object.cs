@@ -127,8 +127,8 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        // A blank clip holds no samples.
-        public float length { get; internal set; }
+        // A blank clip is silent and plays for one minute.
+        public float length { get; internal set; } = 60f;
     }
 
     public class TextAsset : Object

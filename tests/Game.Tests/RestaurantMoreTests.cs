@@ -88,8 +88,8 @@ namespace Game.Tests
         [Fact]
         public void Job10_CoinsTipJarBellPublicizeAndBoostCustomer()
         {
-            CashRegister register = null;
-            Boot(false, () => register = TestEnv.Create<CashRegister>());
+            Boot();
+            var register = Find<CashRegister>();
             var game = M<GameModel>();
             var gm = GameManager.Instance;
 
@@ -108,9 +108,7 @@ namespace Game.Tests
             Assert.Empty(gm.GetDropMoneys());
 
             // The counter bell drops one coin.
-            var bell = TestEnv.Create<Animator>("Bell");
-            bell.gameObject.AddComponent<PickUpCounterBell>();
-            EngineLoop.SendMessage(bell.gameObject, "OnMouseDown");
+            EngineLoop.SendMessage(Find<PickUpCounterBell>().gameObject, "OnMouseDown");
             Assert.Equal(1, game.DropMoney.Value);
             Assert.Single(gm.GetDropMoneys());
 
@@ -153,8 +151,8 @@ namespace Game.Tests
         [Fact]
         public void Job11_LuckyCatDrawPaysAndStartsCooldown()
         {
-            ZhaoCaiMao cat = null;
-            Boot(false, () => cat = TestEnv.Create<ZhaoCaiMao>());
+            Boot();
+            var cat = Find<ZhaoCaiMao>();
             var game = M<GameModel>();
             EngineLoop.SendMessage(cat.gameObject, "OnMouseDown");
             EngineLoop.SendMessage(cat.gameObject, "OnMouseUp");
@@ -323,8 +321,8 @@ namespace Game.Tests
         [Fact]
         public void Job15_SmallWindowModeAndMapSwitch()
         {
-            ScreenScalePanel scale = null;
-            Boot(false, () => scale = TestEnv.Create<ScreenScalePanel>());
+            Boot();
+            var scale = Find<ScreenScalePanel>();
             var game = M<GameModel>();
             var gm = GameManager.Instance;
             var text = Get<TextMeshProUGUI>(scale, "scaleButtonText");
@@ -361,6 +359,30 @@ namespace Game.Tests
             Assert.Equal(0f, camera.transform.position.x, 2);
             Assert.True(Get<Button>(main, "changeMap2Btn").gameObject.activeSelf);
             NoErrors();
+        }
+
+        [Fact]
+        public void Scene_ClickablesOpenTheirPanels()
+        {
+            Boot();
+            var tips = Get<TextMeshProUGUI>(TipsManager.instance, "tipText");
+            Click(Panel<MainPanel>(UIManager.Instance.MainPanel), "themeLockBtn");
+            Assert.Equal(LocalizationManager.Instance.Get(62), tips.text);
+            Click(Find<Horn>(), "btn");
+            Assert.True(UIManager.Instance.MusicPanel.activeSelf);
+            var panels = new (Type park, GameObject panel)[]
+            {
+                (typeof(ParkFruit), UIManager.Instance.LittleGameFruit), (typeof(ParkPizza), UIManager.Instance.LittleGameBigPizza),
+                (typeof(ParkPoker), UIManager.Instance.LittleGamePoker), (typeof(Park21Point), UIManager.Instance.LittleGame21Point),
+                (typeof(ParkSheepMatch), UIManager.Instance.SheepMatchPanel), (typeof(ParkScrewPuzzle), UIManager.Instance.ScrewPuzzlePanel),
+                (typeof(ParkTetris), UIManager.Instance.LittleGameTetris), (typeof(ParkTigerMines), UIManager.Instance.LittleGameTigerMines),
+            };
+            foreach (var (park, panel) in panels)
+            {
+                UIManager.Instance.CloseAllUIWithOutAD();
+                EngineLoop.SendMessage(((Component)UnityEngine.Object.FindObjectsOfType<SceneClickable>().Single(p => p.GetType() == park)).gameObject, "OnMouseUp");
+                Assert.True(panel.activeSelf, park.Name);
+            }
         }
     }
 }

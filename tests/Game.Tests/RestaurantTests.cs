@@ -37,7 +37,6 @@ namespace Game.Tests
             Assert.True(GameManager.Instance.TableCount == 8 && Enumerable.Range(0, 8).All(i =>
                 Tables[i].activeSelf == i < 2));
 
-            TestEnv.Create<CashRegister>();
             EngineLoop.Run(61f);
             Assert.Equal(0, game.Tip.Value);
             Assert.Empty(Customers.ActiveObjects);
@@ -347,8 +346,8 @@ namespace Game.Tests
         [Fact]
         public void Job7_ThemeUnlockUseAndBonus()
         {
-            SpriteRenderer roof = null;
-            Boot(beforeStart: () => roof = Child(null, "Roof", typeof(SpriteRenderer), typeof(Roof)).GetComponent<SpriteRenderer>());
+            Boot();
+            var roof = Find<Roof>().GetComponent<SpriteRenderer>();
             var themes = M<ThemeModel>();
             var game = M<GameModel>();
             var fishing = M<FishingModel>();
