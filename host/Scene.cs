@@ -105,7 +105,8 @@ namespace Host
             BuildWorld(roots.OfType<Map>().Single(), camera, world.transform);
             BuildMainPanel(uiManager);
             BuildPanels(uiManager);
-            BuildGames(uiManager);
+            BuildPuzzleGames(uiManager);
+            BuildCardGames(uiManager);
 
             foreach (var root in roots)
             {
@@ -118,8 +119,11 @@ namespace Host
         /// <summary>The content of the restaurant's panels (the shop, recipe book, employee, theme and music panels).</summary>
         static partial void BuildPanels(UIManager ui);
 
-        /// <summary>The mini-game panels' parts.</summary>
-        static partial void BuildGames(UIManager ui);
+        /// <summary>The parts of the sheep match, screw puzzle, tetris and minesweeper panels.</summary>
+        static partial void BuildPuzzleGames(UIManager ui);
+
+        /// <summary>The parts of the pizza, poker, blackjack and fruit panels.</summary>
+        static partial void BuildCardGames(UIManager ui);
 
         /// <summary>
         /// Eight tables of two seats (GameManager.GetAvailableSeats reads tables 0-7), each with
