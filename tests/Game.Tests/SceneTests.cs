@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>What the scene's own parts do across runs: panel positions and the music's tracks.</summary>
+    public class SceneTests : RestaurantScene
+    {
+        [Fact]
+        public void DraggedPanelAloneComesBackMoved()
+        {
+            Boot();
+            var fishing = Panel<FishingPanel>(UIManager.Instance.FishingPanel);
+            fishing.OnBeginDrag(new PointerEventData(null) { position = Vector2.zero });
+            fishing.OnDrag(new PointerEventData(null) { position = new Vector2(40, 30) });
+            fishing.OnEndDrag(new PointerEventData(null));
+            Boot(secondRun: true);
+            Assert.Equal(Vector2.zero, GameManager.Instance.GetUIPos(EM_UIGroup.MusicPanel));
+            UIManager.Instance.FishingPanel.SetActive(true);
+            EngineLoop.Step();
+            Assert.Equal(new Vector3(40, 30, 0), UIManager.Instance.FishingPanel.transform.localPosition);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TrackPlaysThroughThenTheNextFollows()
+        {
+            Boot();
+            var music = CrossFadeMusic.Instance;
+            int first = music.playIndex;
+            EngineLoop.Run(30f);
+            Assert.Equal(first, music.playIndex);
+            EngineLoop.Run(40f);
+            Assert.Equal(first + 1, music.playIndex);
+            NoErrors();
+        }
+    }
+}
