@@ -135,5 +135,18 @@ namespace Game.Tests
             Assert.Equal(0, LocalizationUtility.GetLanguageTextIndex(SystemLanguage.ChineseSimplified));
             Assert.Equal(SystemLanguage.English, LocalizationUtility.GetSystemLanguageByIndex(2));
         }
+
+        [Fact]
+        public void TextsReadAsWhereTheCodeShowsThem()
+        {
+            TestEnv.Reset();
+            var manager = LocalizationManager.Instance;
+            manager.ChangeLanguage(SystemLanguage.English);
+            Assert.EndsWith("you win", manager.Get(8013)); // blackjack win
+            Assert.EndsWith("you lose", manager.Get(8022)); // blackjack loss
+            Assert.Equal("Call", manager.Get(8260)); // poker AI call
+            Assert.Equal("Select", manager.Get(7025)); // dish not on the board
+            Assert.DoesNotContain("+", manager.Get(7003)); // ThemeEffect appends "+N"
+        }
     }
 }
