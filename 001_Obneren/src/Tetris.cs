@@ -150,18 +150,14 @@ public class Tetris : UIPanel
         txtSpeedLevel.text = LocalizationManager.Instance.Get(8117, txtSpeedLevel, value.ToString()) + value.ToString();
     }
 
-    /// <summary>
-    /// ShowHighestGet runs before SetReward, so the payout reads reward fields from the previous
-    /// score's tier.
-    /// </summary>
     public void SetScore(int value)
     {
         curScore = value;
+        SetReward();
         if (value >= lstScores[lstScores.Count - 1])
         {
             ShowHighestGet();
         }
-        SetReward();
     }
 
     private void OnRestartClick()

@@ -238,7 +238,9 @@ public class TetrisController : MonoBehaviour
         rt.pivot = new Vector2(0.5f, 0.5f);
         rt.anchoredPosition = Vector2.zero;
         
-        return go.AddComponent<Tetromino>();
+        Tetromino tetromino = go.AddComponent<Tetromino>();
+        tetromino.Type = type;
+        return tetromino;
     }
 
     void Update()
@@ -399,6 +401,7 @@ public class TetrisController : MonoBehaviour
         // Clear existing tetrominoes
         if (currentTetromino != null) Destroy(currentTetromino.gameObject);
         if (nextTetromino != null) Destroy(nextTetromino.gameObject);
+        nextTetromino = null;
 
         // Reinitialize the game without recreating the grid
         InitializeGame();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class Tetromino : MonoBehaviour
 {
-    public TetrominoType Type { get; private set; }
+    public TetrominoType Type { get; set; }
     private TetrisController game;
     private List<Image> cells = new List<Image>();
     private Vector2Int position;

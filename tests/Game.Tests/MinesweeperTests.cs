@@ -3,43 +3,28 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The minesweeper panel as the game opens it: TigerMinesweeperGameManager lays out the cells
-    /// and the player's clicks reach them through Cell's pointer handlers.
+    /// The minesweeper opened from its back-yard object in the booted scene: the panel lays out
+    /// the cells and the player's clicks reach them through Cell's pointer handlers.
     /// </summary>
-    public class MinesweeperTests
+    public class MinesweeperTests : RestaurantScene
     {
-        private static TigerMinesweeperGameManager Open()
+        private TigerMinesweeperGameManager Open()
         {
-            TestEnv.Reset();
+            Boot();
             Random.InitState(5);
-            TestEnv.Create<GameManager>().enabled = false;
-            TestEnv.Create<AudioManager>();
-            var panel = new GameObject("LittleGameTigerMines");
-            panel.SetActive(false);
-            var game = panel.AddComponent<TigerMinesweeperGameManager>();
-            // The face's sprites are the scene's art: one blank sprite per EM_Face.
-            var face = TestEnv.Get<TigerMinesFace>(game, "face");
-            TestEnv.Set(face, "lstFaces", Enumerable.Range(0, 5).Select(i => new Sprite()).ToList());
-            panel.SetActive(true);
+            EngineLoop.SendMessage(Find<ParkTigerMines>().gameObject, "OnMouseUp");
             EngineLoop.Step();
-            return game;
+            return Panel<TigerMinesweeperGameManager>(UIManager.Instance.LittleGameTigerMines);
         }
 
         private static List<Cell> Cells(TigerMinesweeperGameManager game)
         {
-            var cells = new List<Cell>();
-            for (int x = 0; x < 9; x++)
-            {
-                for (int y = 0; y < 9; y++)
-                {
-                    cells.Add(game.GetCell(x, y));
-                }
-            }
-            return cells;
+            return Enumerable.Range(0, 81).Select(i => game.GetCell(i % 9, i / 9)).ToList();
         }
 
         private static void Click(Cell cell, PointerEventData.InputButton button)
@@ -50,75 +35,69 @@ namespace Game.Tests
             cell.OnPointerClick(e);
         }
 
+        private static Sprite Face(TigerMinesweeperGameManager game)
+        {
+            return Get<TigerMinesFace>(game, "face").GetComponent<UnityEngine.UI.Image>().sprite;
+        }
+
         [Fact]
-        public void OpeningAnEmptyCellOpensItsNeighbours()
+        public void OpensFromTheBackYardAndOpeningEverySafeCellWins()
         {
             var game = Open();
             var cells = Cells(game);
             Assert.Equal(10, cells.Count(c => c.isMine));
+            Assert.Equal(nameof(TigerMinesFace.EM_Face.Normal), Face(game).name);
+            // An empty cell opens its neighbours.
             var empty = cells.First(c => !c.isMine && c.adjacentMines == 0);
-
             Click(empty, PointerEventData.InputButton.Left);
-
             var pos = game.GetCellPosition(empty);
-            for (int dx = -1; dx <= 1; dx++)
-            {
-                for (int dy = -1; dy <= 1; dy++)
-                {
-                    if (game.IsPositionValid(pos.x + dx, pos.y + dy))
-                    {
-                        Assert.True(game.GetCell(pos.x + dx, pos.y + dy).isRevealed);
-                    }
-                }
-            }
+            Assert.All(cells.Where(c => Mathf.Abs(game.GetCellPosition(c).x - pos.x) <= 1 && Mathf.Abs(game.GetCellPosition(c).y - pos.y) <= 1),
+                c => Assert.True(c.isRevealed));
             Assert.DoesNotContain(cells, c => c.isMine && c.isRevealed);
-            Assert.False(game.IsGameOver());
-        }
 
-        [Fact]
-        public void OpeningAMineLoses()
-        {
-            var game = Open();
-            var model = GameArchitecture.Interface.GetModel<GameModel>();
-
-            Click(Cells(game).First(c => c.isMine), PointerEventData.InputButton.Left);
-
-            Assert.True(game.IsGameOver());
-            Assert.True(Cells(game).Where(c => c.isMine).All(c => c.mineImage.gameObject.activeSelf));
-            Assert.Equal(0, model.MaxTigerMinesPass.Value);
-        }
-
-        [Fact]
-        public void OpeningEverySafeCellWins()
-        {
-            var game = Open();
-            var model = GameArchitecture.Interface.GetModel<GameModel>();
-
-            foreach (var cell in Cells(game).Where(c => !c.isMine && !c.isRevealed))
+            foreach (var cell in cells.Where(c => !c.isMine && !c.isRevealed))
             {
                 Click(cell, PointerEventData.InputButton.Left);
             }
 
             Assert.True(game.IsGameOver());
-            Assert.Equal(1, model.MaxTigerMinesPass.Value);
+            Assert.Equal(nameof(TigerMinesFace.EM_Face.Win), Face(game).name);
+            Assert.Equal(1, M<GameModel>().MaxTigerMinesPass.Value);
+            NoErrors();
+        }
+
+        [Fact]
+        public void OpeningAMineLosesAndTheFaceStartsANewGame()
+        {
+            var game = Open();
+
+            Click(Cells(game).First(c => c.isMine), PointerEventData.InputButton.Left);
+
+            Assert.True(game.IsGameOver());
+            Assert.True(Cells(game).Where(c => c.isMine).All(c => c.mineImage.gameObject.activeSelf));
+            Assert.Equal(nameof(TigerMinesFace.EM_Face.Dead), Face(game).name);
+            Assert.Equal(0, M<GameModel>().MaxTigerMinesPass.Value);
+            Click(game, "faceBtn");
+            Assert.False(game.IsGameOver());
+            Assert.DoesNotContain(Cells(game), c => c.isRevealed);
+            NoErrors();
         }
 
         [Fact]
         public void FlagChangesTheRemainingMines()
         {
             var game = Open();
-            var counter = TestEnv.Get<UnityEngine.UI.Text>(game, "txtRemainingMines");
+            var counter = Get<UnityEngine.UI.Text>(game, "txtRemainingMines");
             var cell = game.GetCell(0, 0);
 
             Click(cell, PointerEventData.InputButton.Right);
             Assert.True(cell.isFlagged);
             Assert.Equal("9", counter.text);
-
             Click(cell, PointerEventData.InputButton.Left);
             Assert.False(cell.isRevealed);
-
             Click(cell, PointerEventData.InputButton.Right);
             Assert.Equal("10", counter.text);
+            NoErrors();
         }
     }
 }

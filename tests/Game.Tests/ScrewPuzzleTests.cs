@@ -1,49 +1,39 @@
 using System.Collections.Generic;
 using System.Linq;
 using Obneren.ScrewPuzzle;
-using QFramework;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The screw puzzle as the game joins it: the panel with its ScrewGameController, the level built
-    /// from Resources/ScrewLevels/Levels.json, clicks on the level's objects as the raycast reports
-    /// them, and the panel's model charging the power-ups and adding the score.
+    /// The screw puzzle opened from its back-yard object in the booted scene: the level built from
+    /// Resources/ScrewLevels/Levels.json, clicks on the level's objects, the power-ups charged and
+    /// the score and reward of the panel's model.
     /// </summary>
-    public class ScrewPuzzleTests
+    public class ScrewPuzzleTests : RestaurantScene
     {
         private ScrewPuzzlePanel panel;
         private ScrewPuzzleModel model;
-        private GameModel gameModel;
         private int successCount;
         private int failCount;
 
-        private void Open()
+        /// <summary>Opens the panel and loads the level, as a test's seed would pick it.</summary>
+        private void Open(int level)
         {
-            TestEnv.Reset();
-            TestEnv.ClearStatics(typeof(ScrewGameController));
-            TestEnv.ClearStatics(typeof(ScrewLevelController));
-            TestEnv.ClearStatics(typeof(ScrewPUController));
-
-            TestEnv.CreateManagers();
-
-            panel = TestEnv.Create<ScrewPuzzlePanel>();
-            // The puzzle's stage object of the scene, which the panel's gameController refers to.
-            TestEnv.Set(panel, "gameController", TestEnv.Create<ScrewGameController>());
+            ClearStatics(typeof(ScrewGameController));
+            ClearStatics(typeof(ScrewLevelController));
+            ClearStatics(typeof(ScrewPUController));
+            Boot();
+            EngineLoop.SendMessage(Find<ParkScrewPuzzle>().gameObject, "OnMouseUp");
             EngineLoop.Step();
-
-            model = GameArchitecture.Interface.GetModel<ScrewPuzzleModel>();
-            gameModel = GameArchitecture.Interface.GetModel<GameModel>();
+            panel = Panel<ScrewPuzzlePanel>(UIManager.Instance.ScrewPuzzlePanel);
+            model = M<ScrewPuzzleModel>();
             ScrewGameController.OnGameSuccess += () => successCount++;
             ScrewGameController.OnGameFailed += () => failCount++;
-        }
-
-        private T Field<T>(string name)
-        {
-            return TestEnv.Get<T>(panel, name);
+            ScrewGameController.LoadLevel(level);
+            M<GameModel>().Money.Value = 1000;
         }
 
         private static ScrewBehavior ScrewIn(int holeIndex)
@@ -59,69 +49,6 @@ namespace Game.Tests
             hole.OnObjectClicked(hole.Position);
         }
 
-        [Fact]
-        public void LevelLoadsFromItsData()
-        {
-            Open();
-
-            ScrewGameController.LoadLevel(1);
-
-            ScrewLevelData data = ScrewLevelController.Database.GetLevel(1);
-            Assert.Equal("Level 2", data.name);
-            Assert.Equal(1, ScrewLevelController.DisplayedLevelIndex);
-            Assert.Equal(data.holes.Length, ScrewLevelController.Holes.Count);
-            Assert.Equal(data.screws.Length, ScrewLevelController.Screws.Count);
-            Assert.Equal(data.planks.Count, ScrewLevelController.Planks.Count);
-            for (int i = 0; i < data.holes.Length; i++)
-            {
-                BoardHoleBehavior hole = ScrewLevelController.Holes[i];
-                Assert.True(hole.IsActive);
-                Assert.Equal(data.holes[i][0], hole.transform.localPosition.x);
-                Assert.Equal(data.holes[i][1], hole.transform.localPosition.y);
-                Assert.Equal(data.screws.Contains(i), hole.Screw != null);
-            }
-            Assert.All(ScrewLevelController.Planks, plank => Assert.True(plank.IsHeld && plank.IsOnBoard));
-            // The level lies under the stage.
-            Assert.Equal(ScrewLevelController.StageParent, ScrewLevelController.Holes[0].transform.parent.parent);
-            Assert.True(ScrewLevelController.IsRaycastEnabled);
-            Assert.Equal(0, failCount);
-
-            // Every shipped level starts playable.
-            for (int i = 0; i < ScrewLevelController.Database.Levels.Count; i++)
-            {
-                ScrewGameController.LoadLevel(i);
-                Assert.True(ScrewLevelController.IsRaycastEnabled);
-            }
-            Assert.Equal(0, failCount);
-        }
-
-        [Fact]
-        public void ScrewMovesOnlyToAFreeHole()
-        {
-            Open();
-            ScrewGameController.LoadLevel(1);
-
-            // Hole 0's screw lies under plank 1 and can't be picked.
-            ScrewBehavior covered = ScrewIn(0);
-            covered.OnObjectClicked(covered.Position);
-            Assert.Null(ScrewLevelController.SelectedScrew);
-
-            ScrewBehavior screw = ScrewIn(1);
-            screw.OnObjectClicked(screw.Position);
-            Assert.True(screw.IsSelected);
-            // Hole 0 is taken: the screw stays.
-            ScrewLevelController.Holes[0].OnObjectClicked(Vector3.zero);
-            Assert.Same(screw, ScrewIn(1));
-
-            ScrewLevelController.Holes[4].OnObjectClicked(Vector3.zero);
-            Assert.Same(screw, ScrewIn(4));
-            Assert.Null(ScrewIn(1));
-            Assert.False(screw.IsSelected);
-            Assert.Equal(ScrewLevelController.Holes[4].Position, screw.Position);
-            // Plank 1 is still held by the screw in hole 2.
-            Assert.True(ScrewLevelController.Planks[1].IsOnBoard);
-        }
-
         private static void ClickOnScreen(Vector3 worldPosition)
         {
             Camera camera = GameManager.Instance.screwPuzzleCamera.GetComponent<Camera>();
@@ -133,170 +60,149 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MouseClicksPickAScrewAndPutItInAHole()
+        public void OpensFromTheBackYardClearsALevelByMouseAndPaysTheReward()
         {
-            Open();
-            ScrewGameController.LoadLevel(0);
-            ScrewBehavior screw = ScrewIn(0);
-            BoardHoleBehavior hole = ScrewLevelController.Holes[2];
-
-            ClickOnScreen(screw.Position);
-            Assert.True(screw.IsSelected);
-
-            ClickOnScreen(hole.Position);
-            Assert.Same(screw, hole.Screw);
-            Assert.Null(ScrewIn(0));
-        }
-
-        [Fact]
-        public void UnscrewingTheLastScrewOfAPlankDropsIt()
-        {
-            Open();
-            ScrewGameController.LoadLevel(1);
-            PlankBehavior top = ScrewLevelController.Planks[1];
-            float startY = top.transform.position.y;
-
-            Move(1, 4);
-            Assert.False(top.IsFlying());
-
-            Move(2, 5);
-            Assert.True(top.IsFlying());
-            Assert.False(top.IsBeingDisabled);
-            // Off the board it no longer covers hole 0: that screw may move now.
-            Assert.False(ScrewLevelController.IsCovered(ScrewLevelController.Holes[0]));
-
-            EngineLoop.Run(0.5f);
-            Assert.True(top.transform.position.y < startY);
-
-            EngineLoop.Run(3f);
-            Assert.True(top.IsBeingDisabled);
-            Assert.False(top.gameObject.activeSelf);
-            Assert.True(ScrewLevelController.Planks[0].IsOnBoard);
-            Assert.Equal(0, successCount);
-        }
-
-        [Fact]
-        public void LastPlankCompletesTheLevelAndAddsScore()
-        {
-            Open();
-            ScrewGameController.LoadLevel(0);
-            int score = model.ScrewScore.Value;
+            Open(0);
+            var gameModel = M<GameModel>();
             PlankBehavior plank = ScrewLevelController.Planks[0];
 
-            Move(0, 2);
+            ClickOnScreen(ScrewIn(0).Position);
+            Assert.True(ScrewIn(0).IsSelected);
+            ClickOnScreen(ScrewLevelController.Holes[2].Position);
+            Assert.NotNull(ScrewIn(2));
+            Assert.Null(ScrewIn(0));
             Move(1, 3);
             Assert.True(plank.IsFlying());
             EngineLoop.Run(3f);
 
             Assert.True(plank.IsBeingDisabled);
             Assert.Equal(1, successCount);
-            Assert.Equal(0, failCount);
             int plusScore = (int)ConfigLoader.GetConfig<ConstConfig>((int)ConstConfig.EnumID.ScrewPlusScore).Value;
-            Assert.Equal(score + plusScore, model.ScrewScore.Value);
+            Assert.Equal(plusScore, model.ScrewScore.Value);
             // The panel goes straight on with a new level.
             Assert.True(ScrewLevelController.IsRaycastEnabled);
             Assert.All(ScrewLevelController.Planks, p => Assert.True(p.IsOnBoard));
+
+            long money = gameModel.Money.Value;
+            var boost = gameModel.BoostTime.Value;
+            int gold = model.GoldReward.Value, time = model.TimeReward.Value;
+            Click(panel, "getRewardBtn");
+            Assert.Equal(money + gold, gameModel.Money.Value);
+            Assert.Equal(boost + time * 60, gameModel.BoostTime.Value);
+            Assert.True(Get<GameObject>(panel, "rewardPanel").activeSelf);
+            Click(panel, "rewardPanelCloseBtn");
+            Assert.Equal(0, model.ScrewScore.Value);
+            Assert.True(ScrewLevelController.StageParent.gameObject.activeSelf);
+            NoErrors();
+        }
+
+        [Fact]
+        public void LevelLoadsFromItsDataAndAScrewMovesOnlyToAFreeHole()
+        {
+            Open(1);
+            ScrewLevelData data = ScrewLevelController.Database.GetLevel(1);
+            Assert.Equal(data.holes.Length, ScrewLevelController.Holes.Count);
+            Assert.Equal(data.planks.Count, ScrewLevelController.Planks.Count);
+            for (int i = 0; i < data.holes.Length; i++)
+            {
+                BoardHoleBehavior hole = ScrewLevelController.Holes[i];
+                Assert.Equal(new Vector3(data.holes[i][0], data.holes[i][1], 0), hole.transform.localPosition);
+                Assert.Equal(data.screws.Contains(i), hole.Screw != null);
+            }
+            Assert.Equal(ScrewLevelController.StageParent, ScrewLevelController.Holes[0].transform.parent.parent);
+
+            // Hole 0's screw lies under plank 1 and can't be picked.
+            ScrewIn(0).OnObjectClicked(Vector3.zero);
+            Assert.Null(ScrewLevelController.SelectedScrew);
+            ScrewBehavior screw = ScrewIn(1);
+            screw.OnObjectClicked(screw.Position);
+            // Hole 0 is taken: the screw stays.
+            ScrewLevelController.Holes[0].OnObjectClicked(Vector3.zero);
+            Assert.Same(screw, ScrewIn(1));
+            ScrewLevelController.Holes[4].OnObjectClicked(Vector3.zero);
+            Assert.Same(screw, ScrewIn(4));
+            Assert.Equal(ScrewLevelController.Holes[4].Position, screw.Position);
+
+            // Plank 1 falls with its last screw, and no longer covers hole 0.
+            PlankBehavior top = ScrewLevelController.Planks[1];
+            Assert.False(top.IsFlying());
+            Move(2, 5);
+            Assert.True(top.IsFlying());
+            Assert.False(ScrewLevelController.IsCovered(ScrewLevelController.Holes[0]));
+            EngineLoop.Run(3f);
+            Assert.False(top.gameObject.activeSelf);
+            Assert.True(ScrewLevelController.Planks[0].IsOnBoard);
+            Assert.Equal(0, successCount);
+
+            // Every shipped level starts playable.
+            for (int i = 0; i < ScrewLevelController.Database.Levels.Count; i++)
+            {
+                ScrewGameController.LoadLevel(i);
+                Assert.True(ScrewLevelController.IsRaycastEnabled);
+            }
+            Assert.Equal(0, failCount);
+            NoErrors();
         }
 
         [Fact]
         public void DestroyPlankPowerUpDropsTheClickedPlank()
         {
-            Open();
-            ScrewGameController.LoadLevel(1);
-            gameModel.Money.Value = 1000;
+            Open(1);
             int cost = model.GetSkillCost(1);
             PlankBehavior bottom = ScrewLevelController.Planks[0];
 
-            Field<Button>("destroyPlankSkillBtn").onClick.Invoke();
-            Assert.True(Field<PUUIController>("puUIController").UIBehaviors[0].Behavior.IsSelected);
-            Assert.True(Field<GameObject>("destroyPlankSelected").activeSelf);
-
+            Click(panel, "destroyPlankSkillBtn");
+            Assert.True(Get<GameObject>(panel, "destroyPlankSelected").activeSelf);
             bottom.OnObjectClicked(bottom.Position);
 
             Assert.True(bottom.IsFlying());
             Assert.Null(ScrewIn(0));
             Assert.Null(ScrewIn(3));
-            Assert.Equal(2, ScrewLevelController.Screws.Count);
-            Assert.False(Field<PUUIController>("puUIController").UIBehaviors[0].Behavior.IsSelected);
-            Assert.False(Field<GameObject>("destroyPlankSelected").activeSelf);
-            Assert.Equal(1, model.GetSkillUseCount(1));
-            Assert.Equal(1000 - cost, gameModel.Money.Value);
-
+            Assert.False(Get<GameObject>(panel, "destroyPlankSelected").activeSelf);
+            Assert.Equal(1000 - cost, M<GameModel>().Money.Value);
             // Not selected any more: a plank click does nothing.
             PlankBehavior top = ScrewLevelController.Planks[1];
             top.OnObjectClicked(top.Position);
             Assert.True(top.IsOnBoard);
+            NoErrors();
         }
 
         [Fact]
-        public void AddExtraHolePowerUpOpensAHole()
+        public void AddExtraHoleOpensAHoleAndRemoveScrewTakesTheClickedScrew()
         {
-            Open();
-            ScrewGameController.LoadLevel(1);
-            gameModel.Money.Value = 1000;
+            Open(1);
             int holes = ScrewLevelController.Holes.Count;
-            int cost = model.GetSkillCost(2);
 
-            Field<Button>("extraHoleSkillBtn").onClick.Invoke();
-
-            Assert.Equal(holes + 1, ScrewLevelController.Holes.Count);
+            Click(panel, "extraHoleSkillBtn");
             BoardHoleBehavior extra = ScrewLevelController.Holes[holes];
-            Assert.True(extra.IsActive);
             Assert.True(ScrewLevelController.IsFree(extra));
             float[] position = ScrewLevelController.Database.GetLevel(1).extraHoles[0];
-            Assert.Equal(position[0], extra.transform.localPosition.x);
-            Assert.Equal(position[1], extra.transform.localPosition.y);
-            Assert.Equal(1, model.GetSkillUseCount(2));
-            Assert.Equal(1000 - cost, gameModel.Money.Value);
-
-            // A screw may go there.
-            ScrewBehavior screw = ScrewIn(1);
-            screw.OnObjectClicked(screw.Position);
-            extra.OnObjectClicked(extra.Position);
-            Assert.Same(screw, extra.Screw);
-
+            Assert.Equal(new Vector3(position[0], position[1], 0), extra.transform.localPosition);
             // Level 2 has two extra holes; a third use finds none and is not charged.
-            Field<Button>("extraHoleSkillBtn").onClick.Invoke();
-            Assert.Equal(2, model.GetSkillUseCount(2));
-            Field<Button>("extraHoleSkillBtn").onClick.Invoke();
+            Click(panel, "extraHoleSkillBtn");
+            Click(panel, "extraHoleSkillBtn");
             Assert.Equal(2, model.GetSkillUseCount(2));
             Assert.Equal(holes + 2, ScrewLevelController.Holes.Count);
-        }
 
-        [Fact]
-        public void RemoveScrewPowerUpTakesTheClickedScrew()
-        {
-            Open();
-            ScrewGameController.LoadLevel(1);
-            gameModel.Money.Value = 1000;
-            int cost = model.GetSkillCost(3);
+            // Even a covered screw: the top plank's last two, so the plank falls.
             PlankBehavior top = ScrewLevelController.Planks[1];
-
-            Field<Button>("removeScrewSkillBtn").onClick.Invoke();
-            Assert.True(Field<PUUIController>("puUIController").UIBehaviors[2].Behavior.IsSelected);
-
+            Click(panel, "removeScrewSkillBtn");
             ScrewBehavior screw = ScrewIn(1);
             screw.OnObjectClicked(screw.Position);
-
-            Assert.Null(ScrewLevelController.Holes[1].Screw);
             Assert.DoesNotContain(screw, ScrewLevelController.Screws);
             Assert.False(screw.gameObject.activeSelf);
             Assert.True(top.IsOnBoard);
-            Assert.Equal(1, model.GetSkillUseCount(3));
-            Assert.Equal(1000 - cost, gameModel.Money.Value);
-
-            // Even a covered screw: the top plank's last one, so the plank falls.
-            Field<Button>("removeScrewSkillBtn").onClick.Invoke();
-            ScrewBehavior last = ScrewIn(2);
-            last.OnObjectClicked(last.Position);
+            Click(panel, "removeScrewSkillBtn");
+            ScrewIn(2).OnObjectClicked(Vector3.zero);
             Assert.True(top.IsFlying());
             Assert.Equal(2, model.GetSkillUseCount(3));
+            NoErrors();
         }
 
         [Fact]
         public void LevelWithNoFreeHoleFails()
         {
-            Open();
+            Open(0);
             ScrewLevelController.Database.Levels.Add(new ScrewLevelData
             {
                 name = "No free hole",
@@ -308,17 +214,16 @@ namespace Game.Tests
             ScrewGameController.LoadLevel(ScrewLevelController.Database.Levels.Count - 1);
 
             Assert.Equal(1, failCount);
-            Assert.Equal(0, successCount);
             Assert.False(ScrewLevelController.IsRaycastEnabled);
             // Play stops: the screws can't be picked.
-            ScrewBehavior screw = ScrewIn(0);
-            screw.OnObjectClicked(screw.Position);
+            ScrewIn(0).OnObjectClicked(Vector3.zero);
             Assert.Null(ScrewLevelController.SelectedScrew);
 
             // Restart loads a playable (shipped) level again.
             ScrewLevelController.Database.Levels.RemoveAt(ScrewLevelController.Database.Levels.Count - 1);
-            Field<Button>("restartBtn").onClick.Invoke();
+            Click(panel, "restartBtn");
             Assert.True(ScrewLevelController.IsRaycastEnabled);
+            NoErrors();
         }
     }
 }

@@ -1,32 +1,36 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestEnv;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The tetris board (TetrisController with its Tetromino pieces) and its reward panel (Tetris),
-    /// joined by MainController as the panel's scene holds them.
+    /// Tetris opened from its back-yard object in the booted scene: the board (TetrisController with
+    /// its Tetromino pieces) and the reward panel (Tetris), joined by MainController.
     /// </summary>
-    public class TetrisTests
+    public class TetrisTests : RestaurantScene
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        private Tetris panel;
+        private TetrisController board;
 
-        private static TetrisController NewBoard()
+        private void Open()
         {
-            TestEnv.Reset();
+            Boot();
             Random.InitState(3);
-            var board = TestEnv.Create<TetrisController>();
+            EngineLoop.SendMessage(Find<ParkTetris>().gameObject, "OnMouseUp");
             EngineLoop.Step();
-            return board;
+            panel = Panel<Tetris>(UIManager.Instance.LittleGameTetris);
+            board = Get<TetrisController>(Get<MainController>(panel, "mainController"), "board");
+            Click(panel, "btnStart");
+            EngineLoop.Step();
         }
 
-        private static Tetromino Piece(TetrisController board)
-        {
-            return board.gameLogicParent.GetComponentsInChildren<Tetromino>().Last();
-        }
+        private Tetromino Piece => Get<Tetromino>(board, "currentTetromino");
+
+        private int[,] Grid => Get<int[,]>(board, "grid");
 
         private static void Press(KeyCode key)
         {
@@ -36,107 +40,102 @@ namespace Game.Tests
             EngineLoop.Step();
         }
 
-        private static int[,] Grid(TetrisController board)
+        [Fact]
+        public void OpensFromTheBackYardDealsEveryKindAndPaysTheTopTier()
         {
-            return TestEnv.Get<int[,]>(board, "grid");
+            Open();
+            var gameModel = M<GameModel>();
+            var types = new HashSet<TetrominoType>();
+            for (int i = 0; i < 6; i++)
+            {
+                types.Add(Piece.Type);
+                Press(KeyCode.Space);
+            }
+            Assert.True(types.Count > 1);
+
+            // NeedScore 100|500|1000 and Reward 100,5|500,10|1000,20: 1600 points reach the top tier.
+            long money = gameModel.Money.Value;
+            var boostTime = gameModel.BoostTime.Value;
+            Set(board, "score", 1600);
+            EngineLoop.Step();
+
+            Assert.Equal(money + 1000, gameModel.Money.Value);
+            Assert.Equal(boostTime + 1200, gameModel.BoostTime.Value);
+            Assert.Equal(1600, gameModel.MaxTetrisScore.Value);
+            Assert.True(panel.GameOver.gameObject.activeSelf);
+            Assert.False(Get<Button>(panel, "btnGetReward").interactable);
+            Assert.False(board.enabled);
+            NoErrors();
         }
 
         [Fact]
-        public void PieceMovesRotatesAndLocks()
+        public void PieceMovesRotatesLocksAndAFullRowClears()
         {
-            var board = NewBoard();
-            var piece = Piece(board);
+            Open();
+            var piece = Piece;
             Assert.NotEqual(TetrominoType.O, piece.Type);
             var start = piece.GetCells();
-
             Press(KeyCode.LeftArrow);
             Assert.Equal(start.Select(c => c + Vector2Int.left), piece.GetCells());
-
             var beforeTurn = piece.GetCells();
             Press(KeyCode.UpArrow);
             Assert.NotEqual(beforeTurn.OrderBy(c => c.x).ThenBy(c => c.y), piece.GetCells().OrderBy(c => c.x).ThenBy(c => c.y));
 
-            var landed = piece.GetCells();
-            Press(KeyCode.Space);
-            var grid = Grid(board);
-            int drop = TetrisController.HEIGHT - 1 - landed.Max(c => c.y);
-            Assert.All(landed, c => Assert.Equal((int)piece.Type + 1, grid[c.x, c.y + drop]));
-            Assert.NotSame(piece, Piece(board));
-        }
-
-        [Fact]
-        public void FullRowClearsScoresAndDropsTheRowsAbove()
-        {
-            var board = NewBoard();
-            var grid = Grid(board);
-            int bottom = TetrisController.HEIGHT - 1;
+            // The bottom row is full but where the piece's lowest cells land; a mark sits above it.
+            var cells = piece.GetCells();
+            int bottom = TetrisController.HEIGHT - 1, drop = bottom - cells.Max(c => c.y);
+            var columns = cells.Select(c => c.x).ToList();
             for (int x = 0; x < TetrisController.WIDTH; x++)
             {
-                grid[x, bottom] = 1;
+                Grid[x, bottom] = cells.Contains(new Vector2Int(x, bottom - drop)) ? 0 : 1;
             }
-            grid[0, bottom - 1] = 3;
-
-            typeof(TetrisController).GetMethod("ClearLines", Private).Invoke(board, null);
+            int mark = Enumerable.Range(0, TetrisController.WIDTH).First(x => !columns.Contains(x));
+            Grid[mark, bottom - 1] = 3;
+            Press(KeyCode.Space);
 
             Assert.Equal(100, board.Score);
-            Assert.Equal(3, grid[0, bottom]);
-            Assert.Equal(0, grid[0, bottom - 1]);
-            Assert.Equal(0, grid[1, bottom]);
+            Assert.Equal(3, Grid[mark, bottom]);
+            Assert.All(cells.Where(c => c.y + drop < bottom), c => Assert.Equal((int)piece.Type + 1, Grid[c.x, c.y + drop + 1]));
+            Assert.NotSame(piece, Piece);
+            NoErrors();
         }
 
         [Fact]
-        public void GameEndsWhenTheStackReachesTheTop()
+        public void ClaimPaysTheTierReachedAndARestartedRoundPlaysToItsEnd()
         {
-            var board = NewBoard();
-            var grid = Grid(board);
+            Open();
+            var gameModel = M<GameModel>();
+            long money = gameModel.Money.Value;
+            var boostTime = gameModel.BoostTime.Value;
+            Set(board, "score", 500);
+            EngineLoop.Step();
+            Click(panel, "btnGetReward");
+            Assert.Equal(money + 500, gameModel.Money.Value);
+            Assert.Equal(boostTime + 600, gameModel.BoostTime.Value);
+            Assert.False(board.enabled);
+
+            Click(panel, "btnRestart");
+            EngineLoop.Step();
+            var piece = Piece;
+            var start = piece.GetCells();
+            Press(KeyCode.RightArrow);
+            Assert.Equal(start.Select(c => c + Vector2Int.right), piece.GetCells());
+            Press(KeyCode.Space);
+            Assert.Equal(TetrisController.HEIGHT - 1, piece.GetCells().Max(c => c.y));
+
+            // The stack reaches the top: the round is lost.
             for (int y = 0; y < TetrisController.HEIGHT; y++)
             {
                 for (int x = 0; x < TetrisController.WIDTH - 1; x++)
                 {
-                    grid[x, y] = 1;
+                    Grid[x, y] = 1;
                 }
             }
-
             EngineLoop.Run(3f);
-
             Assert.True(board.IsOver);
             Assert.True(board.gameOverPanel.activeSelf);
-        }
-
-        [Fact]
-        public void PanelPaysTheRewardTierTheScoreReached()
-        {
-            TestEnv.Reset();
-            TestEnv.Create<GameManager>().enabled = false;
-            var board = TestEnv.Create<TetrisController>();
-            var mainObject = new GameObject("MainController");
-            mainObject.SetActive(false);
-            var main = mainObject.AddComponent<MainController>();
-            TestEnv.Set(main, "board", board);
-            mainObject.SetActive(true);
-            var panel = TestEnv.Create<Tetris>();
-            TestEnv.Set(panel, "mainController", main);
-            EngineLoop.Step();
-
-            var gameModel = GameArchitecture.Interface.GetModel<GameModel>();
-            long money = gameModel.Money.Value;
-            var boostTime = gameModel.BoostTime.Value;
-            var buttons = TestEnv.Get<UnityEngine.UI.Button>(panel, "btnStart");
-            buttons.onClick.Invoke();
-            EngineLoop.Run(0.5f);
-            Assert.False(board.IsOver);
-
-            // NeedScore 100|500|1000 and Reward 100,5|500,10|1000,20: 500 points reach the tier paying 500 gold and 10 minutes.
-            TestEnv.Set(board, "score", 500);
-            EngineLoop.Step();
-            var claim = TestEnv.Get<UnityEngine.UI.Button>(panel, "btnGetReward");
-            Assert.True(claim.interactable);
-            claim.onClick.Invoke();
-
-            Assert.Equal(money + 500, gameModel.Money.Value);
-            Assert.Equal(boostTime + 600, gameModel.BoostTime.Value);
-            Assert.Equal(500, gameModel.MaxTetrisScore.Value);
             Assert.False(board.enabled);
+            NoErrors();
         }
     }
 }
