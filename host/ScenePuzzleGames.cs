@@ -1,5 +1,5 @@
 // The parts of the sheep match, screw puzzle, tetris and minesweeper panels that their code reads:
-// the controllers in the panels' fields, live under their panels, and the face's sprites.
+// the controllers and views in the panels' fields, live under their panels, and the face's sprites.
 using System;
 using System.Linq;
 using Obneren.ScrewPuzzle;
@@ -13,8 +13,9 @@ namespace Host
         /// <summary>
         /// Sheep match: the board (GameController) and its power-ups (PUController). Screw puzzle:
         /// the game controller with the controllers its Awake caches, and the power-up buttons'
-        /// controller. Tetris: MainController with its board (TetrisController) and the panel's
-        /// Sound. Minesweeper: the face with a sprite for each EM_Face, which SetFace indexes.
+        /// controller. Tetris: MainController with its board (TetrisController), the panel's
+        /// Sound and its game-over view. Minesweeper: the face with a sprite for each EM_Face,
+        /// which SetFace indexes.
         /// </summary>
         static partial void BuildPuzzleGames(UIManager ui)
         {
@@ -33,6 +34,7 @@ namespace Host
             Set(main, "board", Child(main.transform, "TetrisController", typeof(TetrisController)).GetComponent<TetrisController>());
             Set(tetris, "mainController", main);
             Child(tetris.transform, "Sound", typeof(Sound));
+            tetris.GameOver = Child(tetris.transform, "GameOver", typeof(TetrisGameOver)).GetComponent<TetrisGameOver>();
 
             var mines = ui.LittleGameTigerMines.GetComponent<TigerMinesweeperGameManager>();
             var face = Child(mines.transform, "Face", typeof(Image), typeof(TigerMinesFace)).GetComponent<TigerMinesFace>();
