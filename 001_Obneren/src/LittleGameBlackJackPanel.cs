@@ -703,6 +703,7 @@ public class LittleGamePanel : UIPanel
     {
         // A loss wipes the streak without any payout and returns to the start screen.
         nWinNum = 0;
+        RefreshStars();
         btnStart.gameObject.SetActive(true);
         btnAgain.gameObject.SetActive(false);
         btnGiveUp.gameObject.SetActive(false);

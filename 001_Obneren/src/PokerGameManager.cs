@@ -626,6 +626,7 @@ public class PokerGameManager : UIPanel
                     // The loop pauses until one of the human button handlers sets
                     // hasActedThisRound.
                     await UniTask.WaitUntil(() => currentPlayer.hasActedThisRound);
+                    if (bIsGameOver) break;
                     await UniTask.Delay(TimeSpan.FromSeconds(0.5f));
                 }
                 else
@@ -679,7 +680,7 @@ public class PokerGameManager : UIPanel
                             await UniTask.Delay(TimeSpan.FromSeconds(0.5f));
                             CalcCard();
                             GameOver();
-                            await UniTask.Yield();
+                            break;
                         }
                     }
                     await UniTask.Delay(TimeSpan.FromSeconds(1f));

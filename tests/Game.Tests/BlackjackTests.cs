@@ -9,31 +9,22 @@ using static Game.Tests.TestEnv;
 namespace Game.Tests
 {
     /// <summary>
-    /// Blackjack through its panel (LittleGamePanel): the start, hit and stand buttons, the cards
-    /// it lays out for the dealer and the player, and the streak rewards of ConstConfig 51..55.
-    /// Hands are chosen by the random seed.
+    /// Blackjack, opened from its back-yard object in the booted scene: its panel
+    /// (LittleGamePanel) with the start, hit and stand buttons, the cards it lays out for the
+    /// dealer and the player, the streak's stars and the rewards of ConstConfig 51..55. Hands are
+    /// chosen by the random seed.
     /// </summary>
-    public class BlackjackTests
+    public class BlackjackTests : RestaurantScene
     {
         LittleGamePanel panel;
-        GameModel gameModel;
 
-        void OpenPanel(int seed)
+        void Open(int seed)
         {
-            TestEnv.Reset();
-            TestEnv.CreateManagers();
-            gameModel = GameArchitecture.Interface.GetModel<GameModel>();
-            UnityEngine.Random.InitState(seed);
-
-            var go = new GameObject("LittleGame21Point");
-            go.SetActive(false);
-            panel = go.AddComponent<LittleGamePanel>();
-            for (int i = 0; i < 5; i++)
-            {
-                panel.lstStars.Add(new GameObject("Star" + i).transform);
-            }
-            go.SetActive(true);
+            Boot();
+            EngineLoop.SendMessage(Find<Park21Point>().gameObject, "OnMouseUp");
             EngineLoop.Step();
+            panel = Find<LittleGamePanel>();
+            UnityEngine.Random.InitState(seed);
         }
 
         static int Points(string text)
@@ -47,8 +38,7 @@ namespace Game.Tests
             var list = new List<int>();
             foreach (Transform card in pos)
             {
-                string name = card.GetComponent<Image>().sprite.name;
-                string rank = name.Substring("Icon/21点/".Length + 2);
+                string rank = card.GetComponent<Image>().sprite.name.Substring("Icon/21点/".Length + 2);
                 list.Add(rank == "A" ? 1 : rank == "J" || rank == "Q" || rank == "K" ? 10 : int.Parse(rank));
             }
             return list;
@@ -69,18 +59,18 @@ namespace Game.Tests
         /// Deals a hand with the given button (start or again), hits while hit(points) says so,
         /// stands, and waits until the hand is settled.
         /// </summary>
-        void PlayHand(Button deal, Func<int, bool> hit)
+        void PlayHand(string deal, Func<int, bool> hit)
         {
-            Click(deal);
+            Click(panel, deal);
             EngineLoop.Run(2.5f);
             while (Points(panel.txtUPoint.text) < 21 && hit(Points(panel.txtUPoint.text)))
             {
-                Click(panel.btnFollow);
+                Click(panel, "btnFollow");
                 EngineLoop.Run(0.5f);
             }
             if (Points(panel.txtUPoint.text) < 21)
             {
-                Click(panel.btnGiveUp);
+                Click(panel, "btnGiveUp");
             }
             for (int i = 0; i < 3600 && !panel.btnAgain.gameObject.activeSelf && !panel.btnStart.gameObject.activeSelf
                              && !panel.btnGetFiveReward.gameObject.activeSelf; i++)
@@ -93,8 +83,8 @@ namespace Game.Tests
         [Fact]
         public void TheDealerDrawsWhileAtSeventeenOrLess()
         {
-            OpenPanel(SeedDealerDraws);
-            PlayHand(panel.btnStart, p => false);
+            Open(SeedDealerDraws);
+            PlayHand("btnStart", p => false);
 
             var dealer = CardPoints(panel.ECardPos);
             Assert.True(dealer.Count >= 3);
@@ -103,43 +93,46 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABustLosesTheStreak()
+        public void ABustLosesTheStreakAndItsStars()
         {
-            OpenPanel(SeedWinThenBust);
-            PlayHand(panel.btnStart, p => p < 17);
+            Open(SeedWinThenBust);
+            PlayHand("btnStart", p => p < 17);
             Assert.Equal(1, Stars());
 
-            PlayHand(panel.btnAgain, p => true);
+            PlayHand("btnAgain", p => true);
 
             Assert.True(Points(panel.txtUPoint.text) > 21);
             Assert.True(Total(CardPoints(panel.ECardPos)) <= 21);
             Assert.True(panel.btnStart.gameObject.activeSelf);
             Assert.False(panel.btnAgain.gameObject.activeSelf);
             Assert.False(panel.btnGetReward.gameObject.activeSelf);
-            // The streak is gone: the next game starts with no star.
-            Click(panel.btnStart);
+            // The streak is gone at once: no star and no reward shown.
             Assert.Equal(0, Stars());
+            Assert.Equal("+0", panel.txtRewardGold.text);
+            NoErrors();
         }
 
         [Fact]
         public void AWinStreakPaysItsConstConfigReward()
         {
-            OpenPanel(SeedTwoWins);
+            Open(SeedTwoWins);
+            var gameModel = M<GameModel>();
             long money = gameModel.Money.Value;
-            int boost = gameModel.BoostTime.Value;
-            PlayHand(panel.btnStart, p => p < 17);
-            PlayHand(panel.btnAgain, p => p < 17);
+            PlayHand("btnStart", p => p < 17);
+            PlayHand("btnAgain", p => p < 17);
             Assert.Equal(2, Stars());
+            int boost = gameModel.BoostTime.Value;
 
-            Click(panel.btnGetReward);
+            Click(panel, "btnGetReward");
 
             // ConstConfig 52 (two wins): "200,2", 200 coins and 2 minutes of boost.
             Assert.Equal(money + 200, gameModel.Money.Value);
             Assert.Equal(boost + 120, gameModel.BoostTime.Value);
             Assert.Equal(0, Stars());
+            NoErrors();
         }
 
-        // Seeds found by playing, set once the game's models are up: 1 makes the dealer draw a third
+        // Seeds found by playing, set once the panel is open: 1 makes the dealer draw a third
         // card; 2 wins a hand and then busts; 16 wins two hands hitting below 17.
         const int SeedDealerDraws = 1;
         const int SeedWinThenBust = 2;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,85 +10,33 @@ using static Game.Tests.TestEnv;
 namespace Game.Tests
 {
     /// <summary>
-    /// Texas hold'em through PokerGameManager and its six PokePlayer seats (seat 4 is the human),
-    /// on the shipped PokeConfig and PokeChipConfig tables.
+    /// Texas hold'em, opened from its back-yard object in the booted scene: PokerGameManager with
+    /// its six PokePlayer seats (seat 4 is the human), on the shipped PokeConfig and PokeChipConfig
+    /// tables.
     /// </summary>
-    public class PokerTests
+    public class PokerTests : RestaurantScene
     {
         PokerGameManager game;
-        GameModel gameModel;
 
         // Difficulty 1 (the first toggle) at star 0, as a new save opens the table.
         static int BuyIn => ConfigLoader.GetConfig<PokeConfig>(1).PlayerMaxMoney;
         static PokeChipConfig Chips => ConfigLoader.GetConfigsList<PokeChipConfig>().Find(x => x.HardGroupID == ConfigLoader.GetConfig<PokeConfig>(1).RewardID && x.Star == 0);
 
-        static Transform Child(Transform parent, string name)
+        /// <summary>Opens the table with twice the difficulty-1 buy-in in the wallet and presses Start.</summary>
+        void OpenAndStart(int seed)
         {
-            var t = new GameObject(name).transform;
-            t.SetParent(parent);
-            return t;
-        }
-
-        /// <summary>
-        /// Builds the table as the scene holds it (the parts its code reaches into), opens it, and
-        /// gives the wallet twice the difficulty-1 buy-in.
-        /// </summary>
-        void OpenTable(int seed)
-        {
-            TestEnv.Reset();
+            Boot();
+            M<GameModel>().Money.Value = 2 * BuyIn;
             UnityEngine.Random.InitState(seed);
-            TestEnv.CreateManagers();
-            gameModel = GameArchitecture.Interface.GetModel<GameModel>();
-            gameModel.Money.Value = 2 * BuyIn;
-
-            var go = new GameObject("LittleGamePoker");
-            go.SetActive(false);
-            game = go.AddComponent<PokerGameManager>();
-            game.lstPlayers = new List<PokePlayer>();
-            for (int i = 0; i < 6; i++)
-            {
-                var pgo = new GameObject("Player" + i);
-                pgo.SetActive(false);
-                var p = pgo.AddComponent<PokePlayer>();
-                p.index = i;
-                p.isBackCard = i != 4;
-                Get<TextMeshProUGUI>(p, "txtCardType").transform.SetParent(Child(pgo.transform, "CardType"));
-                Child(Get<Transform>(p, "ActionShow"), "Text").gameObject.AddComponent<TextMeshProUGUI>();
-                var piles = Get<List<Sprite>>(p, "lstMoneyPileSprites");
-                for (int k = 0; k < 5; k++)
-                {
-                    piles.Add(Resources.Load<Sprite>("Pile" + k));
-                }
-                pgo.SetActive(true);
-                game.lstPlayers.Add(p);
-            }
-            var toggles = Get<List<Toggle>>(game, "togDifflst");
-            for (int i = 0; i < 3; i++)
-            {
-                var tog = new GameObject("Diff" + i).AddComponent<Toggle>();
-                Child(tog.transform, "image");
-                toggles.Add(tog);
-            }
-            Child(Get<Transform>(game, "CardDeck"), "Card0");
-            Child(Get<Transform>(game, "CardDeck"), "Card1");
-            for (int i = 0; i < 5; i++)
-            {
-                Child(Get<Transform>(game, "tranPublicCards"), "Public" + i).gameObject.AddComponent<Image>();
-            }
-            Child(Get<Button>(game, "btnStart").transform, "Text").gameObject.AddComponent<TextMeshProUGUI>();
-            var follow = Get<Button>(game, "btnFollow").transform;
-            for (int i = 0; i < 3; i++)
-            {
-                Child(follow, "Part" + i);
-            }
-            Child(follow, "AllIn");
-            go.SetActive(true);
+            EngineLoop.SendMessage(Find<ParkPoker>().gameObject, "OnMouseUp");
             EngineLoop.Step();
+            game = Find<PokerGameManager>();
+            Click(game, "btnStart");
         }
 
-        Button Btn(string name)
+        bool Shown(string button)
         {
-            return Get<Button>(game, name);
+            return Get<Button>(game, button).gameObject.activeSelf;
         }
 
         /// <summary>Steps frames until the condition holds (at most 60 s of game time).</summary>
@@ -102,30 +49,28 @@ namespace Game.Tests
             Assert.True(done(), "timed out");
         }
 
+        bool HumanTurn()
+        {
+            return !game.bIsGameOver && Shown("btnGiveUp");
+        }
+
         /// <summary>
         /// Plays the human's turns as a player who stays in (call, check or raise, whichever is
         /// offered; fold when nothing else is) until the hand is over.
         /// </summary>
         void PlayHandToEnd()
         {
-            for (int turn = 0; turn < 20; turn++)
+            for (int turn = 0; turn < 20 && !game.bIsGameOver; turn++)
             {
                 RunUntil(() => HumanTurn() || game.bIsGameOver);
-                if (game.bIsGameOver)
+                if (!game.bIsGameOver)
                 {
-                    return;
+                    Click(game, new[] { "btnFollow", "btnPass", "btnAdd", "btnGiveUp" }.First(Shown));
+                    // The buttons stay up until the loop moves on, half a second after the turn.
+                    RunUntil(() => !Shown("btnGiveUp") || game.bIsGameOver);
                 }
-                var button = new[] { "btnFollow", "btnPass", "btnAdd", "btnGiveUp" }.Select(Btn).First(b => b.gameObject.activeSelf);
-                Click(button);
-                // The buttons stay up until the loop moves on, half a second after the turn.
-                RunUntil(() => !Btn("btnGiveUp").gameObject.activeSelf || game.bIsGameOver);
             }
             Assert.True(game.bIsGameOver);
-        }
-
-        bool HumanTurn()
-        {
-            return !game.bIsGameOver && Btn("btnGiveUp").gameObject.activeSelf;
         }
 
         int TableMoney()
@@ -141,8 +86,7 @@ namespace Game.Tests
         [Fact]
         public void StartDealsTwoCardsEachAndPostsTheBlinds()
         {
-            OpenTable(1);
-            Click(Btn("btnStart"));
+            OpenAndStart(1);
             int bigBlind = Chips.BigChip;
             RunUntil(() => game.txtTotalOutChip.text == (bigBlind / 2 + bigBlind).ToString());
 
@@ -154,21 +98,19 @@ namespace Game.Tests
             Assert.Equal(bigBlind / 2 + bigBlind, game.lstPlayers.Sum(p => p.OutMoney));
             // Every seat bought in; the human's buy-in came from the wallet.
             Assert.Equal(6 * BuyIn, TableMoney());
-            Assert.Equal(BuyIn, gameModel.Money.Value);
+            Assert.Equal(BuyIn, M<GameModel>().Money.Value);
+            NoErrors();
         }
 
         [Fact]
         public void HumanFoldEndsTheHandAndPaysThePotToARemainingSeat()
         {
-            OpenTable(2);
-            Click(Btn("btnStart"));
+            OpenAndStart(2);
             RunUntil(HumanTurn);
             var human = game.lstPlayers[4];
             int humanMoney = human.LocalMoney;
 
-            Click(Btn("btnGiveUp"));
-            EngineLoop.Run(5f);
-
+            Click(game, "btnGiveUp");
             Assert.True(game.bIsGameOver);
             Assert.Equal("0", game.txtTotalOutChip.text);
             // No chip leaves the table: the pot went to a seat still in the hand.
@@ -176,34 +118,35 @@ namespace Game.Tests
             Assert.Contains(game.lstPlayers, p => !p.isFold && p.LocalMoney > BuyIn - p.OutMoney);
             Assert.Equal(humanMoney, human.LocalMoney);
 
-            // The next hand, played to its end by one betting loop, pays its pot too.
-            Click(Btn("btnStart"));
+            // The next hand, started a frame later, is played by its own betting loop alone and pays its pot too.
+            EngineLoop.Step();
+            Click(game, "btnStart");
             PlayHandToEnd();
             Assert.Equal(6 * BuyIn, game.lstPlayers.Sum(p => p.LocalMoney));
+            NoErrors();
         }
 
         /// <summary>
         /// Gives two seats the hands, folds the other AI seats, and lets the human fold, which
         /// settles the pot between the two by their hands (hole cards plus the board).
         /// </summary>
-        PokePlayer Settle(Card[] handA, Card[] handB, List<Card> board)
+        PokePlayer Settle(Card[] handA, Card[] handB, params Card[] board)
         {
-            OpenTable(3);
-            Click(Btn("btnStart"));
+            OpenAndStart(3);
             RunUntil(HumanTurn);
             var a = game.lstPlayers[0];
             var b = game.lstPlayers[1];
             a.SetCard(handA[0], handA[1]).Forget();
             b.SetCard(handB[0], handB[1]).Forget();
-            a.SetPublicCard(board);
-            b.SetPublicCard(board);
+            a.SetPublicCard(board.ToList());
+            b.SetPublicCard(board.ToList());
             foreach (var p in game.lstPlayers.Where(p => p != a && p != b && p.index != 4))
             {
                 p.isFold = true;
             }
             int moneyA = a.LocalMoney;
             int moneyB = b.LocalMoney;
-            Click(Btn("btnGiveUp"));
+            Click(game, "btnGiveUp");
             EngineLoop.Run(3f);
             Assert.True(a.LocalMoney == moneyA || b.LocalMoney == moneyB);
             return a.LocalMoney > moneyA ? a : b.LocalMoney > moneyB ? b : null;
@@ -212,27 +155,25 @@ namespace Game.Tests
         [Fact]
         public void AtShowdownAPairBeatsAHighCard()
         {
-            var board = new List<Card> { C(2, EM_CardFlower.Tao), C(7, EM_CardFlower.Xin), C(9, EM_CardFlower.Mei), C(12, EM_CardFlower.Fang), C(4, EM_CardFlower.Xin) };
-            var winner = Settle(new[] { C(1, EM_CardFlower.Tao), C(13, EM_CardFlower.Xin) },
-                                new[] { C(9, EM_CardFlower.Xin), C(3, EM_CardFlower.Mei) }, board);
+            var winner = Settle(new[] { C(1, EM_CardFlower.Tao), C(13, EM_CardFlower.Xin) }, new[] { C(9, EM_CardFlower.Xin), C(3, EM_CardFlower.Mei) },
+                C(2, EM_CardFlower.Tao), C(7, EM_CardFlower.Xin), C(9, EM_CardFlower.Mei), C(12, EM_CardFlower.Fang), C(4, EM_CardFlower.Xin));
             Assert.Same(game.lstPlayers[1], winner);
         }
 
         [Fact]
         public void AtShowdownAnAceHighBeatsAKingHigh()
         {
-            var board = new List<Card> { C(2, EM_CardFlower.Tao), C(7, EM_CardFlower.Xin), C(9, EM_CardFlower.Mei), C(11, EM_CardFlower.Fang), C(4, EM_CardFlower.Xin) };
-            var winner = Settle(new[] { C(13, EM_CardFlower.Tao), C(12, EM_CardFlower.Xin) },
-                                new[] { C(1, EM_CardFlower.Mei), C(3, EM_CardFlower.Fang) }, board);
+            var winner = Settle(new[] { C(13, EM_CardFlower.Tao), C(12, EM_CardFlower.Xin) }, new[] { C(1, EM_CardFlower.Mei), C(3, EM_CardFlower.Fang) },
+                C(2, EM_CardFlower.Tao), C(7, EM_CardFlower.Xin), C(9, EM_CardFlower.Mei), C(11, EM_CardFlower.Fang), C(4, EM_CardFlower.Xin));
             Assert.Same(game.lstPlayers[1], winner);
         }
 
         [Fact]
         public void AWinRaisesTheStarAndPaysTheReward()
         {
-            OpenTable(4);
-            Click(Btn("btnStart"));
+            OpenAndStart(4);
             RunUntil(HumanTurn);
+            var gameModel = M<GameModel>();
             long money = gameModel.Money.Value;
             int boost = gameModel.BoostTime.Value;
             foreach (var p in game.lstPlayers.Where(p => p.index != 4))
@@ -242,19 +183,23 @@ namespace Game.Tests
             var human = game.lstPlayers[4];
             int stack = human.LocalMoney;
 
-            Click(Btn("btnFollow").gameObject.activeSelf ? Btn("btnFollow") : Btn("btnAdd"));
+            Click(game, Shown("btnFollow") ? "btnFollow" : "btnAdd");
             EngineLoop.Run(3f);
 
             Assert.True(game.bIsGameOver);
             // The whole pot went to the human, the only seat left in the hand.
             Assert.Equal(6 * BuyIn, game.lstPlayers.Sum(p => p.LocalMoney));
             Assert.True(human.LocalMoney > stack);
-            // Star 0's reward ("coins,minutes") is paid and the star rises to 1.
+            // Star 0's reward ("coins,minutes") is paid, shown, and the star rises to 1.
             var reward = Util.ParseStringToIntList(Chips.Reward);
             Assert.Equal(money + reward[0], gameModel.Money.Value);
-            Assert.Equal(boost + reward[1] * 60, gameModel.BoostTime.Value);
+            // The boost runs down a second a second.
+            Assert.InRange(gameModel.BoostTime.Value, boost + reward[1] * 60 - 3, boost + reward[1] * 60);
+            Assert.True(Get<PokeRewardPanel>(game, "RewardPanel").gameObject.activeSelf);
             Assert.Equal(1, game.curStar);
-            Assert.Equal(1, GameArchitecture.Interface.GetModel<PokeModel>().CurStar.Value);
+            Assert.Equal(1, M<PokeModel>().CurStar.Value);
+            Assert.True(Get<Transform>(game, "StarsPar").GetChild(0).GetChild(0).gameObject.activeSelf);
+            NoErrors();
         }
     }
 }
