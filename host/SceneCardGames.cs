@@ -42,7 +42,7 @@ namespace Host
         {
             pizza.gameObject.AddComponent<RectTransform>();
             pizza.DragArea = Child(pizza.transform, "DragArea", typeof(RectTransform)).transform;
-            pizza.DefaultPos = Child(pizza.DragArea, "DefaultPos", typeof(RectTransform)).transform;
+            pizza.DefaultPos = Child(pizza.DragArea, "DefaultPos").transform;
             Child(pizza.transform, "ClickArea", typeof(PizzaClickArea));
             pizza.pizzaRewardFrame = Child(pizza.transform, "RewardFrame", typeof(PizzaGetReward)).GetComponent<PizzaGetReward>();
             var prefabs = Child(pizza.transform, "PizzaPrefabs");
