@@ -86,7 +86,7 @@ namespace Host
                 Root<UIManager>("UIManager"),
             };
             var uiManager = (UIManager)roots[roots.Length - 1];
-            var canvas = new GameObject("Canvas");
+            var canvas = Child(null, "Canvas", typeof(RectTransform));
             canvas.SetActive(false);
             foreach (var (field, type, active, group) in Panels)
             {

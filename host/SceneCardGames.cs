@@ -107,6 +107,7 @@ namespace Host
             Child(follow, "AllIn");
             var reward = Child(poker.transform, "RewardPanel", typeof(PokeRewardPanel));
             reward.SetActive(false);
+            Set(reward.GetComponent<PokeRewardPanel>(), "uiGroup", EM_UIGroup.PokeRewardPanel);
             Set(poker, "RewardPanel", reward.GetComponent<PokeRewardPanel>());
         }
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// Values are explicit and contiguous from 0 to 25. Keep them unique and give a new panel 26, so
+/// Values are explicit and contiguous from 0 to 26. Keep them unique and give a new panel 27, so
 /// existing numbers stay valid.
 /// </summary>
 public enum EM_UIGroup
@@ -30,4 +30,5 @@ public enum EM_UIGroup
     SheepMatchPanel=23,
     ScrewPuzzlePanel=24,
     TaskPanel=25,
+    PokeRewardPanel=26,
 }
