@@ -142,8 +142,6 @@ public class ADPanel1 : UIPanel
         int timeLeft = (int)(gm.ADTime.Value - timeNow);
         if (timeLeft <= 0)
         {
-            // Rewards are granted only when ReSetADTime returns true, but the countdown restarts
-            // either way.
             if (GameManager.Instance.ReSetADTime())
             {
                 this.GetModel<FishingModel>().BoostTicket.Value += (int)ConfigLoader.GetConfig<ConstConfig>(31).Value;

@@ -37,15 +37,15 @@ public class AudioManager : MonoBehaviour
     {
         if (GameManager.Instance.IsDemo)
         {
-            return index >= _demoBgmCount;
+            return index > _demoBgmCount;
         }
 
         if (!SteamManager.IsDlcInstalled())
         {
-            return index >= _bgmCount;
+            return index > _bgmCount;
         }
 
-        return index >= _bgmCount + _dlcBgmCount;
+        return index > _bgmCount + _dlcBgmCount;
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ public class BoostCustomer : MonoBehaviour
             yield return new WaitForSeconds(_interval);
             for (int i = 0; i < _generateCountOnce; i++)
             {
-                CustomerManager.Instance.SpawnCustomer(CustomerType.Normal, _generateGroupID);
+                CustomerManager.Instance.SpawnCustomer(CustomerType.Normal, _generateGroupID)?.GetComponent<Customer>().StartMove(true);
             }
         }
     }

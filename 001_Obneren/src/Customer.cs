@@ -125,7 +125,10 @@ public class Customer : NormalQController
         }
         StopStartCook();
         _startCookCoroutine = StartCoroutine(StartCook());
-        this.GetModel<TaskModel>().TaskProgress(TaskType.SkipCook, 1);
+        if (addTask)
+        {
+            this.GetModel<TaskModel>().TaskProgress(TaskType.SkipCook, 1);
+        }
 
     }
 
@@ -156,6 +159,10 @@ public class Customer : NormalQController
             .OnEnter(() =>
             {
                 animator.SetInteger(State, Staying);
+                if (_waitCoroutine != null)
+                {
+                    StopCoroutine(_waitCoroutine);
+                }
                 _waitCoroutine = StartCoroutine(WaitInLine());
             });
 
@@ -609,7 +616,7 @@ public class Customer : NormalQController
 
     public void OnOperationFree(Operation operation)
     {
-        OnStartCook(operation != null);
+        OnStartCook(addTask: false);
     }
 
     public void Big()

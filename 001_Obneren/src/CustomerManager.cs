@@ -131,6 +131,13 @@ public class CustomerManager : NormalQController
         _moveSpeedRange = Util.ParseStringToFloatList(range);
     }
 
+    private void Update()
+    {
+        CheckAndSpawnCustomer(CustomerType.Rich, ref _richNextSpawnTime, _richSpawnInterval);
+        CheckAndSpawnCustomer(CustomerType.Boost, ref _boostNextSpawnTime, _boostSpawnInterval);
+        CheckAndSpawnCustomer(CustomerType.TakeAll, ref _takeAllNextSpawnTime, _takeAllSpawnInterval);
+    }
+
     private void DecreaseNormalSpawnInterval(int decrease)
     {
         // The reduction is a percentage: a NormalTime of 10 with decrease 20 gives 8 seconds.

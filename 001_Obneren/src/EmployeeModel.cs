@@ -47,6 +47,11 @@ public class EmployeeModel : AbstractModel
             if (pair.Value.IsUnlocked)
             {
                 total += pair.Value.Config.Score;
+                foreach (var config in pair.Value.StarEffectConfigs)
+                {
+                    if (pair.Value.Star >= config.Star)
+                        total += config.UpRating;
+                }
             }
         }
 

@@ -527,7 +527,7 @@ public class GameManager : NormalQController
     {
         var model = GetModel<GameModel>();
         long nowTime = DateTime.Now.Ticks;
-        if (nowTime/10000000 > model.ADTime.Value)
+        if (nowTime/10000000 >= model.ADTime.Value)
         {
             model.ADTime.Value = nowTime / 10000000 + (int)ConfigLoader.GetConfig<ConstConfig>(32).Value;
             return true;

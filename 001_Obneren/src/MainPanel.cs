@@ -342,7 +342,7 @@ public class MainPanel : UIPanel
         {
             publicizeClickCount = 0;
             publicizeProgressFill.fillAmount = 0;
-            CustomerManager.Instance.SpawnCustomer(CustomerType.Normal);
+            CustomerManager.Instance.SpawnCustomer(CustomerType.Normal)?.GetComponent<Customer>().StartMove(true);
             publicizeProgress.SetActive(false);
         }
     }

@@ -114,7 +114,7 @@ public class TaskPanel : UIPanel
                 targetValue = 1;
                 break;
         }
-        describeText.text = $"{LocalizationManager.Instance.Get(_taskConfig.Describe, describeText)}({curValue}/{targetValue})";
+        LocalizationManager.Instance.Get(_taskConfig.Describe, describeText, $"({curValue}/{targetValue})");
         goldCountText.text = _taskConfig.RewardCoin.ToString();
         boostTicketCountText.text = _taskConfig.RewardBoostTicket.ToString();
         tipsText.text = LocalizationManager.Instance.Get(_taskConfig.Tips, tipsText) ?? "";
