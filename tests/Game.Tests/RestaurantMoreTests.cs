@@ -281,15 +281,10 @@ namespace Game.Tests
         public void Job14_MusicPanelPlaysTracksAndSoundsPlay()
         {
             Boot();
-            var music = UIManager.Instance.MusicPanel;
-            var panel = Panel<MusicPanel>(music);
+            var panel = Panel<MusicPanel>(UIManager.Instance.MusicPanel);
             var content = Get<Transform>(panel, "content");
-            var row = Child(content, "0", typeof(Button), typeof(MusicItem)).GetComponent<MusicItem>();
-            row.txt = Child(row.transform, "txt", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            row.txt2 = Child(row.transform, "txt2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            Set(panel, "lstDiscs", Enumerable.Range(1, 21).Select(i => ResManager.Instance.Load<Sprite>("Disc/" + i)).ToList());
             Assert.Equal(1, CrossFadeMusic.Instance.playIndex);
-            music.SetActive(true);
+            Click(Find<Horn>(), "btn");
             EngineLoop.Step();
             Assert.Equal("Track 2", content.Find("2").Find("txt").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal(22, content.childCount);
@@ -307,6 +302,9 @@ namespace Game.Tests
             Assert.True(Get<Button>(panel, "btnPlay").gameObject.activeSelf);
             content.Find("5").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(5, CrossFadeMusic.Instance.playIndex);
+            Assert.Equal("BGM/5", CrossFadeMusic.Instance.audioSource.clip.name);
+            Assert.True(content.Find("5").GetComponent<MusicItem>().txt2.gameObject.activeSelf);
+            Assert.Equal("Disc/5", Get<Transform>(panel, "disk").GetComponent<Image>().sprite.name);
             Get<Toggle>(panel, "btnLoopOne").isOn = true;
             Assert.Equal((int)EM_MusicLoopType.OneLoop, M<GameModel>().nBGMLoopType.Value);
 

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.TestEnv;
 using Random = UnityEngine.Random;
@@ -235,45 +237,75 @@ namespace Game.Tests
             NoErrors();
         }
 
+        /// <summary>Opens the panel with MainPanel's button.</summary>
+        private static T Open<T>(string button) where T : Object
+        {
+            Click(Panel<MainPanel>(UIManager.Instance.MainPanel), button);
+            return Find<T>();
+        }
+
+        /// <summary>Clicks the card of the item in the panel's grid.</summary>
+        private static NormalItem Card(Component panel, string grid, int id)
+        {
+            var card = Get<GameObject>(panel, grid).GetComponentsInChildren<NormalItem>().Single(c => c.Info?.ID == id);
+            card.btn.onClick.Invoke();
+            return card;
+        }
+
+        private static void Choose<T>(Component panel, string toggles, int index) where T : Component
+        {
+            Get<List<T>>(panel, toggles)[index].GetComponent<Toggle>().isOn = true;
+        }
+
         [Fact]
-        public void Job5_ShopUnlocksSpendMoneyRaiseScoreUpgradeAndEquip()
+        public void Job5_ShopPanelsBuyUpgradeAndEquipAndRefuseWithoutMoney()
         {
             Boot();
             var items = M<ItemModel>();
             var game = M<GameModel>();
             game.Money.Value = 1000;
-            int score = game.Score.Value;
+            // Buys the item of the grid in its panel, upgrades it and equips the slot's first item
+            // (or itself) in the slot, the money and score moving by the config's price, score, star
+            // cost and rating.
+            void BuyUpgradeAndEquip(Component panel, string grid, int id, int equip)
+            {
+                var info = Card(panel, grid, id).Info;
+                long money = game.Money.Value;
+                int score = game.Score.Value;
+                Click(panel, "unlockBtn");
+                Assert.Equal(money - info.ItemConfig.UnlockMoney, game.Money.Value);
+                Assert.Equal(score + info.ItemConfig.Score, game.Score.Value);
+                var star = info.StarEffectConfigs.Find(c => c.Star == 1);
+                Click(panel, "upgradeBtn");
+                Assert.Equal(money - info.ItemConfig.UnlockMoney - star.Cost, game.Money.Value);
+                Assert.Equal(score + info.ItemConfig.Score + star.UpRating, game.Score.Value);
+                Click(Card(panel, grid, equip), "usingBtn");
+                Assert.True(Get<GameObject>(Card(panel, grid, equip), "usingIcon").activeSelf);
+                Assert.Equal(equip == id, Get<GameObject>(Card(panel, grid, id), "usingIcon").activeSelf);
+            }
 
-            var notice = items.FrontInfos[4252];
-            Assert.False(items.TryUnlockItem(notice, out FailTip tip, false));
-            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            var front = Open<FrontPanel>("frontBtn");
+            Choose<ItemTypeToggle>(front, "otherToggles", 6); // notice boards
+            Card(front, "otherGrid", 4252);
+            Click(front, "unlockBtn");
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
             Assert.False(items.IsItemUnlocked(4252));
             Assert.Equal(1000, game.Money.Value);
-            Assert.Equal(score, game.Score.Value);
 
-            var plant = items.FrontInfos[4005];
-            Assert.True(items.TryUnlockItem(plant, out tip, false));
-            Assert.Equal(1000 - plant.ItemConfig.UnlockMoney, game.Money.Value);
-            Assert.Equal(score + plant.ItemConfig.Score, game.Score.Value);
-            Assert.True(items.IsItemUsed(ItemType.Plant, 4005));
-
-            long money = game.Money.Value;
-            score = game.Score.Value;
-            Assert.True(items.TryUpgradeItem(plant));
-            Assert.Equal(1, plant.Star);
-            Assert.Equal(money - plant.StarEffectConfigs[0].Cost, game.Money.Value);
-            Assert.Equal(score + plant.CurStarEffectConfig.UpRating, game.Score.Value);
-
-            var table = items.TableInfos[2002];
-            game.Money.Value = 600;
-            Assert.True(items.TryUnlockItem(table, out tip, false));
-            items.UnlockTable(table, 0); // RestaurantPanel's unlock for the chosen table
-            Assert.Equal(100, game.Money.Value);
-            Assert.True(items.IsTableItemUsed(0, 2002));
-            items.SetTableUse(0, 2001);
-            Assert.True(items.IsTableItemUsed(0, 2001) && items.IsTableItemUnlocked(0, 2002));
-            Assert.False(items.TryUpgradeItem(table, 0));
-            Assert.Equal(100, game.Money.Value);
+            game.Money.Value = 10000;
+            var restaurant = Open<RestaurantPanel>("restaurantBtn");
+            Choose<Toggle>(restaurant, "tableToggles", 1);
+            BuyUpgradeAndEquip(restaurant, "itemGrid", 2002, 2001);
+            Assert.True(items.IsTableItemUsed(1, 2001) && items.IsTableItemUnlocked(1, 2002) && items.GetTableStar(1, 2002) == 1);
+            Choose<Toggle>(restaurant, "otherToggles", 1);
+            BuyUpgradeAndEquip(restaurant, "otherGrid", 2012, 2011);
+            Assert.True(items.IsSeatItemUnlocked(1, 2012) && items.GetSeatStar(1, 2012) == 1);
+            var kitchen = Open<KitchenPanel>("kitchenBtn");
+            BuyUpgradeAndEquip(kitchen, "itemGrid", 3002, 3001);
+            Assert.True(items.IsOperationItemUsed(0, 3001) && items.GetOperationStar(0, 3002) == 1);
+            front = Open<FrontPanel>("frontBtn");
+            Choose<ItemTypeToggle>(front, "otherToggles", 4); // plants
+            BuyUpgradeAndEquip(front, "otherGrid", 4005, 4005);
             Assert.Equal(PlayerScore(), game.Score.Value);
             NoErrors();
         }

@@ -1,0 +1,140 @@
+// The content of the restaurant's panels that their code reads: the templates it clones with the
+// children it finds by name (an item's stars among them), the list entries it indexes and the
+// sprites it picks by index. Plainest form: counts from what the code reads and from the config
+// tables where the code counts their rows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scene
+    {
+        /// <summary>Star rows of the upgrade pages: an item or employee tops out at five stars.</summary>
+        private const int StarRows = 5;
+
+        static partial void BuildPanels(UIManager ui)
+        {
+            var restaurant = ui.RestaurantPanel.GetComponent<RestaurantPanel>();
+            BuildItemPanel(restaurant, typeof(NormalItem));
+            Set(restaurant, "otherTemplate", ItemTemplate(Get<GameObject>(restaurant, "otherGrid").transform, typeof(NormalItem)));
+            // A toggle for each table (GameManager's eight) and each table's seats; the seat
+            // toggles' sibling order is their slot.
+            Set(restaurant, "tableToggles", Toggles(restaurant.transform, "TableToggles", 8));
+            Set(restaurant, "otherToggles", Toggles(restaurant.transform, "SeatToggles", 8));
+
+            var kitchen = ui.KitchenPanel.GetComponent<KitchenPanel>();
+            BuildItemPanel(kitchen, typeof(NormalItem));
+            Set(kitchen, "otherTemplate", ItemTemplate(Get<GameObject>(kitchen, "otherGrid").transform, typeof(NormalItem)));
+            Set(kitchen, "potToggles", Toggles(kitchen.transform, "PotToggles", 2)); // the two stations
+            Set(kitchen, "otherToggles", TypeToggles(kitchen.transform, "OtherToggles", Classification.KitchenOther));
+
+            var front = ui.FrontPanel.GetComponent<FrontPanel>();
+            BuildItemPanel(front, typeof(NormalItem));
+            Set(front, "otherTemplate", ItemTemplate(Get<GameObject>(front, "otherGrid").transform, typeof(NormalItem)));
+            Set(front, "downTemplate", ItemTemplate(Get<GameObject>(front, "downGrid").transform, typeof(NormalItem)));
+            Set(front, "otherToggles", TypeToggles(front.transform, "OtherToggles", Classification.FrontYard));
+            Set(front, "downToggles", TypeToggles(front.transform, "DownToggles", Classification.FrontYardOther));
+
+            // A hidden dish counts three unlocks (tables, kitchen, front), one progress row each.
+            var dish = ui.DishPanel.GetComponent<DishPanel>();
+            BuildItemPanel(dish, typeof(Item));
+            Set(dish, "themeNormalItemTemplate", ItemTemplate(Get<GameObject>(dish, "themeNormalGrid").transform, typeof(Item)));
+            Set(dish, "progressList", Children<HideDishProgress>(dish.transform, "HideDishProgress", 3));
+
+            var employee = ui.EmployeePanel.GetComponent<EmployeePanel>();
+            Set(employee, "employeeTemplate", WithStars(Child(Get<GameObject>(employee, "employeeGrid").transform, "Template", typeof(EmployeeShow))));
+            Set(employee, "upgradeEmployee", WithStars(Child(employee.transform, "UpgradeEmployee", typeof(EmployeeShow))).GetComponent<EmployeeShow>());
+            BuildUpgradePage(employee, Get<Button>(employee, "upgradeBtn"));
+
+            // Four progress rows (dishes, tables, kitchen, front) and the four effect types.
+            var theme = ui.ThemePanel.GetComponent<ThemePanel>();
+            Set(theme, "themeTemplate", Child(Get<GameObject>(theme, "themeGrid").transform, "Template", typeof(Theme)));
+            Set(theme, "progressList", Children<ThemeProgress>(theme.transform, "ThemeProgress", 4));
+            Set(theme, "effects", Children<ThemeEffect>(theme.transform, "ThemeEffect", Enum.GetValues(typeof(ThemeEffect.EffectType)).Length));
+
+            // Row 0 is the template of the track rows; a disc for each of the 21 tracks and the
+            // DLC's 6 (AudioManager's counts).
+            var music = ui.MusicPanel.GetComponent<MusicPanel>();
+            var row = Child(Get<Transform>(music, "content"), "0", typeof(Button), typeof(MusicItem)).GetComponent<MusicItem>();
+            row.txt = Child(row.transform, "txt", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Set(music, "lstDiscs", Enumerable.Range(1, 21).Select(i => Resources.Load<Sprite>("Disc/" + i)).ToList());
+            Set(music, "lstDiscsDlc", Enumerable.Range(22, 6).Select(i => Resources.Load<Sprite>("Disc/" + i)).ToList());
+        }
+
+        /// <summary>
+        /// ItemPanelBase's theme tabs (the template, then the all-items tab), its item template
+        /// and the upgrade page.
+        /// </summary>
+        private static void BuildItemPanel(ItemPanelBase panel, Type item)
+        {
+            var tabs = Get<GameObject>(panel, "toggleParent").transform;
+            Set(panel, "toggleTemplate", Tab(tabs, "Template", true));
+            Set(panel, "toggle", Tab(tabs, "All", false));
+            Set(panel, "itemTemplate", ItemTemplate(Get<GameObject>(panel, "itemGrid").transform, item));
+            Set(panel, "upgradeItem", WithStars(Child(panel.transform, "UpgradeItem", typeof(Item))).GetComponent<Item>());
+            BuildUpgradePage(panel, Get<Button>(panel, "upgradeBtn"));
+        }
+
+        /// <summary>The upgrade button's max-level text and a name and effect text for each star.</summary>
+        private static void BuildUpgradePage(Component panel, Button upgrade)
+        {
+            Child(upgrade.transform, "txtMax");
+            Set(panel, "levelNames", Children<TextMeshProUGUI>(panel.transform, "LevelName", StarRows));
+            Set(panel, "levelDescribes", Children<TextMeshProUGUI>(panel.transform, "LevelDescribe", StarRows));
+        }
+
+        /// <summary>A theme tab: its label pair, and the lock that covers a locked theme's tab.</summary>
+        private static Toggle Tab(Transform parent, string name, bool locked)
+        {
+            var tab = Child(parent, name, typeof(Toggle));
+            Child(Child(tab.transform, "bg").transform, "Label", typeof(TextMeshProUGUI));
+            Child(Child(tab.transform, "checkBg").transform, "Label", typeof(TextMeshProUGUI));
+            if (locked)
+            {
+                Child(tab.transform, "Lock", typeof(Button));
+            }
+            return tab.GetComponent<Toggle>();
+        }
+
+        private static GameObject ItemTemplate(Transform grid, Type item)
+        {
+            return WithStars(Child(grid, "Template", item));
+        }
+
+        /// <summary>The star row of an item or employee card, with the star it clones.</summary>
+        private static GameObject WithStars(GameObject card)
+        {
+            var star = Child(card.transform, "Star", typeof(Star));
+            Set(star.GetComponent<Star>(), "starTemplate", Child(star.transform, "StarTemplate"));
+            Set(card.GetComponent(card.GetComponent<Item>() != null ? typeof(Item) : typeof(EmployeeShow)), "star", star.GetComponent<Star>());
+            return card;
+        }
+
+        private static List<Toggle> Toggles(Transform panel, string name, int count)
+        {
+            return Children<Toggle>(Child(panel, name).transform, "", count);
+        }
+
+        /// <summary>A toggle for each item type of the classification, in the config's order.</summary>
+        private static List<ItemTypeToggle> TypeToggles(Transform panel, string name, Classification classification)
+        {
+            var group = Child(panel, name).transform;
+            return ConfigLoader.GetConfigsList<ItemConfig>().Where(c => c.Type == (int)classification)
+                .Select(c => (ItemType)c.ItemType).Distinct().Select(type =>
+                {
+                    var toggle = Child(group, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
+                    Set(toggle, "itemType", type);
+                    return toggle;
+                }).ToList();
+        }
+
+        private static List<T> Children<T>(Transform parent, string name, int count) where T : Component
+        {
+            return Enumerable.Range(0, count).Select(i => Child(parent, name + i, typeof(T)).GetComponent<T>()).ToList();
+        }
+    }
+}
