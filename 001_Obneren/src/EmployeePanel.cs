@@ -168,8 +168,8 @@ public class EmployeePanel : UIPanel
             describe.color = Color.gray;
         }
         // Rows up to the current star are drawn black and the rest gray; e.g. at star 2, rows 0
-        // and 1 are black. This assumes levelNames and StarEffectConfigs have at least as many
-        // entries as levelDescribes.
+        // and 1 are black. Row index shows star index + 1 (an employee's star configs start at star
+        // 0). This assumes levelNames has at least as many entries as levelDescribes.
         for (var index = 0; index < levelDescribes.Count; index++)
         {
             if (index + 1 <= level)
@@ -181,7 +181,7 @@ public class EmployeePanel : UIPanel
             // Each row shows only the first positive bonus in this fixed order; a row with none
             // stays empty.
             levelDescribes[index].text = string.Empty;
-            var config = item.Info.StarEffectConfigs[index];
+            var config = item.Info.StarEffectConfigs.Find(x => x.Star == index + 1);
             if (config.UpRating > 0)
             {
                 levelDescribes[index].text = string.Format(LocalizationManager.Instance.Get(401, levelDescribes[index]), config.UpRating);

@@ -245,9 +245,9 @@ namespace Game.Tests
         }
 
         /// <summary>Clicks the card of the item in the panel's grid.</summary>
-        private static NormalItem Card(Component panel, string grid, int id)
+        private static Item Card(Component panel, string grid, int id)
         {
-            var card = Get<GameObject>(panel, grid).GetComponentsInChildren<NormalItem>().Single(c => c.Info?.ID == id);
+            var card = Get<GameObject>(panel, grid).GetComponentsInChildren<Item>().Single(c => c.Info?.ID == id);
             card.btn.onClick.Invoke();
             return card;
         }
@@ -311,33 +311,39 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job6_EmployeeUnlockAndUpgrade()
+        public void Job6_EmployeePanelHiresAndUpgrades()
         {
             Boot();
-            var employees = M<EmployeeModel>();
             var game = M<GameModel>();
-            var boost = employees.EmployeeInfos.Values.First(e => e.Config.Type == (int)EmployeeType.Boost);
+            var panel = Open<EmployeePanel>("employeeBtn");
+            var card = Get<GameObject>(panel, "employeeGrid").GetComponentsInChildren<EmployeeShow>()
+                .Single(e => e.Info?.Config.Type == (int)EmployeeType.Boost);
+            var boost = card.Info;
             var place = GameManager.Instance.employeParents[EmployeeType.Boost].transform;
             game.Money.Value = boost.Config.UnlockMoney - 1;
-            Assert.False(employees.TryUnlockEmployee(boost, false, out FailTip tip));
-            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            Click(card, "btn");
+            Assert.True(Get<GameObject>(panel, "unlockInfo").activeSelf);
+            Click(panel, "unlockBtn");
+            Assert.False(boost.IsUnlocked);
             Assert.Equal(0, place.childCount);
 
             game.Money.Value = boost.Config.UnlockMoney + boost.UpgradeCost;
             int score = game.Score.Value;
-            Assert.True(employees.TryUnlockEmployee(boost, false, out tip));
-            Assert.True(boost.IsUnlocked);
+            Click(panel, "unlockBtn");
+            Assert.True(boost.IsUnlocked && Get<GameObject>(panel, "upgradeInfo").activeSelf);
+            Assert.Equal(boost.UpgradeCost.ToString(), Get<TextMeshProUGUI>(panel, "upgradeCost").text);
             Assert.Equal(boost.UpgradeCost, game.Money.Value);
             Assert.Equal(score + boost.Config.Score, game.Score.Value);
-            Assert.Equal(1, place.childCount);
             Assert.Same(boost, place.GetChild(0).GetComponent<Employee>().Info);
 
-            Assert.True(employees.TryUpgradeEmployee(boost, out tip));
+            Click(panel, "upgradeBtn");
             Assert.Equal(1, boost.Star);
             Assert.Equal(0, game.Money.Value);
             Assert.Equal(score + boost.Config.Score + boost.CurStarEffectConfig.UpRating, game.Score.Value);
-            Assert.False(employees.TryUpgradeEmployee(boost, out tip));
-            Assert.Equal(FailTip.MoneyNotEnough, tip);
+            Assert.Equal(Color.black, Get<List<TextMeshProUGUI>>(panel, "levelNames")[0].color);
+            Assert.Equal("Rating +" + boost.CurStarEffectConfig.UpRating, Get<List<TextMeshProUGUI>>(panel, "levelDescribes")[0].text);
+            Click(panel, "upgradeBtn");
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
             Assert.Equal(1, boost.Star);
             NoErrors();
         }
@@ -376,37 +382,54 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job7_ThemeUnlockUseAndBonus()
+        public void Job7_ThemePanelBuysAndUsesAThemeTheRecipeBookUnlocksAHiddenDish()
         {
             Boot();
             var roof = Find<Roof>().GetComponent<SpriteRenderer>();
             var themes = M<ThemeModel>();
             var game = M<GameModel>();
-            var fishing = M<FishingModel>();
+            var panel = Open<ThemePanel>("themeBtn");
+            EngineLoop.Step();
+            List<string> Texts<T>(string list, string text) => Get<List<T>>(panel, list).Select(row => Get<TextMeshProUGUI>(row, text).text).ToList();
+            void Tile(int id) => Click(Get<GameObject>(panel, "themeGrid").GetComponentsInChildren<Theme>().Single(t => t.ThemeConfig?.ID == id), "btn");
             Assert.EndsWith("1", roof.sprite.name);
 
+            Tile(2);
+            Assert.Equal(new[] { "0/1", "0/2", "0/1", "0/1" }, Texts<ThemeProgress>("progressList", "progressText"));
+            var theme2 = themes.ThemeConfigs[2];
+            Assert.Equal(new[] { "Extra customers +" + theme2.BoostCount, "Ticket chance +" + theme2.BoostTicketRatio + "%", "Board bonus +" + theme2.BoostBoardRatio + "%" },
+                Texts<ThemeEffect>("effects", "nameTxt").Take(3));
             game.Money.Value = 6000;
-            Assert.False(themes.TryUnlockTheme(2, out FailTip tip, false));
-            Assert.Equal(FailTip.LevelNotEnough, tip);
-            fishing.FishingLevel.Value = 5;
-            Assert.True(themes.TryUnlockTheme(2, out tip, false));
+            Click(panel, "unlockBtn");
+            Assert.Equal(LocalizationManager.Instance.Get(6015), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
+            M<FishingModel>().FishingLevel.Value = 5;
+            Click(panel, "unlockBtn");
             Assert.True(themes.IsThemeUnlocked(2));
-            Assert.Equal(1000, game.Money.Value);
-            themes.UseTheme(2);
-            Assert.True(themes.IsThemeUsing(2));
+            Assert.Equal(6000 - theme2.UnlockMoney, game.Money.Value);
+            Click(panel, "useBtn");
+            Assert.True(themes.IsThemeUsing(2) && Get<GameObject>(panel, "usingGo").activeSelf);
             Assert.EndsWith("2", roof.sprite.name);
 
-            // Theme 1's bonus needs two of its dishes and six of its front items.
-            Assert.False(themes.IsThemeItemEffectUnlocked(1));
-            int limit = fishing.GetBoostTicketLimit();
-            var items = M<ItemModel>();
+            // The hidden dish shows its progress; once shown it is bought in the recipe book, and
+            // with a front item it completes theme 1's bonus.
+            var book = Open<DishPanel>("recipeBtn");
+            Card(book, "itemGrid", 1003);
+            Assert.True(Get<GameObject>(book, "hideInfo").activeSelf);
+            Assert.Equal(new[] { "4/2", "4/1", "5/1" }, Get<List<HideDishProgress>>(book, "progressList").Select(row => Get<TextMeshProUGUI>(row, "progressText").text));
+            Click(book, "hideUnlockBtn");
+            Assert.True(Get<GameObject>(book, "unlockInfo").activeSelf);
             game.Money.Value = 1100;
-            Assert.True(items.TryUnlockItem(items.DishInfos[1003], out tip, false));
-            Assert.True(items.TryUnlockItem(items.FrontInfos[4005], out tip, false));
+            Click(book, "unlockBtn");
+            Assert.True(M<ItemModel>().IsItemUnlocked(1003));
+            Assert.Equal(300, game.Money.Value);
+            var front = Open<FrontPanel>("frontBtn");
+            Choose<ItemTypeToggle>(front, "otherToggles", 4); // plants
+            Card(front, "otherGrid", 4005);
+            Click(front, "unlockBtn");
             Assert.True(themes.IsThemeItemEffectUnlocked(1));
-            var theme1 = themes.ThemeConfigs[1];
-            Assert.Equal(limit + theme1.BoostTicketLimit, fishing.GetBoostTicketLimit());
-            Assert.Equal(theme1.BoostCount, themes.GetBoostCustomerCount());
+            panel = Open<ThemePanel>("themeBtn");
+            Tile(1);
+            Assert.All(Get<List<ThemeEffect>>(panel, "effects").Take(2), effect => Assert.True(Get<GameObject>(effect, "check").activeSelf));
             NoErrors();
         }
     }
