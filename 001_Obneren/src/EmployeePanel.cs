@@ -129,6 +129,7 @@ public class EmployeePanel : UIPanel
         else
         {
             Debug.Log($"解锁失败 {failTip}");
+            GameManager.Instance.ShowFailTip(failTip);
         }
     }
 

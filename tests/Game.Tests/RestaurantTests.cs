@@ -254,7 +254,9 @@ namespace Game.Tests
 
         private static void Choose<T>(Component panel, string toggles, int index) where T : Component
         {
-            Get<List<T>>(panel, toggles)[index].GetComponent<Toggle>().isOn = true;
+            var list = Get<List<T>>(panel, toggles);
+            list.ForEach(toggle => toggle.GetComponent<Toggle>().isOn = false); // the toggle group's one choice
+            list[index].GetComponent<Toggle>().isOn = true;
         }
 
         [Fact]
@@ -324,6 +326,7 @@ namespace Game.Tests
             Click(card, "btn");
             Assert.True(Get<GameObject>(panel, "unlockInfo").activeSelf);
             Click(panel, "unlockBtn");
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
             Assert.False(boost.IsUnlocked);
             Assert.Equal(0, place.childCount);
 
@@ -342,8 +345,10 @@ namespace Game.Tests
             Assert.Equal(score + boost.Config.Score + boost.CurStarEffectConfig.UpRating, game.Score.Value);
             Assert.Equal(Color.black, Get<List<TextMeshProUGUI>>(panel, "levelNames")[0].color);
             Assert.Equal("Rating +" + boost.CurStarEffectConfig.UpRating, Get<List<TextMeshProUGUI>>(panel, "levelDescribes")[0].text);
+            var tip = Get<TextMeshProUGUI>(TipsManager.instance, "tipText");
+            tip.text = "";
             Click(panel, "upgradeBtn");
-            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
+            Assert.Equal(LocalizationManager.Instance.Get(6011), tip.text);
             Assert.Equal(1, boost.Star);
             NoErrors();
         }
