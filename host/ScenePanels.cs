@@ -20,7 +20,7 @@ namespace Host
         {
             var restaurant = ui.RestaurantPanel.GetComponent<RestaurantPanel>();
             BuildItemPanel(restaurant, typeof(NormalItem));
-            Set(restaurant, "otherTemplate", ItemTemplate(Get<GameObject>(restaurant, "otherGrid").transform, typeof(NormalItem)));
+            Template(restaurant, "otherTemplate", "otherGrid", typeof(NormalItem));
             // A toggle for each table (GameManager's eight) and each table's seats; the seat
             // toggles' sibling order is their slot.
             Set(restaurant, "tableToggles", Toggles(restaurant.transform, "TableToggles", 8));
@@ -28,26 +28,26 @@ namespace Host
 
             var kitchen = ui.KitchenPanel.GetComponent<KitchenPanel>();
             BuildItemPanel(kitchen, typeof(NormalItem));
-            Set(kitchen, "otherTemplate", ItemTemplate(Get<GameObject>(kitchen, "otherGrid").transform, typeof(NormalItem)));
+            Template(kitchen, "otherTemplate", "otherGrid", typeof(NormalItem));
             Set(kitchen, "potToggles", Toggles(kitchen.transform, "PotToggles", 2)); // the two stations
             Set(kitchen, "otherToggles", TypeToggles(kitchen.transform, "OtherToggles", Classification.KitchenOther));
 
             var front = ui.FrontPanel.GetComponent<FrontPanel>();
             BuildItemPanel(front, typeof(NormalItem));
-            Set(front, "otherTemplate", ItemTemplate(Get<GameObject>(front, "otherGrid").transform, typeof(NormalItem)));
-            Set(front, "downTemplate", ItemTemplate(Get<GameObject>(front, "downGrid").transform, typeof(NormalItem)));
+            Template(front, "otherTemplate", "otherGrid", typeof(NormalItem));
+            Template(front, "downTemplate", "downGrid", typeof(NormalItem));
             Set(front, "otherToggles", TypeToggles(front.transform, "OtherToggles", Classification.FrontYard));
             Set(front, "downToggles", TypeToggles(front.transform, "DownToggles", Classification.FrontYardOther));
 
             // A hidden dish counts three unlocks (tables, kitchen, front), one progress row each.
             var dish = ui.DishPanel.GetComponent<DishPanel>();
             BuildItemPanel(dish, typeof(Item));
-            Set(dish, "themeNormalItemTemplate", ItemTemplate(Get<GameObject>(dish, "themeNormalGrid").transform, typeof(Item)));
+            Template(dish, "themeNormalItemTemplate", "themeNormalGrid", typeof(Item));
             Set(dish, "progressList", Children<HideDishProgress>(dish.transform, "HideDishProgress", 3));
 
             var employee = ui.EmployeePanel.GetComponent<EmployeePanel>();
-            Set(employee, "employeeTemplate", WithStars(Child(Get<GameObject>(employee, "employeeGrid").transform, "Template", typeof(EmployeeShow))));
-            Set(employee, "upgradeEmployee", WithStars(Child(employee.transform, "UpgradeEmployee", typeof(EmployeeShow))).GetComponent<EmployeeShow>());
+            Template(employee, "employeeTemplate", "employeeGrid", typeof(EmployeeShow));
+            Set(employee, "upgradeEmployee", Card(employee.transform, "UpgradeEmployee", typeof(EmployeeShow)).GetComponent<EmployeeShow>());
             BuildUpgradePage(employee, Get<Button>(employee, "upgradeBtn"));
 
             // Four progress rows (dishes, tables, kitchen, front) and the four effect types.
@@ -74,8 +74,8 @@ namespace Host
             var tabs = Get<GameObject>(panel, "toggleParent").transform;
             Set(panel, "toggleTemplate", Tab(tabs, "Template", true));
             Set(panel, "toggle", Tab(tabs, "All", false));
-            Set(panel, "itemTemplate", ItemTemplate(Get<GameObject>(panel, "itemGrid").transform, item));
-            Set(panel, "upgradeItem", WithStars(Child(panel.transform, "UpgradeItem", typeof(Item))).GetComponent<Item>());
+            Template(panel, "itemTemplate", "itemGrid", item);
+            Set(panel, "upgradeItem", Card(panel.transform, "UpgradeItem", typeof(Item)).GetComponent<Item>());
             BuildUpgradePage(panel, Get<Button>(panel, "upgradeBtn"));
         }
 
@@ -100,17 +100,19 @@ namespace Host
             return tab.GetComponent<Toggle>();
         }
 
-        private static GameObject ItemTemplate(Transform grid, Type item)
+        /// <summary>The card template that the panel clones into the grid.</summary>
+        private static void Template(Component panel, string field, string grid, Type card)
         {
-            return WithStars(Child(grid, "Template", item));
+            Set(panel, field, Card(Get<GameObject>(panel, grid).transform, "Template", card));
         }
 
-        /// <summary>The star row of an item or employee card, with the star it clones.</summary>
-        private static GameObject WithStars(GameObject card)
+        /// <summary>An item or employee card with its star row and the star that row clones.</summary>
+        private static GameObject Card(Transform parent, string name, Type type)
         {
-            var star = Child(card.transform, "Star", typeof(Star));
-            Set(star.GetComponent<Star>(), "starTemplate", Child(star.transform, "StarTemplate"));
-            Set(card.GetComponent(card.GetComponent<Item>() != null ? typeof(Item) : typeof(EmployeeShow)), "star", star.GetComponent<Star>());
+            var card = Child(parent, name, type);
+            var star = Child(card.transform, "Star", typeof(Star)).GetComponent<Star>();
+            Set(star, "starTemplate", Child(star.transform, "StarTemplate"));
+            Set(card.GetComponent(type), "star", star);
             return card;
         }
 
