@@ -34,5 +34,6 @@ public class ThemeEffect : MonoBehaviour
         var value = $"{count}{(isRatio ? "%" : string.Empty)}";
         nameTxt.text = LocalizationManager.Instance.Get(textID, nameTxt, value) + value;
         check.SetActive(isCheck);
+        gameObject.SetActive(true);
     }
 }

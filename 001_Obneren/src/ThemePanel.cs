@@ -91,8 +91,10 @@ public class ThemePanel : UIPanel
 
         _isCheck = this.GetModel<ThemeModel>().IsThemeItemEffectUnlocked(theme.ThemeConfig.ID);
         // Effects fill slots in order, skipping zero values, so a slot's meaning depends on which
-        // bonuses the theme has. The first three writes need at least three slots.
+        // bonuses the theme has; slots left over are hidden. The first three writes need at least
+        // three slots.
         var themeEffectIndex = 0;
+        effects.ForEach(effect => effect.SetActive(false));
         if (theme.ThemeConfig.BoostCount > 0)
         {
             effects[themeEffectIndex].Init((int)ThemeEffect.EffectType.StolenLimit, theme.ThemeConfig.BoostCount, false, _isCheck);

@@ -434,7 +434,9 @@ namespace Game.Tests
             Assert.True(themes.IsThemeItemEffectUnlocked(1));
             panel = Open<ThemePanel>("themeBtn");
             Tile(1);
-            Assert.All(Get<List<ThemeEffect>>(panel, "effects").Take(2), effect => Assert.True(Get<GameObject>(effect, "check").activeSelf));
+            var effects = Get<List<ThemeEffect>>(panel, "effects");
+            Assert.All(effects.Take(2), effect => Assert.True(Get<GameObject>(effect, "check").activeSelf));
+            Assert.False(effects[2].gameObject.activeSelf); // theme 2's third effect is not left showing
             NoErrors();
         }
     }
