@@ -237,6 +237,8 @@ namespace Game.Tests
             NoErrors();
         }
 
+        private static TextMeshProUGUI Tip => Get<TextMeshProUGUI>(TipsManager.instance, "tipText");
+
         /// <summary>Opens the panel with MainPanel's button.</summary>
         private static T Open<T>(string button) where T : Object
         {
@@ -290,7 +292,7 @@ namespace Game.Tests
             Choose<ItemTypeToggle>(front, "otherToggles", 6); // notice boards
             Card(front, "otherGrid", 4252);
             Click(front, "unlockBtn");
-            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Tip.text);
             Assert.False(items.IsItemUnlocked(4252));
             Assert.Equal(1000, game.Money.Value);
 
@@ -326,7 +328,7 @@ namespace Game.Tests
             Click(card, "btn");
             Assert.True(Get<GameObject>(panel, "unlockInfo").activeSelf);
             Click(panel, "unlockBtn");
-            Assert.Equal(LocalizationManager.Instance.Get(6011), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Tip.text);
             Assert.False(boost.IsUnlocked);
             Assert.Equal(0, place.childCount);
 
@@ -345,10 +347,9 @@ namespace Game.Tests
             Assert.Equal(score + boost.Config.Score + boost.CurStarEffectConfig.UpRating, game.Score.Value);
             Assert.Equal(Color.black, Get<List<TextMeshProUGUI>>(panel, "levelNames")[0].color);
             Assert.Equal("Rating +" + boost.CurStarEffectConfig.UpRating, Get<List<TextMeshProUGUI>>(panel, "levelDescribes")[0].text);
-            var tip = Get<TextMeshProUGUI>(TipsManager.instance, "tipText");
-            tip.text = "";
+            Tip.text = "";
             Click(panel, "upgradeBtn");
-            Assert.Equal(LocalizationManager.Instance.Get(6011), tip.text);
+            Assert.Equal(LocalizationManager.Instance.Get(6011), Tip.text);
             Assert.Equal(1, boost.Star);
             NoErrors();
         }
@@ -406,7 +407,7 @@ namespace Game.Tests
                 Texts<ThemeEffect>("effects", "nameTxt").Take(3));
             game.Money.Value = 6000;
             Click(panel, "unlockBtn");
-            Assert.Equal(LocalizationManager.Instance.Get(6015), Get<TextMeshProUGUI>(TipsManager.instance, "tipText").text);
+            Assert.Equal(LocalizationManager.Instance.Get(6015), Tip.text);
             M<FishingModel>().FishingLevel.Value = 5;
             Click(panel, "unlockBtn");
             Assert.True(themes.IsThemeUnlocked(2));
