@@ -87,10 +87,11 @@ namespace Host
             Set(panel, "levelDescribes", Children<TextMeshProUGUI>(panel.transform, "LevelDescribe", StarRows));
         }
 
-        /// <summary>A theme tab: its label pair, and the lock that covers a locked theme's tab.</summary>
+        /// <summary>A theme tab in the tabs' group: its label pair, and the lock that covers a locked theme's tab.</summary>
         private static Toggle Tab(Transform parent, string name, bool locked)
         {
             var tab = Child(parent, name, typeof(Toggle));
+            tab.GetComponent<Toggle>().group = parent.GetComponent<ToggleGroup>() ?? parent.gameObject.AddComponent<ToggleGroup>();
             Child(Child(tab.transform, "bg").transform, "Label", typeof(TextMeshProUGUI));
             Child(Child(tab.transform, "checkBg").transform, "Label", typeof(TextMeshProUGUI));
             if (locked)
@@ -116,19 +117,23 @@ namespace Host
             return card;
         }
 
+        /// <summary>A group of toggles, one on at a time.</summary>
         private static List<Toggle> Toggles(Transform panel, string name, int count)
         {
-            return Children<Toggle>(Child(panel, name).transform, "", count);
+            var toggles = Children<Toggle>(Child(panel, name, typeof(ToggleGroup)).transform, "", count);
+            toggles.ForEach(toggle => toggle.group = toggle.transform.parent.GetComponent<ToggleGroup>());
+            return toggles;
         }
 
         /// <summary>A toggle for each item type of the classification, in the config's order.</summary>
         private static List<ItemTypeToggle> TypeToggles(Transform panel, string name, Classification classification)
         {
-            var group = Child(panel, name).transform;
+            var group = Child(panel, name, typeof(ToggleGroup)).transform;
             return ConfigLoader.GetConfigsList<ItemConfig>().Where(c => c.Type == (int)classification)
                 .Select(c => (ItemType)c.ItemType).Distinct().Select(type =>
                 {
                     var toggle = Child(group, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
+                    toggle.GetComponent<Toggle>().group = group.GetComponent<ToggleGroup>();
                     Set(toggle, "itemType", type);
                     return toggle;
                 }).ToList();

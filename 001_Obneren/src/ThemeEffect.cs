@@ -8,8 +8,7 @@ public class ThemeEffect : MonoBehaviour
     [SerializeField] private TextMeshProUGUI countTxt;
     [SerializeField] private GameObject check;
     /// <summary>
-    /// An unlisted type leaves textID at 0. Example: count 15 with isRatio true shows the text, which
-    /// ends in "+", then "15%".
+    /// An unlisted type leaves textID at 0. Example: count 15 with isRatio true shows "+15%".
     /// </summary>
     public void Init(int type, int count, bool isRatio, bool isCheck)
     {
@@ -31,7 +30,7 @@ public class ThemeEffect : MonoBehaviour
                 break;
         }
 
-        var value = $"{count}{(isRatio ? "%" : string.Empty)}";
+        var value = $"+{count}{(isRatio ? "%" : string.Empty)}";
         nameTxt.text = LocalizationManager.Instance.Get(textID, nameTxt, value) + value;
         check.SetActive(isCheck);
         gameObject.SetActive(true);

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.UI.Selectable, Button, Toggle and Slider (Unity UI): values and their events.
+// Stand-in for UnityEngine.UI.Selectable, Button, Toggle, ToggleGroup and Slider (Unity UI): values and their events.
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -71,6 +73,15 @@ namespace UnityEngine.UI
             get { return m_OnValueChanged; }
         }
 
+        /// <summary>The group in which one toggle at a time is on.</summary>
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group = value; }
+        }
+
+        private ToggleGroup m_Group;
+
         /// <summary>Setting a different value fires onValueChanged.</summary>
         public bool isOn
         {
@@ -82,6 +93,13 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_IsOn = value;
+                // In a group, turning one on turns the others off; the last one on stays on unless
+                // the group allows none.
+                if (group != null && (value || (!group.allowSwitchOff && !group.AnyTogglesOn())))
+                {
+                    m_IsOn = true;
+                    group.NotifyToggleOn(this);
+                }
                 onValueChanged.Invoke(m_IsOn);
             }
         }
@@ -93,6 +111,29 @@ namespace UnityEngine.UI
             {
                 isOn = !isOn;
             }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+
+        internal bool AnyTogglesOn()
+        {
+            return Toggles().Any(t => t.isOn);
+        }
+
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle other in Toggles().Where(t => t != toggle))
+            {
+                other.isOn = false;
+            }
+        }
+
+        private IEnumerable<Toggle> Toggles()
+        {
+            return FindObjectsOfType<Toggle>().Where(t => t.group == this);
         }
     }
 

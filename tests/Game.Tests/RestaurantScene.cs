@@ -83,16 +83,5 @@ namespace Game.Tests
         {
             return UnityEngine.Object.FindObjectsOfType<T>().Single();
         }
-
-        protected static GameObject Child(Transform parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            foreach (Type type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
     }
 }

@@ -256,9 +256,7 @@ namespace Game.Tests
 
         private static void Choose<T>(Component panel, string toggles, int index) where T : Component
         {
-            var list = Get<List<T>>(panel, toggles);
-            list.ForEach(toggle => toggle.GetComponent<Toggle>().isOn = false); // the toggle group's one choice
-            list[index].GetComponent<Toggle>().isOn = true;
+            Get<List<T>>(panel, toggles)[index].GetComponent<Toggle>().isOn = true;
         }
 
         [Fact]

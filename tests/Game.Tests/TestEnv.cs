@@ -57,18 +57,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// What the scene holds beside a little game's panel: the managers it calls, whose Start
-        /// (the restaurant's boot) is not run.
-        /// </summary>
-        public static void CreateManagers()
-        {
-            Create<GameManager>().enabled = false;
-            Create<UIManager>().enabled = false;
-            Create<TipsManager>();
-            Create<AudioManager>();
-        }
-
-        /// <summary>
         /// The value of an instance field (of any access, declared on the object's type or a base).
         /// </summary>
         public static T Get<T>(object obj, string field)
