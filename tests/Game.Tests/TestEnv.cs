@@ -15,8 +15,6 @@ namespace Game.Tests
     /// </summary>
     public static class TestEnv
     {
-        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
         /// <summary>
         /// Starts afresh; keepSaveFolder keeps the save folder, as the next run of the program would.
         /// </summary>
@@ -61,7 +59,7 @@ namespace Game.Tests
         /// </summary>
         public static T Get<T>(object obj, string field)
         {
-            return (T)Field(obj.GetType(), field).GetValue(obj);
+            return Host.Scene.Get<T>(obj, field);
         }
 
         /// <summary>
@@ -69,20 +67,7 @@ namespace Game.Tests
         /// </summary>
         public static void Set(object obj, string field, object value)
         {
-            Field(obj.GetType(), field).SetValue(obj, value);
-        }
-
-        private static FieldInfo Field(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, AnyInstance);
-                if (field != null)
-                {
-                    return field;
-                }
-            }
-            throw new MissingFieldException(name);
+            Host.Scene.Set(obj, field, value);
         }
 
         /// <summary>
