@@ -262,10 +262,11 @@ public class Pizza : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownH
             canMerge = false;
             isCanDrag = false;
             // Drop order matters: turning the trigger off lets it collide, merging stays off until
-            // CheckCollider runs, and the next pizza spawns after ConstConfig 41 seconds.
+            // CheckCollider runs, and the next pizza spawns after ConstConfig 41 seconds (timed by
+            // the game, since this pizza may merge away before then).
             GetComponent<CircleCollider2D>().isTrigger = false;
             PizzaGameManager.instance.AddPizzaIndex();
-            StartCoroutine(CO_GenerateNextPizza());
+            PizzaGameManager.instance.StartCoroutine(CO_GenerateNextPizza());
             StartCoroutine(CheckCollider());
         }
     }
@@ -415,7 +416,7 @@ public class Pizza : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownH
             isCanDrag = false;
             GetComponent<CircleCollider2D>().isTrigger = false;
             PizzaGameManager.instance.AddPizzaIndex();
-            StartCoroutine(CO_GenerateNextPizza());
+            PizzaGameManager.instance.StartCoroutine(CO_GenerateNextPizza());
             StartCoroutine(CheckCollider());
         }
     }
@@ -443,7 +444,7 @@ public class Pizza : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownH
                 isCanDrag = false;
                 GetComponent<CircleCollider2D>().isTrigger = false;
                 PizzaGameManager.instance.AddPizzaIndex();
-                StartCoroutine(CO_GenerateNextPizza());
+                PizzaGameManager.instance.StartCoroutine(CO_GenerateNextPizza());
                 StartCoroutine(CheckCollider());
             }
         }

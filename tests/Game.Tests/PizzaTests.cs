@@ -136,6 +136,10 @@ namespace Game.Tests
             int points = Util.ParseStringToIntIntDictionary(ConfigLoader.GetConfig<BigPizzaLevelConfig>(1).EveryScore)[level + 1];
             Assert.Equal(points, Get<int>(game, "score"));
             Assert.EndsWith(points.ToString(), Get<TextMeshProUGUI>(game, "txtCurScore").text);
+            // The pizza that merged away still brings the next one.
+            EngineLoop.Run(1f);
+            Assert.True(game.CurPizza != null && game.CurPizza.isCanDrag);
+            NoErrors();
         }
 
         [Fact]

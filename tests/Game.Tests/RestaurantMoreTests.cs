@@ -381,6 +381,7 @@ namespace Game.Tests
                 EngineLoop.SendMessage(((Component)UnityEngine.Object.FindObjectsOfType<SceneClickable>().Single(p => p.GetType() == park)).gameObject, "OnMouseUp");
                 Assert.True(panel.activeSelf, park.Name);
             }
+            NoErrors();
         }
     }
 }
