@@ -306,7 +306,7 @@ public class FishingPanel : UIPanel
     {
         Util.SetImage(dishIcon.transform, itemConfig.IconPath);
         dishName.text = LocalizationManager.Instance.Get(itemConfig.Name, dishName);
-        dishDescription.text = LocalizationManager.Instance.Get(itemConfig.Description, dishName);
+        dishDescription.text = LocalizationManager.Instance.Get(itemConfig.Description, dishDescription);
         var customerConfig = ConfigLoader.GetConfig<CustomerConfig>(int.Parse(itemConfig.FishingCustomers));
         Util.SetImage(characterIcon.transform, customerConfig.ArtPath, true);
     }

@@ -234,6 +234,14 @@ namespace Game.Tests
             Cast();
             Assert.Equal(3 + ConfigLoader.GetConfigsList<FishingEffectConfig>()[0].BoostCustomerCount, Customers.ActiveObjects.Count);
             Assert.Equal(0, fishing.SuperCount);
+
+            // Once started, a click on the fisherman opens the fishing panel on the chosen dish's name.
+            StartGame();
+            EngineLoop.SendMessage(GameManager.Instance.fisherMan, "OnMouseUp");
+            var panel = Panel<FishingPanel>(UIManager.Instance.FishingPanel);
+            Assert.True(panel.gameObject.activeSelf);
+            ItemConfig dish = ConfigLoader.GetConfig<ItemConfig>(panel.SelectItemId);
+            Assert.Equal(LocalizationManager.Instance.Get(dish.Name), Get<TextMeshProUGUI>(panel, "dishName").text);
             NoErrors();
         }
 
