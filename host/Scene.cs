@@ -187,7 +187,7 @@ namespace Host
         /// </summary>
         private static void BuildCustomers(CustomerManager customers)
         {
-            var customer = Prefab<Customer>("Customer");
+            var customer = Root<Customer>("Customer"); // the prefab: inactive, cloned by the pool
             Get<SpriteRenderer>(customer, "spriteRenderer").transform.localScale = Vector3.one * 0.8f;
             Set(customers, "customerPrefab", customer.gameObject);
             customers.OutPoses = Points(customers.transform, 2, "Out");
@@ -245,6 +245,7 @@ namespace Host
             Get<Button>(settings, "testPxLeftButton").transform.SetParent(Child(settings.transform, "DebugRow").transform, false);
         }
 
+        /// <summary>An inactive object with the component: a root until Load activates it, or a prefab.</summary>
         private static T Root<T>(string name) where T : Component
         {
             var go = new GameObject(name);
@@ -262,14 +263,6 @@ namespace Host
                 go.AddComponent(type);
             }
             return go;
-        }
-
-        /// <summary>A prefab: an inactive object outside the scene's roots, cloned when used.</summary>
-        private static T Prefab<T>(string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            return go.AddComponent<T>();
         }
 
         private static List<GameObject> Points(Transform parent, int count, string name)

@@ -83,20 +83,23 @@ namespace Host
                 Child(toggle.transform, "image");
                 Get<List<Toggle>>(poker, "togDifflst").Add(toggle.GetComponent<Toggle>());
             }
-            Set(poker, "CardDeck", Child(poker.transform, "CardDeck").transform);
-            Set(poker, "tranPublicCards", Child(poker.transform, "PublicCards").transform);
-            Set(poker, "StarsPar", Child(poker.transform, "Stars").transform);
+            Transform deck = Child(poker.transform, "CardDeck").transform;
+            Transform board = Child(poker.transform, "PublicCards").transform;
+            Transform stars = Child(poker.transform, "Stars").transform;
+            Set(poker, "CardDeck", deck);
+            Set(poker, "tranPublicCards", board);
+            Set(poker, "StarsPar", stars);
             for (int i = 0; i < 2; i++)
             {
-                Child(Get<Transform>(poker, "CardDeck"), "Card" + i);
+                Child(deck, "Card" + i);
             }
             for (int i = 0; i < 5; i++)
             {
-                Child(Get<Transform>(poker, "tranPublicCards"), "Card" + i, typeof(Image));
+                Child(board, "Card" + i, typeof(Image));
             }
             for (int star = 1; star <= 7; star++)
             {
-                Child(Child(Get<Transform>(poker, "StarsPar"), "Star" + star).transform, "Light");
+                Child(Child(stars, "Star" + star).transform, "Light");
             }
             Child(Get<Button>(poker, "btnStart").transform, "Text", typeof(TextMeshProUGUI));
             Transform follow = Get<Button>(poker, "btnFollow").transform;
@@ -126,17 +129,19 @@ namespace Host
         /// </summary>
         private static void BuildFruit(FruitPanel fruit)
         {
-            Set(fruit, "fruitItemParent", Child(fruit.transform, "FruitItems").transform);
-            Set(fruit, "fruitSelectParent", Child(fruit.transform, "FruitSelects").transform);
+            Transform items = Child(fruit.transform, "FruitItems").transform;
+            Transform bets = Child(fruit.transform, "FruitSelects").transform;
+            Set(fruit, "fruitItemParent", items);
+            Set(fruit, "fruitSelectParent", bets);
             foreach (FruitRatioConfig ratio in ConfigLoader.GetConfigsList<FruitRatioConfig>().FindAll(x => x.GroupId == 1))
             {
-                var item = Child(Get<Transform>(fruit, "fruitItemParent"), ratio.Type.ToString(), typeof(FruitItem)).GetComponent<FruitItem>();
+                var item = Child(items, ratio.Type.ToString(), typeof(FruitItem)).GetComponent<FruitItem>();
                 item.type = ratio.Type;
                 item.count = ratio.Ratio;
             }
             foreach (FruitType[] types in FruitBets)
             {
-                Child(Get<Transform>(fruit, "fruitSelectParent"), types[0] + "Bet", typeof(FruitSelect)).GetComponent<FruitSelect>().types = types.ToList();
+                Child(bets, types[0] + "Bet", typeof(FruitSelect)).GetComponent<FruitSelect>().types = types.ToList();
             }
             Set(fruit, "fruitGetReward", Child(fruit.transform, "GetReward", typeof(FruitGetReward)).GetComponent<FruitGetReward>());
         }

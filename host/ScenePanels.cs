@@ -71,7 +71,7 @@ namespace Host
         /// </summary>
         private static void BuildItemPanel(ItemPanelBase panel, Type item)
         {
-            var tabs = Get<GameObject>(panel, "toggleParent").transform;
+            var tabs = Get<GameObject>(panel, "toggleParent").AddComponent<ToggleGroup>();
             Set(panel, "toggleTemplate", Tab(tabs, "Template", true));
             Set(panel, "toggle", Tab(tabs, "All", false));
             Template(panel, "itemTemplate", "itemGrid", item);
@@ -88,10 +88,10 @@ namespace Host
         }
 
         /// <summary>A theme tab in the tabs' group: its label pair, and the lock that covers a locked theme's tab.</summary>
-        private static Toggle Tab(Transform parent, string name, bool locked)
+        private static Toggle Tab(ToggleGroup group, string name, bool locked)
         {
-            var tab = Child(parent, name, typeof(Toggle));
-            tab.GetComponent<Toggle>().group = parent.GetComponent<ToggleGroup>() ?? parent.gameObject.AddComponent<ToggleGroup>();
+            var tab = Child(group.transform, name, typeof(Toggle));
+            tab.GetComponent<Toggle>().group = group;
             Child(Child(tab.transform, "bg").transform, "Label", typeof(TextMeshProUGUI));
             Child(Child(tab.transform, "checkBg").transform, "Label", typeof(TextMeshProUGUI));
             if (locked)
@@ -120,20 +120,21 @@ namespace Host
         /// <summary>A group of toggles, one on at a time.</summary>
         private static List<Toggle> Toggles(Transform panel, string name, int count)
         {
-            var toggles = Children<Toggle>(Child(panel, name, typeof(ToggleGroup)).transform, "", count);
-            toggles.ForEach(toggle => toggle.group = toggle.transform.parent.GetComponent<ToggleGroup>());
+            var group = Child(panel, name, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+            var toggles = Children<Toggle>(group.transform, "", count);
+            toggles.ForEach(toggle => toggle.group = group);
             return toggles;
         }
 
         /// <summary>A toggle for each item type of the classification, in the config's order.</summary>
         private static List<ItemTypeToggle> TypeToggles(Transform panel, string name, Classification classification)
         {
-            var group = Child(panel, name, typeof(ToggleGroup)).transform;
+            var group = Child(panel, name, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
             return ConfigLoader.GetConfigsList<ItemConfig>().Where(c => c.Type == (int)classification)
                 .Select(c => (ItemType)c.ItemType).Distinct().Select(type =>
                 {
-                    var toggle = Child(group, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
-                    toggle.GetComponent<Toggle>().group = group.GetComponent<ToggleGroup>();
+                    var toggle = Child(group.transform, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
+                    toggle.GetComponent<Toggle>().group = group;
                     Set(toggle, "itemType", type);
                     return toggle;
                 }).ToList();
