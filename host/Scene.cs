@@ -128,7 +128,7 @@ namespace Host
         /// <summary>
         /// Eight tables of two seats (GameManager.GetAvailableSeats reads tables 0-7), each with
         /// the first dish and trash children that Table clones; two kitchen stations with their
-        /// first dish; a place for each employee type.
+        /// first dish; a place for each employee type; the placed decorations.
         /// </summary>
         private static void BuildRestaurant(GameManager game, Transform world)
         {
@@ -161,6 +161,16 @@ namespace Host
             foreach (EmployeeType type in Enum.GetValues(typeof(EmployeeType)))
             {
                 game.employeParents[type] = Child(world, type + "Place");
+            }
+            // A placed item for each item type of the kitchen's and front yard's other items: its
+            // name label and its sprite.
+            var placed = new[] { Classification.KitchenOther, Classification.FrontYard, Classification.FrontYardOther };
+            foreach (ItemType type in ConfigLoader.GetConfigsList<ItemConfig>().Where(c => placed.Contains((Classification)c.Type))
+                .Select(c => (ItemType)c.ItemType).Distinct())
+            {
+                var placeable = Child(world, type.ToString(), typeof(SpriteRenderer), typeof(PlaceableItem));
+                Set(placeable.GetComponent<PlaceableItem>(), "sprite", new List<SpriteRenderer> { placeable.GetComponent<SpriteRenderer>() });
+                game.placeables[type] = placeable;
             }
         }
 

@@ -63,6 +63,12 @@ namespace Host
             row.txt = Child(row.transform, "txt", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             Set(music, "lstDiscs", Enumerable.Range(1, 21).Select(i => Resources.Load<Sprite>("Disc/" + i)).ToList());
             Set(music, "lstDiscsDlc", Enumerable.Range(22, 6).Select(i => Resources.Load<Sprite>("Disc/" + i)).ToList());
+            // The three play modes are one choice.
+            var modes = Child(music.transform, "PlayModes", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+            foreach (string mode in new[] { "btnRandomOrder", "btnList", "btnLoopOne" })
+            {
+                Get<Toggle>(music, mode).group = modes;
+            }
         }
 
         /// <summary>

@@ -243,7 +243,7 @@ public class FruitPanel : UIPanel
 
         _fruitModel.CurrentFruitScore.RegisterWithInitValue(val =>
         {
-            currentScoreTxt.text = LocalizationManager.Instance.Get(8004,currentScoreTxt, val.ToString())+ val.ToString();
+            currentScoreTxt.text = LocalizationManager.Instance.Get(8001,currentScoreTxt, val.ToString())+ val.ToString();
 
             // The tier is the last one whose NeedScore is at or below the current score. Below the
             // first tier, the first tier is shown but can't be claimed. _needScoreList must be

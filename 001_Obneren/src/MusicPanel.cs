@@ -315,6 +315,7 @@ public class MusicPanel : UIPanel
     }
     public void ChooseItem(int index)
     {
+        playIndex = index;
         foreach (Transform child in content)
         {
             child.GetComponent<MusicItem>().ChooseThis(false);

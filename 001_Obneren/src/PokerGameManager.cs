@@ -753,7 +753,7 @@ public class PokerGameManager : UIPanel
         }
 
         await DealFirstRoundCards(isNewGame);
-        await GameLoop();
+        if (!bIsGameOver) await GameLoop();
 
         SetCloseInteractable(true);
     }

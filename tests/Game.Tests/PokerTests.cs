@@ -169,6 +169,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASavedTableWithTheOpponentsBrokeEndsAtTheDealAndKeepsThePlayersChips()
+        {
+            Boot();
+            M<PokeModel>().lstLocalMoney = new List<int> { 0, 0, 0, 0, BuyIn, 0 };
+            long wallet = M<GameModel>().Money.Value;
+            EngineLoop.SendMessage(Find<ParkPoker>().gameObject, "OnMouseUp");
+            EngineLoop.Run(5f);
+            game = Find<PokerGameManager>();
+
+            Assert.True(game.bIsGameOver);
+            Assert.Equal(BuyIn, game.lstPlayers[4].LocalMoney);
+            Assert.Equal(0, game.lstPlayers.Sum(p => p.OutMoney));
+            Click(game, "btnRestart");
+            Assert.Equal(wallet + BuyIn, M<GameModel>().Money.Value);
+            NoErrors();
+        }
+
+        [Fact]
         public void AWinRaisesTheStarAndPaysTheReward()
         {
             OpenAndStart(4);

@@ -5,6 +5,7 @@ using Kirurobo;
 using Steamworks;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.TestEnv;
@@ -307,6 +308,16 @@ namespace Game.Tests
             Assert.Equal("Disc/5", Get<Transform>(panel, "disk").GetComponent<Image>().sprite.name);
             Get<Toggle>(panel, "btnLoopOne").isOn = true;
             Assert.Equal((int)EM_MusicLoopType.OneLoop, M<GameModel>().nBGMLoopType.Value);
+            // The list mode's toggle, clicked, turns the one-loop toggle off; the next track
+            // follows, and "previous" steps back from the track that is playing.
+            Get<Toggle>(panel, "btnList").OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            Assert.Equal((int)EM_MusicLoopType.ListLoop, M<GameModel>().nBGMLoopType.Value);
+            Assert.False(Get<Toggle>(panel, "btnLoopOne").isOn);
+            Click(panel, "btnPlay");
+            EngineLoop.Run(70f);
+            Assert.Equal(6, CrossFadeMusic.Instance.playIndex);
+            Click(panel, "btnLeft");
+            Assert.Equal(5, CrossFadeMusic.Instance.playIndex);
 
             // Sound effects: a button click plays its source at the sound volume.
             var click = AudioManager.Instance.audioSources[AudioType.ButtonClick];

@@ -316,6 +316,10 @@ namespace Game.Tests
             front = Open<FrontPanel>("frontBtn");
             Choose<ItemTypeToggle>(front, "otherToggles", 4); // plants
             BuyUpgradeAndEquip(front, "otherGrid", 4005, 4005);
+            // The equipped plant stands in the restaurant under its name.
+            var plant = GameManager.Instance.placeables[ItemType.Plant];
+            Assert.True(plant.activeSelf);
+            Assert.Equal(LocalizationManager.Instance.Get(ConfigLoader.GetConfig<ItemConfig>(4005).Name), Get<TMPro.TextMeshProUGUI>(plant.GetComponent<PlaceableItem>(), "itemName").text);
             Assert.Equal(PlayerScore(), game.Score.Value);
             NoErrors();
         }
