@@ -164,9 +164,7 @@ namespace Host
             }
             // A placed item for each item type of the kitchen's and front yard's other items: its
             // name label and its sprite.
-            var placed = new[] { Classification.KitchenOther, Classification.FrontYard, Classification.FrontYardOther };
-            foreach (ItemType type in ConfigLoader.GetConfigsList<ItemConfig>().Where(c => placed.Contains((Classification)c.Type))
-                .Select(c => (ItemType)c.ItemType).Distinct())
+            foreach (ItemType type in ItemTypes(Classification.KitchenOther, Classification.FrontYard, Classification.FrontYardOther))
             {
                 var placeable = Child(world, type.ToString(), typeof(SpriteRenderer), typeof(PlaceableItem));
                 Set(placeable.GetComponent<PlaceableItem>(), "sprite", new List<SpriteRenderer> { placeable.GetComponent<SpriteRenderer>() });
@@ -273,6 +271,13 @@ namespace Host
                 go.AddComponent(type);
             }
             return go;
+        }
+
+        /// <summary>The item types of the classifications' items, in ItemConfig's order.</summary>
+        private static IEnumerable<ItemType> ItemTypes(params Classification[] classifications)
+        {
+            return ConfigLoader.GetConfigsList<ItemConfig>().Where(c => classifications.Contains((Classification)c.Type))
+                .Select(c => (ItemType)c.ItemType).Distinct();
         }
 
         private static List<GameObject> Points(Transform parent, int count, string name)

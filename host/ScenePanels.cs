@@ -136,14 +136,13 @@ namespace Host
         private static List<ItemTypeToggle> TypeToggles(Transform panel, string name, Classification classification)
         {
             var group = Child(panel, name, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
-            return ConfigLoader.GetConfigsList<ItemConfig>().Where(c => c.Type == (int)classification)
-                .Select(c => (ItemType)c.ItemType).Distinct().Select(type =>
-                {
-                    var toggle = Child(group.transform, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
-                    toggle.GetComponent<Toggle>().group = group;
-                    Set(toggle, "itemType", type);
-                    return toggle;
-                }).ToList();
+            return ItemTypes(classification).Select(type =>
+            {
+                var toggle = Child(group.transform, type.ToString(), typeof(Toggle), typeof(ItemTypeToggle)).GetComponent<ItemTypeToggle>();
+                toggle.GetComponent<Toggle>().group = group;
+                Set(toggle, "itemType", type);
+                return toggle;
+            }).ToList();
         }
 
         private static List<T> Children<T>(Transform parent, string name, int count) where T : Component

@@ -319,7 +319,7 @@ namespace Game.Tests
             // The equipped plant stands in the restaurant under its name.
             var plant = GameManager.Instance.placeables[ItemType.Plant];
             Assert.True(plant.activeSelf);
-            Assert.Equal(LocalizationManager.Instance.Get(ConfigLoader.GetConfig<ItemConfig>(4005).Name), Get<TMPro.TextMeshProUGUI>(plant.GetComponent<PlaceableItem>(), "itemName").text);
+            Assert.Equal(LocalizationManager.Instance.Get(ConfigLoader.GetConfig<ItemConfig>(4005).Name), Get<TextMeshProUGUI>(plant.GetComponent<PlaceableItem>(), "itemName").text);
             Assert.Equal(PlayerScore(), game.Score.Value);
             NoErrors();
         }
