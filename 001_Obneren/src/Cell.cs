@@ -25,6 +25,7 @@ public class Cell : MonoBehaviour, IPointerClickHandler, IPointerUpHandler, IPoi
     public Image mineImage;      // 地雷图片
 
     private Button cellButton;
+    private bool wasRevealed; // 按下时是否已翻开
     public int num;
     private void Awake()
     {
@@ -171,11 +172,11 @@ public class Cell : MonoBehaviour, IPointerClickHandler, IPointerUpHandler, IPoi
 
     /// <summary>
     /// On a left release over a revealed number, OnPointerUp also fires, but there it only resets
-    /// the face.
+    /// the face. Only a number already revealed when pressed chords, not one this click revealed.
     /// </summary>
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (isRevealed && !isMine && adjacentMines > 0 && eventData.button == PointerEventData.InputButton.Left)
+        if (wasRevealed && isRevealed && !isMine && adjacentMines > 0 && eventData.button == PointerEventData.InputButton.Left)
         {
             OnNumberClick();
         }
@@ -199,6 +200,7 @@ public class Cell : MonoBehaviour, IPointerClickHandler, IPointerUpHandler, IPoi
 
     public void OnPointerDown(PointerEventData eventData)
     {
+        wasRevealed = isRevealed;
         // Face index 1 is EM_Face.O, shown while the button is held during a running game.
         if (eventData.button == PointerEventData.InputButton.Left && cellButton.interactable && !TigerMinesweeperGameManager.Instance.IsGameOver())
         {

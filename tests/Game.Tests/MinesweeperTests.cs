@@ -84,6 +84,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OpeningANumberNextToAFlagOpensOnlyThatCell()
+        {
+            var game = Open();
+            var cells = Cells(game);
+            var number = cells.First(c => !c.isMine && c.adjacentMines == 1);
+            var pos = game.GetCellPosition(number);
+            var neighbours = cells.Where(c => c != number && Mathf.Abs(game.GetCellPosition(c).x - pos.x) <= 1
+                                              && Mathf.Abs(game.GetCellPosition(c).y - pos.y) <= 1).ToList();
+            Click(neighbours.First(c => c.isMine), PointerEventData.InputButton.Right);
+
+            Click(number, PointerEventData.InputButton.Left);
+
+            Assert.True(number.isRevealed);
+            Assert.DoesNotContain(neighbours, c => c.isRevealed);
+            NoErrors();
+        }
+
+        [Fact]
         public void FlagChangesTheRemainingMines()
         {
             var game = Open();
