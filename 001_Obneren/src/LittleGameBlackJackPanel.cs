@@ -716,7 +716,11 @@ public class LittleGamePanel : UIPanel
 	private void Update()
 	{
         // K deals a card alternately to each side and L resets the table, outside the normal turn
-        // checks.
+        // checks; development builds only.
+        if (!Debug.isDebugBuild)
+        {
+            return;
+        }
         if (Input.GetKeyDown(KeyCode.K))
         {
             isU = !isU;

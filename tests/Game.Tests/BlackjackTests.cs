@@ -132,6 +132,29 @@ namespace Game.Tests
             NoErrors();
         }
 
+        [Fact]
+        public void TheKAndLKeysLeaveAHandAlone()
+        {
+            Open(SeedDealerDraws);
+            Click(panel, "btnStart");
+            EngineLoop.Run(2.5f);
+            string points = panel.txtUPoint.text;
+            int cards = panel.UCardPos.childCount + panel.ECardPos.childCount;
+
+            foreach (var key in new[] { KeyCode.K, KeyCode.L })
+            {
+                Input.SetKey(key, true);
+                EngineLoop.Step();
+                Input.SetKey(key, false);
+                EngineLoop.Run(1f);
+            }
+
+            Assert.Equal(points, panel.txtUPoint.text);
+            Assert.Equal(cards, panel.UCardPos.childCount + panel.ECardPos.childCount);
+            Assert.True(panel.btnFollow.gameObject.activeSelf);
+            NoErrors();
+        }
+
         // Seeds found by playing, set once the panel is open: 1 makes the dealer draw a third
         // card; 2 wins a hand and then busts; 16 wins two hands hitting below 17.
         const int SeedDealerDraws = 1;
