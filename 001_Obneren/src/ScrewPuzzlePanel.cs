@@ -110,20 +110,35 @@ public class ScrewPuzzlePanel : UIPanel, IDragHandler
     public override void Start()
     {
         base.Start();
-        // Static events are subscribed here with no matching unsubscribe in the shown code.
+        // Static events are subscribed here and unsubscribed in OnDestroy.
         ScrewGameController.OnGameSuccess += OnGameSuccess;
         ScrewGameController.OnGameFailed += OnGameFailed;
         OnDragCallback += OnDragCall;
-        ScrewLevelController.LevelLoaded += () =>
-        {
-            // Each loaded level starts at the origin and is then realigned to the panel.
-            ScrewLevelController.StageParent.position = Vector3.zero;
-            OnDragCall(Vector3.zero);
-        };
-        // PUType values plus one map to the skill numbers 1-3 used by this panel.
-        ScrewPUController.Used += (type) => { UseSkillSuccess((int)type + 1); };
+        ScrewLevelController.LevelLoaded += OnLevelLoaded;
+        ScrewPUController.Used += OnPowerUpUsed;
 
         gameController.Init();
+    }
+
+    private void OnDestroy()
+    {
+        ScrewGameController.OnGameSuccess -= OnGameSuccess;
+        ScrewGameController.OnGameFailed -= OnGameFailed;
+        ScrewLevelController.LevelLoaded -= OnLevelLoaded;
+        ScrewPUController.Used -= OnPowerUpUsed;
+    }
+
+    private void OnLevelLoaded()
+    {
+        // Each loaded level starts at the origin and is then realigned to the panel.
+        ScrewLevelController.StageParent.position = Vector3.zero;
+        OnDragCall(Vector3.zero);
+    }
+
+    // PUType values plus one map to the skill numbers 1-3 used by this panel.
+    private void OnPowerUpUsed(PUType type)
+    {
+        UseSkillSuccess((int)type + 1);
     }
 
     private void OnEnable()

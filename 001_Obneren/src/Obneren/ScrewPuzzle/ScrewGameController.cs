@@ -28,8 +28,8 @@ namespace Obneren.ScrewPuzzle
         #endregion
 
         /// <summary>
-        /// OnLevelCompleted and OnLevelFailed do nothing while this is false. LoadLevel,
-        /// ReplayStage and Revive set it back to true.
+        /// OnLevelCompleted and OnLevelFailed do nothing while this is false, and each clears it, so
+        /// a level reports one result. LoadLevel, ReplayStage and Revive set it back to true.
         /// </summary>
         private static bool isGameActive;
 
@@ -89,6 +89,7 @@ namespace Obneren.ScrewPuzzle
             if (!isGameActive)
                 return;
 
+            isGameActive = false;
             AudioController.PlaySound(AudioController.AudioClips.levelComplete);
 
             OnGameSuccess?.Invoke();
@@ -99,6 +100,7 @@ namespace Obneren.ScrewPuzzle
             if (!isGameActive)
                 return;
 
+            isGameActive = false;
             OnGameFailed?.Invoke();
         }
 
