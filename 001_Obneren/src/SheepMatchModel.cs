@@ -129,11 +129,11 @@ public class SheepMatchModel : AbstractModel
             TimeReward.Value = last.Value[1];
         }
 
-        // Claimable is the tier before the shown one, or the last tier once it is shown. With
+        // Claimable is the tier before the shown one, or the last tier once it is reached. With
         // tiers 100,200,300 and score 150: showing 200, claimable 100.
         var needIndex = _needScores.IndexOf(RewardNeedScore.Value);
         var canGetScore = _needScores[needIndex > 0 ? needIndex - 1 : 0];
-        if (needIndex == _needScores.Count - 1)
+        if (SheepScore.Value >= _needScores[^1])
         {
             canGetScore=_needScores[^1];
         }

@@ -109,23 +109,32 @@ public class SheepMatchPanel : UIPanel
         UpdateSkillCost(3);
         rewardPanel.SetActive(false);
 
-        GameController.OnGameFailed += () =>
-        {
-            _isGameWin = false;
-            SetSkillInteractable(false);
-            TipsManager.instance.ShowTip(LocalizationManager.Instance.Get(8116), true);
-        };
-
-        GameController.OnGameSuccess += () =>
-        {
-            TipsManager.instance.ShowTip(LocalizationManager.Instance.Get(8115), true);
-            // Set before Init so the win survives the new board and keeps the reward claimable.
-            // Only restart or a failure clears it.
-            _isGameWin = true;
-            gameController.Init();
-        };
+        GameController.OnGameFailed += OnGameFailed;
+        GameController.OnGameSuccess += OnGameSuccess;
 
         DevPanelEnabler.RegisterPanel(devOverlay);
+    }
+
+    private void OnDestroy()
+    {
+        GameController.OnGameFailed -= OnGameFailed;
+        GameController.OnGameSuccess -= OnGameSuccess;
+    }
+
+    void OnGameFailed()
+    {
+        _isGameWin = false;
+        SetSkillInteractable(false);
+        TipsManager.instance.ShowTip(LocalizationManager.Instance.Get(8116), true);
+    }
+
+    void OnGameSuccess()
+    {
+        TipsManager.instance.ShowTip(LocalizationManager.Instance.Get(8115), true);
+        // Set before Init so the win survives the new board and keeps the reward claimable.
+        // Only restart or a failure clears it.
+        _isGameWin = true;
+        gameController.Init();
     }
 
     private void OnRestartClick()
@@ -186,19 +195,19 @@ public class SheepMatchPanel : UIPanel
     }
 
     /// <summary>
-    /// Using a skill raises its cost in the model, so the label is refreshed to show the next
-    /// price.
+    /// The skill is paid only once its power-up has worked; using it raises its cost in the model,
+    /// so the label is refreshed to show the next price.
     /// </summary>
     void UseSkillSuccess(int type)
     {
+        this.GetModel<GameModel>().Money.Value -= _model.GetSkillCost(type);
         _model.UseSkill(type);
         UpdateSkillCost(type);
     }
 
     /// <summary>
-    /// Charges the cost as a side effect: money is deducted before the power-up runs, so a true
-    /// result means it is already spent, and a false result leaves money untouched after showing
-    /// the not-enough tip.
+    /// Only affordability is checked here; a false result shows the not-enough tip. The cost is
+    /// paid in UseSkillSuccess.
     /// </summary>
     bool CanUseSkill(int type)
     {
@@ -206,7 +215,6 @@ public class SheepMatchPanel : UIPanel
         var gameModel = this.GetModel<GameModel>();
         if (gameModel.Money.Value >= cost)
         {
-            gameModel.Money.Value -= cost;
             return true;
         }
         else

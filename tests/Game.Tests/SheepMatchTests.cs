@@ -149,6 +149,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AScorePastTheSecondToLastTierMakesThatTierClaimable()
+        {
+            Open();
+            List<int> tiers = Util.ParseStringToIntList(ConfigLoader.GetConfig<SheepConfig>(1).NeedScore, '|');
+
+            model.SheepScore.Value = tiers[^2];
+
+            Assert.Equal(tiers[^1], model.RewardNeedScore.Value);
+            Assert.Equal(tiers[^2], model.SheepCanGetScore.Value);
+            Assert.True(Get<Button>(panel, "getRewardBtn").interactable);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AnUndoWithNothingToUndoIsNotCharged()
+        {
+            Open();
+            M<GameModel>().Money.Value = 1000;
+            PickWithoutClearing();
+            Click(panel, "undoSkillBtn");
+            long money = M<GameModel>().Money.Value;
+            int cost = model.GetSkillCost(2);
+            Assert.True(cost > 0);
+
+            // The tray is empty: nothing is undone, nothing is paid.
+            Click(panel, "undoSkillBtn");
+
+            Assert.Equal(money, M<GameModel>().Money.Value);
+            Assert.Equal(cost, model.GetSkillCost(2));
+            NoErrors();
+        }
+
+        [Fact]
         public void FullTrayFails()
         {
             Open();
