@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CombatSkillSystem;
 using CombatSkillSystem.Examples;
 using UnityEngine;
@@ -77,6 +78,55 @@ namespace Game.Tests
             b.CurrentHp = 100f;
             b.TakeDamage(20f, DamageType.Physical, a);
             Assert.Equal(100f - 20f * 10f / 15f, b.CurrentHp, 3);
+        }
+
+        [Fact]
+        public void StatModifiersAreNotCompoundedAndRevertWhenTheyEnd()
+        {
+            var (a, _) = Fighters();
+            EffectManager.Instance.ApplyEffect(5, a, a);
+            EffectManager.Instance.ApplyEffect(8, a, a);
+            Assert.Equal(10f * 1.25f, a.AttackPower, 3);
+
+            EngineLoop.Run(3.5f);
+            Assert.Equal(10f * 1.05f, a.AttackPower, 3);
+        }
+
+        [Fact]
+        public void AllEnemiesSkillPassesOverDeadAndEmptySlots()
+        {
+            var (a, b) = Fighters();
+            var dead = TestEnv.Create<ExampleCharacter>("C");
+            EngineLoop.Step();
+            dead.CurrentHp = 0f;
+            TestEnv.Set(TestEnv.Create<CombatManager>(), "enemies", new List<CombatEntity> { b, dead, null });
+            var config = new SkillConfig { ID = 1, TargetType = TargetType.AllEnemies, MaxLevel = 1, EffectIDs = new[] { 1 } };
+            SkillManager.Instance.RegisterSkill(new ActiveSkill(config), a);
+            var warnings = new List<string>();
+            void OnLog(string message, string stackTrace, LogType type) { if (type == LogType.Warning) warnings.Add(message); }
+            Application.logMessageReceived += OnLog;
+
+            a.UseActiveSkill(1);
+            Application.logMessageReceived -= OnLog;
+
+            Assert.Equal(100f - 20f * 10f / 15f, b.CurrentHp, 3);
+            Assert.Empty(warnings);
+        }
+
+        [Fact]
+        public void SetEffectTestEquipsThePieces()
+        {
+            var (a, _) = Fighters();
+            SkillManager.Instance.AddEquipmentSkills(a, EquipmentType.TankSet, 0);
+            var example = TestEnv.Create<SkillSystemExample>();
+            example.character1 = a;
+
+            example.TestSetEffect();
+            EngineLoop.Run(0.5f);
+            Assert.False(a.HasEffect(EffectType.DefenseBonus));
+
+            EngineLoop.Run(1f);
+            Assert.True(a.HasEffect(EffectType.DefenseBonus));
         }
 
         [Fact]

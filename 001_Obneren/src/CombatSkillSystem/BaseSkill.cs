@@ -151,14 +151,14 @@ namespace CombatSkillSystem
                         targets.Add(specificTarget);
                     break;
                 case TargetType.AllEnemies:
-                    targets.AddRange(CombatManager.Instance.GetEnemies(caster));
+                    targets.AddRange(CombatManager.Instance.GetEnemies(caster).FindAll(x => x != null && x.IsAlive));
                     break;
                 case TargetType.SingleAlly:
                     if (specificTarget != null && specificTarget.IsAlive)
                         targets.Add(specificTarget);
                     break;
                 case TargetType.AllAllies:
-                    targets.AddRange(CombatManager.Instance.GetAllies(caster));
+                    targets.AddRange(CombatManager.Instance.GetAllies(caster).FindAll(x => x != null && x.IsAlive));
                     break;
             }
 

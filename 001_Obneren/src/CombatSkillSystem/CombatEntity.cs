@@ -120,6 +120,8 @@ namespace CombatSkillSystem
         protected List<ISkill> skills = new List<ISkill>();
         protected List<IEffect> effects = new List<IEffect>();
         protected List<IEffect> effectsToRemove = new List<IEffect>();
+        // Each modified stat's value before any StatModifyEffect, kept when it is first modified.
+        private Dictionary<StatType, float> baseStats = new Dictionary<StatType, float>();
 
         protected virtual void Start()
         {
@@ -243,6 +245,9 @@ namespace CombatSkillSystem
         {
             if (effects.Remove(effect))
             {
+                // A removed stat modifier no longer counts towards its stat.
+                if (effect is StatModifyEffect statEffect)
+                    SetModifiedStat(statEffect.StatType);
                 OnEffectRemoved?.Invoke(this, effect);
             }
         }
@@ -375,8 +380,8 @@ namespace CombatSkillSystem
 
         /// <summary>
         /// Sums ModifyValue across every StatModifyEffect for this stat and writes the result into
-        /// the base field itself. Each call works from the value stored by the previous call, and
-        /// the percentage flag comes from the last matching effect in the list.
+        /// the stat's field. Each call works from the stat's value before any modifier, and the
+        /// percentage flag comes from the last matching effect in the list.
         /// </summary>
         public void SetModifiedStat(StatType statType)
         {
@@ -396,32 +401,32 @@ namespace CombatSkillSystem
             switch (statType)
             {
                 case StatType.AttackPower:
-                    attackPower = SetStatValue(modifyValue,attackPower,isPercentage);
+                    attackPower = SetStatValue(statType, modifyValue, attackPower, isPercentage);
                     break;
                 case StatType.PhysicalDefense:
-                    physicalDefense = SetStatValue(modifyValue, physicalDefense, isPercentage);
+                    physicalDefense = SetStatValue(statType, modifyValue, physicalDefense, isPercentage);
                     break;
                 case StatType.MagicalDefense:
-                    magicalDefense = SetStatValue(modifyValue, magicalDefense, isPercentage);
+                    magicalDefense = SetStatValue(statType, modifyValue, magicalDefense, isPercentage);
                     break;
                 case StatType.AttackSpeed:
-                    attackSpeed = SetStatValue(modifyValue, attackSpeed, isPercentage);
+                    attackSpeed = SetStatValue(statType, modifyValue, attackSpeed, isPercentage);
                     break;
                 case StatType.MoveSpeed:
-                    moveSpeed = SetStatValue(modifyValue, moveSpeed, isPercentage);
+                    moveSpeed = SetStatValue(statType, modifyValue, moveSpeed, isPercentage);
                     break;
                 case StatType.MaxHp:
-                    maxHp = SetStatValue(modifyValue, maxHp, isPercentage);
+                    maxHp = SetStatValue(statType, modifyValue, maxHp, isPercentage);
                     break;
                 case StatType.MaxEnergy:
-                    maxEnergy = SetStatValue(modifyValue, maxEnergy, isPercentage);
+                    maxEnergy = SetStatValue(statType, modifyValue, maxEnergy, isPercentage);
                     break;
                 // This writes to the same magicalDefense field as the MagicalDefense case.
                 case StatType.MagicDefenseBonus:
-                    magicalDefense = SetStatValue(modifyValue, magicalDefense, isPercentage);
+                    magicalDefense = SetStatValue(StatType.MagicalDefense, modifyValue, magicalDefense, isPercentage);
                     break;
                 case StatType.HitChance:
-                    hitChance = SetStatValue(modifyValue, hitChance, isPercentage);
+                    hitChance = SetStatValue(statType, modifyValue, hitChance, isPercentage);
                     break;
                 // No field is changed for this stat.
                 case StatType.EnergyRegenBonus:
@@ -429,8 +434,10 @@ namespace CombatSkillSystem
             }
         }
 
-        private float SetStatValue(float totalValue, float baseStat,bool isPercentage)
+        private float SetStatValue(StatType statType, float totalValue, float currentStat, bool isPercentage)
         {
+            if (!baseStats.TryGetValue(statType, out float baseStat))
+                baseStats[statType] = baseStat = currentStat;
             // Percentage values are whole percents. Base 50 with 20 gives (1 + 0.2) * 50 = 60, and
             // a flat 20 gives 70.
             return isPercentage ? (1 + totalValue / 100f) * baseStat : totalValue + baseStat;

@@ -37,7 +37,7 @@ namespace CombatSkillSystem
 
         protected override void OnRemove()
         {
-            Debug.Log($"<color=red>TODO!!!</color> {target.Name} 的 {statType} 修改效果消失了");
+            Debug.Log($"{target.Name} 的 {statType} 修改效果消失了");
         }
     }
 }

@@ -105,7 +105,12 @@ namespace CombatSkillSystem.Examples
         /// 测试套装系统
         /// </summary>
         [ContextMenu("测试套装效果")]
-        public IEnumerator TestSetEffect()
+        public void TestSetEffect()
+        {
+            StartCoroutine(DemoSetEffect());
+        }
+
+        private IEnumerator DemoSetEffect()
         {
             if (character1 != null)
             {
