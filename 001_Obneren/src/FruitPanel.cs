@@ -300,7 +300,8 @@ public class FruitPanel : UIPanel
     }
 
     /// <summary>
-    /// Bets still on the board are refunded into FruitTotalScore when the panel is destroyed.
+    /// A hand-set bet still on the board is refunded into FruitTotalScore when the panel is
+    /// destroyed. Counts left shown after a spin were spent and are not.
     /// </summary>
     private void OnDestroy()
     {
@@ -310,7 +311,10 @@ public class FruitPanel : UIPanel
             unOpenFruit += item.Value.Count;
         }
 
-        _fruitModel.FruitTotalScore.Value += unOpenFruit;
+        if (_clickFruitSelect)
+        {
+            _fruitModel.FruitTotalScore.Value += unOpenFruit;
+        }
     }
 
     private void UpdateCurScoreTxt(int score)
@@ -933,10 +937,10 @@ public class FruitPanel : UIPanel
         }
         var gameModel = this.GetModel<GameModel>();
 
-        // headInfo stays empty when HeadInfo is blank, so the weighted pick and index must cope
-        // with an empty list. number is not used further here.
+        // headInfo stays empty when HeadInfo is blank; the weighted pick then gives -1 and there is
+        // no head number. number is not used further here.
         int index = gameModel.GetIndexByWeight(headInfo);
-        var number = headInfo[index][0];
+        var number = index >= 0 ? headInfo[index][0] : 0;
 
         //火车增加头部水果
         _trainItems.Add(headItem);
@@ -1193,14 +1197,15 @@ public class FruitPanel : UIPanel
         int dicCount = _curScore;
 
         // Cashes out both unspent points and the pending win at the selected ratio's rate, then
-        // zeroes both.
+        // zeroes both. The stored last score goes with the pending win, so a claim does not pay it
+        // again.
         int exchangeScore = unOpenFruit + dicCount;
         var gameModel = this.GetModel<GameModel>();
         gameModel.Money.Value += (int)(exchangeScore * multipe);
         _fruitModel.FruitTotalScore.Value = 0;
 
         _curScore = 0;
-        UpdateScore(_curScore, false);
+        UpdateScore(_curScore);
         UpdateCurScoreTxt(_curScore);
 
         PlayCoinSound(exchangeScore, dicCount, unOpenFruit);

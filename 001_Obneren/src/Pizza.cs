@@ -159,8 +159,12 @@ public class Pizza : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownH
             else
             {
                 Destroy(gameObject);
+                canMerge = false;
             }
             Destroy(otherPizza.gameObject);
+            // A destroyed pizza is spent: a second contact in the same physics step merges it no
+            // more.
+            otherPizza.canMerge = false;
             GameObject pizza = Instantiate(PizzaGameManager.instance.PizzaPrefabs[resultLevel], middlePos, Quaternion.identity, PizzaGameManager.instance.DefaultPos.transform);
             var rb = pizza.GetComponent<Rigidbody2D>();
             rb.gravityScale = ConfigLoader.GetConfig<ConstConfig>(42).Value;
@@ -379,13 +383,16 @@ public class Pizza : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerDownH
             //有可能点击的是最外面的那个区域，会稍微有点偏差
             Vector2 positionInParent = eventData.position;
             // This is mapped in the grandparent's space, then both parent offsets are removed.
-            // Unlike OnDrag, no clamp is applied here.
+            // As in OnDrag, the result is clamped to the drag area.
             RectTransformUtility.ScreenPointToLocalPointInRectangle(parentCanvas.parent as RectTransform, eventData.position, eventData.pressEventCamera, out positionInParent);
 
             //最外层canvas
             float xouter = dragArea.parent.localPosition.x + PizzaGameManager.instance.transform.localPosition.x;
             //计算新的 x 坐标
             float newX = positionInParent.x - xouter;
+
+            //限制在x边框内
+            newX = Mathf.Clamp(newX, dragArea.localPosition.x - dragArea.rect.width / 2 + 5, dragArea.localPosition.x + dragArea.rect.width / 2 - 5);
 
             //更新披萨的 x 坐标
             transform.localPosition = new Vector3(newX, transform.localPosition.y, transform.localPosition.z);

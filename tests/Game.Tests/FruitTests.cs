@@ -166,5 +166,63 @@ namespace Game.Tests
             Assert.Equal(0, model.FruitTotalScore.Value);
             NoErrors();
         }
+
+        [Fact]
+        public void AWinCashedBackIsNotPaidAgainByTheClaim()
+        {
+            Open();
+            var gameModel = M<GameModel>();
+            var rewardConfig = ConfigLoader.GetConfig<FruitRewardConfig>(1);
+            List<int> needScores = Util.ParseStringToIntList(rewardConfig.NeedScore, '|');
+            List<List<int>> rewards = Util.ParseStringToIntArray(rewardConfig.Reward);
+            model.CurrentFruitScore.Value = needScores[0] - 1;
+            BetOneOnEach();
+            Spin();
+            int win = model.LastScore.Value;
+            int tierScore = model.CurrentFruitScore.Value;
+            Assert.True(win > 0 && Get<Button>(panel, "getRewardBtn").interactable);
+
+            // The return button cashes the pending win out at the chosen ratio (1).
+            FruitScoreConfig rate = ConfigLoader.GetConfigsList<FruitScoreConfig>().Find(x => x.Ratio == 1);
+            long money = gameModel.Money.Value + win * (rate.Coin / rate.ScoreExchange);
+            Click(panel, "backExchangeBtn");
+            Assert.Equal(money, gameModel.Money.Value);
+            Assert.Equal(0, model.LastScore.Value);
+
+            // The claim then pays the tier and its score, not the win again.
+            FruitScoreConfig baseRate = ConfigLoader.GetConfig<FruitScoreConfig>(1);
+            Click(panel, "getRewardBtn");
+            int tier = needScores.FindLastIndex(x => tierScore >= x);
+            Assert.Equal(money + rewards[tier][0] + baseRate.Coin / baseRate.ScoreExchange * tierScore, gameModel.Money.Value);
+            NoErrors();
+        }
+
+        [Fact]
+        public void BetsSpentOnASpinAreNotRefundedWhenThePanelGoes()
+        {
+            Open();
+            BetOneOnEach();
+            Spin();
+            // The spent bets stay shown on their buttons.
+            Assert.All(selects, x => Assert.Equal(1, x.Count));
+
+            Object.Destroy(panel.gameObject);
+            EngineLoop.Step();
+            Assert.Equal(0, model.FruitTotalScore.Value);
+        }
+
+        [Fact]
+        public void ATrainSkillWithoutHeadInfoRunsItsCars()
+        {
+            Open();
+            var train = ConfigLoader.GetConfigsList<FruitSkillConfig>().Find(x => x.Type == FruitSkillType.Train);
+            model.FruitSkillConfig = new FruitSkillConfig { ID = train.ID, GroupId = train.GroupId, Type = train.Type, Value = train.Value, HeadInfo = "", Weight = train.Weight, LightTime = train.LightTime };
+            BetOneOnEach();
+            Spin();
+
+            // The head and its cars (two or three behind it) stay lit.
+            Assert.True(items.Count(x => Get<Transform>(x, "_highlight").gameObject.activeSelf) >= 3);
+            NoErrors();
+        }
     }
 }

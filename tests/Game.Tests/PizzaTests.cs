@@ -183,5 +183,43 @@ namespace Game.Tests
             Assert.Equal(new[] { game.CurPizza }, Pile());
             NoErrors();
         }
+
+        [Fact]
+        public void APizzaMeetingTwoOfItsLevelAtOnceMergesWithOne()
+        {
+            Open();
+            Pizza lower = Settled(3, -60);
+            Pizza left = Settled(3, -40);
+            Pizza right = Settled(3, -40);
+            left.transform.localPosition = new Vector3(-20, -40, 0);
+            right.transform.localPosition = new Vector3(20, -40, 0);
+            // Both contacts come in the same physics step.
+            EngineLoop.SendMessage(lower.gameObject, "OnCollisionEnter2D", new Collision2D { collider = left.GetComponent<CircleCollider2D>() });
+            EngineLoop.SendMessage(lower.gameObject, "OnCollisionEnter2D", new Collision2D { collider = right.GetComponent<CircleCollider2D>() });
+            EngineLoop.Run(0.1f);
+
+            Assert.Equal(Util.ParseStringToIntIntDictionary(ConfigLoader.GetConfig<BigPizzaLevelConfig>(1).EveryScore)[4], Get<int>(game, "score"));
+            Assert.Single(Pile(), x => x.level == 4);
+            Assert.True(right != null && right.canMerge);
+            NoErrors();
+        }
+
+        [Fact]
+        public void APressBeyondTheDropAreaDropsThePizzaAtItsEdge()
+        {
+            Open();
+            Pizza pizza = game.CurPizza;
+            var pointer = new PointerEventData(null) { position = new Vector2(500, 0), button = PointerEventData.InputButton.Left };
+            var area = Find<PizzaClickArea>();
+            area.OnPointerDown(pointer);
+            area.OnPointerUp(pointer);
+            EngineLoop.Run(1f);
+
+            var dragArea = game.DragArea.GetComponent<RectTransform>();
+            Assert.True(pizza != null);
+            Assert.Equal(dragArea.localPosition.x + dragArea.rect.width / 2 - 5, pizza.transform.localPosition.x);
+            Assert.True(game.CurPizza != pizza && game.CurPizza.isCanDrag);
+            NoErrors();
+        }
     }
 }
