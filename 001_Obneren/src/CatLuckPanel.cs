@@ -188,14 +188,14 @@ public class CatLuckPanel : UIPanel
         //屏蔽按钮防止动画播放过程中被"鼠标光标掠过"状态激活，导致松开时接着播放一段点击动画
         closeBtn.interactable = false;
 
+        // The cooldown starts before the first wait, so the guard in OnClickBtn blocks a second
+        // click during the draw.
+        GameModel.CatCoolDownTime.Value = _coolDownTime;
+
         // Waits until 0.3 s before the open animation ends. The state on layer 0 is read right
         // after the animator is enabled.
         var length = openAnim.GetCurrentAnimatorStateInfo(0).length - 0.3f;
         yield return new WaitForSeconds(length);
-
-        // The cooldown starts before the reward is picked, so the guard in OnClickBtn blocks a
-        // second click during the draw.
-        GameModel.CatCoolDownTime.Value = _coolDownTime;
 
         //生成随机好运
         List<LuckConfig> configs = ConfigLoader.GetConfigsList<LuckConfig>();

@@ -308,10 +308,10 @@ public class Customer : NormalQController
                 UpstayTimmer += Time.deltaTime;
                 if (UpstayTimmer >= fUpStayTime)
                 {
-                    bStartStayTimmer = false;
                     // A customer still showing the hidden-decoration progress bar is kept on the
-                    // balcony until that bar is hidden.
+                    // balcony, checked each frame, until that bar is hidden.
                     canLeaveToPark = !progress.activeSelf;
+                    bStartStayTimmer = !canLeaveToPark;
                 }
             }
 
@@ -773,7 +773,8 @@ public class Customer : NormalQController
     {
         // Cleared before the overlay check so a release over UI never leaves the flag set.
         Map.Instance.ClickCustomer = false;
-        if (GameManager.Instance.IsUIOverlay())
+        // A release over UI still ends a press that began on this customer.
+        if (GameManager.Instance.IsUIOverlay() && !isOnMouseDown)
         {
             return;
         }

@@ -363,6 +363,9 @@ public class ImageSlider : MonoBehaviour,IBeginDragHandler,IEndDragHandler,IDrag
     }
     void FindMinDis()
     {
+        // Starts from 1000 so the search can find an item; items farther than 1000 units from
+        // Centre are never chosen.
+        MinDis = 1000;
         //遍历每个物体距离中间点的位置，取最小的
         for (int i = 0; i < itemList.Count; i++)
         {
@@ -377,9 +380,6 @@ public class ImageSlider : MonoBehaviour,IBeginDragHandler,IEndDragHandler,IDrag
                 MinDis = Dis;
             }
         }
-        // Reset to 1000 so the next search can find an item; items farther than 1000 units from
-        // Centre are never chosen.
-        MinDis = 1000;
     }
     void Update()
     {

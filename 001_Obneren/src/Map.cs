@@ -47,6 +47,12 @@ public class Map : NormalQController
         ResolutionMagic.ResolutionManager.CameraZoomChanged += OnCameraZoomChanged;
     }
 
+    // The event is static, so the handler is removed with the map.
+    private void OnDestroy()
+    {
+        ResolutionMagic.ResolutionManager.CameraZoomChanged -= OnCameraZoomChanged;
+    }
+
     private void Start()
     {
         var model = this.GetModel<TaskModel>();

@@ -108,7 +108,7 @@ public class MusicPanel : UIPanel
         progressBar.onValueChanged.AddListener(OnSliderChanged);
         Util.Check(null != lstDiscs, "Check");
 
-        LocalizationManager.Instance.OnChangeLanguage.Register(OnChangeLanguage);
+        LocalizationManager.Instance.OnChangeLanguage.Register(OnChangeLanguage).UnRegisterWhenGameObjectDestroyed(gameObject);
     }
 
     /// <summary>
@@ -385,9 +385,8 @@ public class MusicPanel : UIPanel
         }
         if (audioSource.clip != null && audioSource.clip.length > 0)
         {
-            // Setting value here fires OnSliderChanged, which writes the same time back to the
-            // AudioSource.
-            progressBar.value = audioSource.time / audioSource.clip.length;
+            // Set without notifying, so OnSliderChanged seeks only when the player moves the slider.
+            progressBar.SetValueWithoutNotify(audioSource.time / audioSource.clip.length);
             
         }
     }

@@ -63,7 +63,8 @@ public class PostMail : NormalQController
                         StopCoroutine(showOutline);
                     }
 
-                    // Killing the tween leaves the scale wherever it stopped.
+                    // Rewound first, so the mailbox goes back to the scale the pulse started from.
+                    tween.Rewind();
                     tween.Kill();
                     tween = null;
                 }

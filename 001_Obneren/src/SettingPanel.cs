@@ -278,13 +278,20 @@ public class SettingPanel : UIPanel
     private void Update()
     {
         // Counting starts with the first click on the cheat button. Twenty clicks within 5 seconds
-        // of that click open the debug console and reset the counter and timer.
+        // of that click open the debug console and reset the counter and timer; fewer by then
+        // reset them too, so the next click starts a new count.
         if (isClickCheat)
         {
             cheatClickTimer += Time.deltaTime;
             if (cheatClickTimer <= 5.0f && cheatClickCount >= 20)
             {
                 GameManager.Instance.OpenDebugLogConsole();
+                isClickCheat = false;
+                cheatClickTimer = 0.0f;
+                cheatClickCount = 0;
+            }
+            else if (cheatClickTimer > 5.0f)
+            {
                 isClickCheat = false;
                 cheatClickTimer = 0.0f;
                 cheatClickCount = 0;

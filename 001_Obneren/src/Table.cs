@@ -228,7 +228,7 @@ public class Table : NormalQController {
       }
 
       if (cloneTransform == null) {
-        cloneTransform = Util.Clone(dish.transform, dishParent, i);
+        cloneTransform = Util.Clone(dish.transform, dishParent, i, false);
       }
 
       // Each dish sits 0.36 above the one below. The fourth dish (i = 3) is at y 1.08.

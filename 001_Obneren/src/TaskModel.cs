@@ -117,6 +117,8 @@ public class TaskModel : AbstractModel
         else
         {
             AddTaskProgress(taskConfig, type, param, true);
+            foreach (TaskConfig config in _taskConfigs.FindAll(x => x.Type == type && x != taskConfig))
+                AddTaskProgress(config, type, param, false);
         }
     }
 

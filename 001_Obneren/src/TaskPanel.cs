@@ -34,19 +34,9 @@ public class TaskPanel : UIPanel
             UpdateTaskInfo();
         }).UnRegisterWhenGameObjectDestroyed(gameObject);
 
-        // Refreshes only when the completed task is the one being shown.
-        _taskModel.OnTaskComplete += (int sort) =>
-        {
-            if (sort == _taskModel.CurTaskSort.Value)
-            {
-                UpdateTaskInfo();
-            }
-        };
+        _taskModel.OnTaskComplete += OnTaskComplete;
 
-        _taskModel.OnTaskProgress += () =>
-        {
-            UpdateTaskInfo();
-        };
+        _taskModel.OnTaskProgress += UpdateTaskInfo;
 
         // The reward panel is filled from _taskConfig before GetTaskReward is called, because a
         // change to CurTaskSort reassigns _taskConfig. Unlock tasks show their unlock text instead
@@ -91,6 +81,22 @@ public class TaskPanel : UIPanel
         if (_taskConfig == null)
         {
             gameObject.SetActive(false);
+        }
+    }
+
+    // The model outlives the panel, so the panel's handlers are removed with it.
+    void OnDestroy()
+    {
+        _taskModel.OnTaskComplete -= OnTaskComplete;
+        _taskModel.OnTaskProgress -= UpdateTaskInfo;
+    }
+
+    // Refreshes only when the completed task is the one being shown.
+    void OnTaskComplete(int sort)
+    {
+        if (sort == _taskModel.CurTaskSort.Value)
+        {
+            UpdateTaskInfo();
         }
     }
 

@@ -410,7 +410,9 @@ public static class Util
         public static Vector2 WorldToCanvasPos(Canvas canvas, Vector3 world)
         {
             Vector2 tmp;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, world, canvas.GetComponent<Camera>(), out tmp);
+            // The world point is seen by the main camera; an overlay canvas takes no camera.
+            Camera uiCamera = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, Camera.main.WorldToScreenPoint(world), uiCamera, out tmp);
             return tmp;
         }
 
@@ -499,9 +501,8 @@ public static class Util
         public static int GetIntFromString(string str)
         {
             int i = 0;
-            // Takes the first unsigned number only, so "-5" reads as 5. A decimal match such as
-            // "1.5" cannot pass Convert.ToInt32.
-            Regex rx = new Regex("\\d+\\.?\\d*");
+            // Takes the first unsigned whole number only, so "-5" reads as 5 and "1.5" as 1.
+            Regex rx = new Regex("\\d+");
             if (rx.IsMatch(str))
             {
                 var list = rx.Matches(str);

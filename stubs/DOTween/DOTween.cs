@@ -158,6 +158,15 @@ namespace DG.Tweening
             }
         }
 
+        /// <summary>Puts the target back to the tween's start values (nothing pauses a tween here).</summary>
+        public void Rewind()
+        {
+            if (startedUp)
+            {
+                ApplyAt(0, 0f);
+            }
+        }
+
         // Tweens play from the frame after they are made, so there is nothing to start.
         public void Play() { }
     }

@@ -171,5 +171,11 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+
+        /// <summary>Sets the value, kept within range, without firing onValueChanged.</summary>
+        public void SetValueWithoutNotify(float input)
+        {
+            m_Value = Mathf.Clamp01(input);
+        }
     }
 }

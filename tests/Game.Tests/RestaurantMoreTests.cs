@@ -160,6 +160,7 @@ namespace Game.Tests
             Assert.True(UIManager.Instance.CatLuckPanel.activeSelf);
             var panel = Panel<CatLuckPanel>(UIManager.Instance.CatLuckPanel);
             Click(panel, "btn");
+            Click(panel, "btn"); // a second click during the draw draws nothing
             EngineLoop.Run(1.5f);
             // Until the ClickCat task is done, the draw is the task's luck (id 1: 500 coins).
             LuckConfig luck = ConfigLoader.GetConfig<LuckConfig>(1);
@@ -183,6 +184,34 @@ namespace Game.Tests
             Assert.Equal(0, game.CatCoolDownTime.Value);
             Assert.Equal(0, game.CatLuckId.Value);
             Assert.Equal(string.Empty, Get<TextMeshProUGUI>(panel, "timeTxt").text);
+            NoErrors();
+        }
+
+        [Fact]
+        public void CustomerVisit_DishStackAndBalconyStay()
+        {
+            Boot();
+            StartGame();
+            // A served stack of three dishes shows all three, and eating empties it from the top.
+            var table = Tables[0].GetComponent<Table>();
+            var dishes = Get<Transform>(table, "dishParent1");
+            table.SetDish(0, M<ItemModel>().DishInfos[1001].ItemConfig.IconPath, 3);
+            Assert.Equal(new[] { "0", "1", "2" }, dishes.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+            table.HideLastDish(0);
+            Assert.Equal(new[] { "0", "1" }, dishes.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+            table.ClearDish(0);
+
+            // A balcony customer whose hidden-decoration bar shows stays past its stay time, and
+            // leaves once the bar is hidden.
+            for (int i = 0; i < 400 && CustomerManager.Instance.GetBalconyCustomerCount() == 0; i++) EngineLoop.Run(0.5f);
+            var customer = Get<List<Customer>>(CustomerManager.Instance, "_balconyCustomers")[0];
+            var bar = Get<GameObject>(customer, "progress");
+            bar.SetActive(true);
+            EngineLoop.Run(ConfigLoader.GetConfig<ConstConfig>(302).Value + 1f);
+            Assert.Contains(customer, Get<List<Customer>>(CustomerManager.Instance, "_balconyCustomers"));
+            bar.SetActive(false);
+            EngineLoop.Run(5f);
+            Assert.DoesNotContain(customer, Get<List<Customer>>(CustomerManager.Instance, "_balconyCustomers"));
             NoErrors();
         }
 

@@ -24,6 +24,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DestroyedPanelsNoLongerFollowLanguageOrTasks()
+        {
+            // The music and task panels, once opened, go as a scene unload takes them; the
+            // language and the task model live on.
+            Boot();
+            Click(Find<Horn>(), "btn");
+            UIManager.Instance.TaskPanel.SetActive(true);
+            EngineLoop.Step();
+            Object.Destroy(UIManager.Instance.MusicPanel);
+            Object.Destroy(UIManager.Instance.TaskPanel);
+            EngineLoop.Step();
+
+            Click(Panel<MainPanel>(UIManager.Instance.MainPanel), "settingBtn");
+            Click(Panel<SettingPanel>(UIManager.Instance.SettingPanel), "languageLeftButton");
+            Assert.Equal(SystemLanguage.ChineseTraditional, LocalizationManager.Instance.GetLanguage());
+            M<TaskModel>().TaskProgress(TaskType.ClickMail, 1);
+            Assert.False(AudioManager.Instance.audioSources[AudioType.FinishTask].isPlaying);
+            NoErrors();
+        }
+
+        [Fact]
         public void TrackPlaysThroughThenTheNextFollows()
         {
             Boot();
