@@ -187,8 +187,8 @@ public class FishingModel : AbstractModel
     }
 
     /// <summary>
-    /// Spends tickets only when there are enough, and adds the base boost count plus the theme
-    /// bonus to SuperCount.
+    /// Spends tickets only when there are enough, and adds the reached level's boost count plus the
+    /// theme bonus to SuperCount.
     /// </summary>
     public IEnumerator SuperFishing()
     {
@@ -199,7 +199,7 @@ public class FishingModel : AbstractModel
         }
 
         BoostTicket.Value -= cost;
-        var boostCount = _effectConfigs[0].BoostCustomerCount + this.GetModel<ThemeModel>().GetBoostCustomerCount();
+        var boostCount = _effectConfigs.FindLast(x => x.LevelLimit <= FishingLevel.Value).BoostCustomerCount + this.GetModel<ThemeModel>().GetBoostCustomerCount();
         SuperCount += boostCount;
         this.GetModel<TaskModel>().TaskProgress(TaskType.UseSuperFishing, 1);
     }
@@ -212,7 +212,7 @@ public class FishingModel : AbstractModel
 
     public int GetBoostTicketCost()
     {
-        return _effectConfigs[0].BoostTicketLimit;
+        return _effectConfigs.FindLast(x => x.LevelLimit <= FishingLevel.Value).BoostTicketLimit;
     }
 
     /// <summary>
@@ -350,7 +350,7 @@ public class FishingModel : AbstractModel
             return;
         }
 
-        var ratio = _effectConfigs[0].BoostTicketRatio + this.GetModel<ThemeModel>().GetBoostTicketRatio();
+        var ratio = _effectConfigs.FindLast(x => x.LevelLimit <= FishingLevel.Value).BoostTicketRatio + this.GetModel<ThemeModel>().GetBoostTicketRatio();
         // ratio is a percentage, since the draw is 0–99. A ratio of 100 or more always grants a
         // ticket.
         var random = Random.Range(0, 100);
@@ -433,7 +433,7 @@ public class FishingModel : AbstractModel
 
     public int GetBoostBoardRatio()
     {
-        return _effectConfigs[0].BoostBoardRatio + this.GetModel<ThemeModel>().GetBoostBoardRatio();
+        return _effectConfigs.FindLast(x => x.LevelLimit <= FishingLevel.Value).BoostBoardRatio + this.GetModel<ThemeModel>().GetBoostBoardRatio();
     }
 
     /// <summary>

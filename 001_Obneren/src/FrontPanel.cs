@@ -32,6 +32,7 @@ public class FrontPanel : ItemPanelBase
     private int _curDownIndex;
 
     private Coroutine _getRewardCoroutine;
+    private ItemInfo _rewardInfo;
     
     protected override void Awake()
     {
@@ -223,9 +224,13 @@ public class FrontPanel : ItemPanelBase
     {
         AudioManager.Instance.PlayAudio(AudioType.ButtonClick);
         Application.OpenURL($"steam://store/{SteamManager.WishID}?utm_source=game&utm_medium=wishlist");
-        // Each click starts a new timer and keeps only the latest handle, so repeated clicks can
-        // grant more than once.
-        _getRewardCoroutine = StartCoroutine(GetReward());
+        // The timer rewards the item it was started for. A click while it runs starts no second
+        // one, so the reward is granted once.
+        if (_getRewardCoroutine == null)
+        {
+            _rewardInfo = _item.Info;
+            _getRewardCoroutine = StartCoroutine(GetReward());
+        }
     }
 
     private IEnumerator GetReward()
@@ -233,14 +238,19 @@ public class FrontPanel : ItemPanelBase
         // The unlock is granted after a fixed 6 seconds, whether or not the item was actually
         // wishlisted.
         yield return new WaitForSeconds(6);
+        _getRewardCoroutine = null;
         OnGetReward();
     }
 
     private void OnGetReward()
     {
-        // The unlock result is not checked; the success refresh runs either way.
-        this.GetModel<ItemModel>().TryUnlockItem(_item.Info, out var failTip, true);
-        UnlockItemSuccess(_item.Info);
+        // The unlock result is not checked; the success refresh runs either way, on the detail
+        // view only while it still shows the rewarded item.
+        this.GetModel<ItemModel>().TryUnlockItem(_rewardInfo, out var failTip, true);
+        if (_item.Info == _rewardInfo)
+        {
+            UnlockItemSuccess(_rewardInfo);
+        }
         RefreshItemGrid();
     }
 }

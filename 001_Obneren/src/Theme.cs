@@ -90,14 +90,19 @@ public class Theme : NormalQController
     private void OnClickWishListUnlock()
     {
         AudioManager.Instance.PlayAudio(AudioType.ButtonClick);
-        // Opens the store wishlist page, then grants theme 2 after a 6 second wait.
+        // Opens the store wishlist page, then grants theme 2 after a 6 second wait. A click while
+        // the wait runs starts no second one, so the reward is granted once.
         Application.OpenURL($"steam://store/{SteamManager.WishID}?utm_source=game&utm_medium=wishlist");
-        _getRewardCoroutine = StartCoroutine(GetReward());
+        if (_getRewardCoroutine == null)
+        {
+            _getRewardCoroutine = StartCoroutine(GetReward());
+        }
     }
 
     private IEnumerator GetReward()
     {
         yield return new WaitForSeconds(6f);
+        _getRewardCoroutine = null;
         OnGetReward();
     }
 

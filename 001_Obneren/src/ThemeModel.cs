@@ -374,9 +374,9 @@ public class ThemeModel : AbstractModel
 
     public void UnlockTheme(int themeId)
     {
-        // There is no duplicate check here, unlike UnlockAllThemes, so callers must check first or
-        // the count grows.
-        _unlockedThemeIds.Add(themeId);
+        // The duplicate guard keeps the list a set, so a repeated unlock does not grow the count.
+        if (!_unlockedThemeIds.Contains(themeId))
+            _unlockedThemeIds.Add(themeId);
         _storage.Save(nameof(_unlockedThemeIds), _unlockedThemeIds);
 
     }

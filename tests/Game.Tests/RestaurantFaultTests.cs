@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.TestEnv;
 using Object = UnityEngine.Object;
@@ -10,8 +11,9 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// Faults seen in play (issue 18): the music track and the employee stars a start reads back,
-    /// the task text on a language change, the mailbox at time 0 and the customers' visits.
+    /// Faults seen in play: the music track and the employee stars a start reads back, the task
+    /// text on a language change, the mailbox at time 0, the customers' visits, the fishing boosts
+    /// of the level reached and the wishlist rewards of a playtest.
     /// </summary>
     public class RestaurantFaultTests : RestaurantScene
     {
@@ -104,6 +106,67 @@ namespace Game.Tests
             Assert.All(Customers.ActiveObjects, c => Assert.NotEqual(Customer.CustomerState.OnFishing, c.GetComponent<Customer>().FSM.CurrentStateId));
             EngineLoop.Run(show.TakeAllTime - show.BoostTime - 6f);
             Find<TakeAllCustomer>();
+            NoErrors();
+        }
+
+        [Fact]
+        public void FishingBoostsAreTheReachedLevelsOnes()
+        {
+            Boot();
+            var fishing = M<FishingModel>();
+            fishing.FishingCurExp.Value = ConfigLoader.GetConfigsList<FishingLevelConfig>().Where(l => l.Level < 10).Sum(l => l.Exp);
+            GameManager.Instance.Fishing(null);
+            EngineLoop.Run(2f);
+            Assert.Equal(10, fishing.GetBoostLimitUnlockLevel(out bool limitUnlocked));
+            Assert.Equal(10, fishing.GetBoostBoardRatioUnlockLevel(out bool ratioUnlocked));
+            Assert.True(limitUnlocked && ratioUnlocked);
+            var reached = ConfigLoader.GetConfigsList<FishingEffectConfig>().Last(c => c.LevelLimit <= 10);
+            Assert.Equal(reached.BoostTicketLimit, fishing.GetBoostTicketCost());
+            Assert.Equal(reached.BoostBoardRatio, fishing.GetBoostBoardRatio());
+            NoErrors();
+        }
+
+        [Fact]
+        public void PlaytestWishlistRewardsGoOnceToWhatStartedThem()
+        {
+            Boot(beforeStart: () => GameManager.Instance.IsPlaytest = true);
+            var items = M<ItemModel>();
+            var game = M<GameModel>();
+            var main = Panel<MainPanel>(UIManager.Instance.MainPanel);
+            Click(main, "frontBtn");
+            var front = Find<FrontPanel>();
+            void Select(int toggle, int id)
+            {
+                Get<List<ItemTypeToggle>>(front, "otherToggles")[toggle].GetComponent<Toggle>().isOn = true;
+                Get<GameObject>(front, "otherGrid").GetComponentsInChildren<Item>().Single(c => c.Info?.ID == id).btn.onClick.Invoke();
+            }
+
+            // Choosing the notice board starts its reward; a plant chosen next is not the one rewarded.
+            Select(6, 4252);
+            Select(6, 4252);
+            Select(4, 4005);
+            int score = game.Score.Value;
+            EngineLoop.Run(7f);
+            Assert.True(items.IsItemUnlocked(4252));
+            Assert.False(items.IsItemUnlocked(4005));
+            Click(front, "closeBtn");
+            Assert.Equal(score + ConfigLoader.GetConfig<ItemConfig>(4252).Score, game.Score.Value);
+
+            // Theme 2's tile unlocks it once, and takes its price once, however often it is clicked.
+            var themes = M<ThemeModel>();
+            game.Money.Value = 20000;
+            M<FishingModel>().FishingLevel.Value = 5;
+            Click(main, "themeBtn");
+            var panel = Find<ThemePanel>();
+            EngineLoop.Step();
+            var tile = Get<GameObject>(panel, "themeGrid").GetComponentsInChildren<Theme>().Single(t => t.ThemeConfig?.ID == 2);
+            Click(tile, "wishListUnlock");
+            Click(tile, "wishListUnlock");
+            EngineLoop.Run(7f);
+            Click(panel, "closeBtn");
+            Assert.True(themes.IsThemeUnlocked(2));
+            Assert.Equal(2, themes.GetUnlockedThemeCount());
+            Assert.Equal(20000 - themes.ThemeConfigs[2].UnlockMoney, game.Money.Value);
             NoErrors();
         }
     }
