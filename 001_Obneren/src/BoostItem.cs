@@ -57,9 +57,8 @@ public class BoostItem : NormalQController
     public void UpdateInfo(int dishId)
     {
         DishId = dishId;
-        // UpdateInfo runs after Init, so the add marker finally reflects only whether the slot is
-        // empty, not the lock state.
-        add.SetActive(dishId == 0);
+        // The add marker shows on an empty slot that is unlocked.
+        add.SetActive(dishId == 0 && IsUnlock);
         effectText.text = dishId == 0 ? string.Empty : $"+{this.GetModel<FishingModel>().GetBoostBoardRatio()}%";
 
         // Config is looked up only for a real dish id. An id of 0 leaves the name, icon and effect

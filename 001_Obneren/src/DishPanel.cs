@@ -155,8 +155,7 @@ public class DishPanel : ItemPanelBase
 
     protected override void UpdateHideInfo(Item item)
     {
-        // The theme config is looked up by the item's ItemType, not by its ThemeType.
-        var themeConfig = this.GetModel<ThemeModel>().ThemeConfigs[item.Info.ItemConfig.ItemType];
+        var themeConfig = this.GetModel<ThemeModel>().ThemeConfigs[item.Info.ItemConfig.ThemeType];
         hideThemeName.text = string.Format(LocalizationManager.Instance.Get(9012, hideThemeName, null, LocalizationManager.Instance.Get(themeConfig.Name)), LocalizationManager.Instance.Get(themeConfig.Name));
 
         var i = 0;

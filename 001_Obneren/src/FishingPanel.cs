@@ -166,8 +166,7 @@ public class FishingPanel : UIPanel
     }
 
     /// <summary>
-    /// The level and money subscriptions unregister when the object is destroyed. The exp
-    /// subscription has no such call.
+    /// The level, money and exp subscriptions unregister when the object is destroyed.
     /// </summary>
     public override void Start()
     {
@@ -184,7 +183,7 @@ public class FishingPanel : UIPanel
         this.GetModel<FishingModel>().FishingCurExp.RegisterWithInitValue(exp =>
         {
             UpdateLevelUpBtn();
-        });
+        }).UnRegisterWhenGameObjectDestroyed(gameObject);
     }
 
     /// <summary>

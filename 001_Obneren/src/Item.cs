@@ -72,12 +72,14 @@ public class Item : NormalQController
 
         // Reset on every Init so a reused card does not keep the hidden state of the last item.
         IsHide = false;
-        // HideType 2 also grays the customer image. This branch assumes characterIcon is assigned,
-        // unlike the null-checked block above.
+        // HideType 2 also grays the customer image, on cards that have one.
         if (info.ItemConfig.HideType == 2 && info.ItemConfig.ThemeType > 0)
         {
             IsHide = !this.GetModel<ThemeModel>().CanHideItemShow(info.ItemConfig.ID);
-            characterIcon.material = IsHide ? Util.GrayMat : null;
+            if (characterIcon != null)
+            {
+                characterIcon.material = IsHide ? Util.GrayMat : null;
+            }
         }
         else if (info.ItemConfig.HideType == 4 && info.ItemConfig.ThemeType > 0)
         {

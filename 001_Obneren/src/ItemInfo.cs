@@ -145,10 +145,10 @@ public class ItemInfo
                     }
                 }
             }
-            // The summed percent multiplies the already reduced time: 8 with a total of 10 gives 8
-            // * 1.1 = 8.8.
-            MakeTime *= 1 + makeEffectPercent / 100;
-            EatTime *= 1 + decEatTimePercent / 100;
+            // The summed percent cuts the already reduced time: 8 with a total of 10 gives 8 * 0.9
+            // = 7.2.
+            MakeTime *= 1 - makeEffectPercent / 100;
+            EatTime *= 1 - decEatTimePercent / 100;
             float price = Price * (1 + upPricePercent / 100);
             // Truncated toward zero: 15 * 1.15 = 17.25 becomes 17.
             Price = (int)price;

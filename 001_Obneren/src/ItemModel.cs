@@ -68,9 +68,9 @@ public class ItemModel : QFramework.AbstractModel
         foreach (var config in configs)
         {
             // TryAdd is true only when this config had no saved record yet, so a new record is
-            // created for it. The ItemInfo is built on that same saved record, so later changes to
-            // IsUnlocked or Star write through to what gets saved.
-            createSaveInfo = _savedItemInfos.TryAdd(config.ID, new SaveItemInfo(config.ID));
+            // created for it and the flag stays set. The ItemInfo is built on that same saved
+            // record, so later changes to IsUnlocked or Star write through to what gets saved.
+            createSaveInfo |= _savedItemInfos.TryAdd(config.ID, new SaveItemInfo(config.ID));
             ItemInfo info = new ItemInfo(config,
                 _savedItemInfos[config.ID]);
 

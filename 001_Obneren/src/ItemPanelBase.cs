@@ -78,8 +78,8 @@ public abstract class ItemPanelBase : UIPanel
         var themeConfigs = this.GetModel<ThemeModel>().GetThemeConfigs();
         for (int i = 0; i < themeConfigs.Count; i++)
         {
-            // DLC themes get no tab, yet the clone still uses i as its sibling slot. Tab positions
-            // therefore stay tied to the config order.
+            // DLC themes get no tab. Each clone is named by its config's position i, which is how
+            // its theme is found again below.
             if (themeConfigs[i].IsDlc) continue;
             var cloneToggle = Util.Clone(toggleTemplate.transform, toggleParent.transform, i);
             var bgLabel = cloneToggle.Find("bg/Label").GetComponent<TextMeshProUGUI>();
@@ -89,6 +89,9 @@ public abstract class ItemPanelBase : UIPanel
             checkLabel.SetActive(false);
         }
 
+        // The all-items tab (the toggle field) is theme 0; any other tab is its config's theme.
+        int TabThemeId(Transform tab) => tab == toggle.transform ? 0 : themeConfigs[int.Parse(tab.name)].ID;
+
         bool isInit = false;
         foreach (Transform child in toggleParent.transform)
         {
@@ -97,11 +100,8 @@ public abstract class ItemPanelBase : UIPanel
             {
                 if (isOn)
                 {
-                    // The theme id comes from the sibling index minus one, so the first child (the
-                    // toggle field is turned on for it below) is theme 0, the all-items page.
-                    // Clones are expected to occupy sibling i + 1, which is why
-                    // themeConfigs[_curThemeId - 1] picks the matching config.
-                    int id = child.GetSiblingIndex() - 1;
+                    // The toggle field is turned on below for the all-items page, theme 0.
+                    int id = TabThemeId(child);
                     // Close the detail view only when the theme actually changes. Re-selecting the
                     // same tab keeps it open.
                     if (id != _curThemeId)
@@ -112,7 +112,7 @@ public abstract class ItemPanelBase : UIPanel
                     _curThemeId = id;
                     if (_curThemeId > 0)
                     {
-                        var cur = themeConfigs[_curThemeId - 1];
+                        var cur = this.GetModel<ThemeModel>().ThemeConfigs[_curThemeId];
                         themeName.text = LocalizationManager.Instance.Get(cur.Name, themeName);
                     }
                     else
@@ -141,7 +141,7 @@ public abstract class ItemPanelBase : UIPanel
             {
                 lockBtn.GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    var id = child.GetSiblingIndex() - 1;
+                    var id = TabThemeId(child);
                     if (!this.GetModel<ThemeModel>().IsThemeUnlocked(id))
                     {
                         TipsManager.instance.ShowTip(LocalizationManager.Instance.Get(9019));
@@ -150,7 +150,7 @@ public abstract class ItemPanelBase : UIPanel
                 });
             }
 
-            int index = child.GetSiblingIndex() - 1;
+            int index = TabThemeId(child);
             // Index 0 keeps the template artwork. Themed tabs load artwork numbered by their theme
             // id.
             if (index > 0)

@@ -21,6 +21,7 @@ public abstract class BaseUnlockInfo
         Index = index;
         ItemIds = itemIds;
         UsedItemId = usedItemId;
+        UsedItemStarDic = new Dictionary<int, int>();
     }
 
     public virtual void UnlockItem(int itemId, bool setUse)
@@ -29,7 +30,6 @@ public abstract class BaseUnlockInfo
         {
             ItemIds.Add(itemId);
         }
-        // Created lazily, so the star lookups below throw until some item has been unlocked here.
         UsedItemStarDic ??= new Dictionary<int, int>();
         // TryAdd keeps the stars of an item that was already unlocked.
         UsedItemStarDic.TryAdd(itemId, 0);
@@ -154,15 +154,15 @@ public abstract class BaseUnlockInfo
     }
 
     /// <summary>
-    /// If the item in use belongs to the removed theme, falls back to the first unlocked item in
-    /// dictionary order.
+    /// If the item in use belongs to the removed theme, falls back to the first unlocked item of
+    /// another theme in dictionary order; with none, the item in use stays.
     /// </summary>
     public void ResetUsedItemAfterUninstallDlc(int dlcThemeId)
     {
         ItemConfig config = ConfigLoader.GetConfig<ItemConfig>(UsedItemId);
         if (config.ThemeType == dlcThemeId&&UsedItemStarDic.Count>0)
         {
-            UsedItemId = UsedItemStarDic.First().Key;
+            UsedItemId = UsedItemStarDic.Keys.FirstOrDefault(id => ConfigLoader.GetConfig<ItemConfig>(id).ThemeType != dlcThemeId, UsedItemId);
         }
     }
 
