@@ -292,7 +292,8 @@ public class PokePlayer: NormalQController
     private void EvaluateBestFiveCardHand(List<Card> availableCards)
     {
         // bestPair is not reset here, only in SetCard. So across flop, turn and river it keeps the
-        // best seen, and each call can only raise it.
+        // best seen, and each call can only raise it. A two-card score lies below every five-card
+        // score of its type, so the flop always replaces it.
         dicTypeScore.Clear();
 
         // 获取所有可能的五张牌组合
@@ -345,8 +346,8 @@ public class PokePlayer: NormalQController
         }
         else if (isFlush && isStraight) //此时不可能有同一张牌，故有高值
         {
-            //同花顺
-            return new(EM_PokerType.StraightFlush, cardsWithValues[0].value);
+            //同花顺，A-2-3-4-5 的同花顺最大值按5计算
+            return new(EM_PokerType.StraightFlush, cardsWithValues.Any(c => c.value == 14) && cardsWithValues.Any(c => c.value == 2) ? 5 : cardsWithValues[0].value);
         }
         else if (pointGroups[0].Count() == 4) //4条
         {
@@ -362,9 +363,9 @@ public class PokePlayer: NormalQController
         }
         else if (isFlush) //同花
         {
-            //取最大5张牌转换后的数字相加为该牌的分数
+            //取最大5张牌转换后的数字依次*100000000、*1000000、*10000、*100、*1为该牌的分数
 
-            return new(EM_PokerType.Flush, cardsWithValues.Take(5).Sum(c => c.value));
+            return new(EM_PokerType.Flush, cardsWithValues.Take(5).Aggregate(0, (score, c) => score * 100 + c.value));
         }
         else if (isStraight) //顺子
         {
@@ -396,8 +397,8 @@ public class PokePlayer: NormalQController
         }
         else //高牌
         {
-            //高牌 为5张最大牌的点数之和
-            return new(EM_PokerType.HighCard, cardsWithValues.Take(5).Sum(c => c.value));
+            //高牌 为5张最大牌的点数依次*100000000、*1000000、*10000、*100、*1
+            return new(EM_PokerType.HighCard, cardsWithValues.Take(5).Aggregate(0, (score, c) => score * 100 + c.value));
         }
     }
 
@@ -715,7 +716,7 @@ public class PokePlayer: NormalQController
         //机器人或者玩家加注
         //如果加注金额 > 玩家资金或者机器人资金，玩家全押
 
-        if (PokerGameManager.instance.currentChip <= value)
+        if (PokerGameManager.instance.currentChip <= value && LocalMoney >= value)
         {
             PokerGameManager.instance.currentChip = value;
         }
@@ -778,9 +779,9 @@ public class PokePlayer: NormalQController
                 }
             }
 
-            // On a short stack, round 1 ends in a fold and later rounds show a pass. This applies
-            // to every seat, including seat 4 after its all-in.
-            if (PokerGameManager.instance.nRound == 1)
+            // On a short stack, round 1 ends in a robot's fold and later rounds show a pass. Seat 4
+            // after its all-in stays in the hand with the chips it put in.
+            if (PokerGameManager.instance.nRound == 1 && index != 4)
             {
                 GiveUp();
                 lastAction = EM_PokerAction.Fold;

@@ -252,11 +252,16 @@ public class PokerGameManager : UIPanel
 
                 this.curDiff = model.CurDiff.Value;
                 // Setting isOn to false and then true forces onValueChanged to fire even when the
-                // toggle was already on, so RefreshDiff always runs.
+                // toggle was already on, so RefreshDiff always runs. RefreshDiff zeroes the star,
+                // so the saved star is read first and put back with its reward.
+                int nSavedStar = model.CurStar.Value;
                 this.togDifflst[model.CurDiff.Value - 1].isOn = false;
                 this.togDifflst[model.CurDiff.Value - 1].isOn = true;
 
-                curStar = model.CurStar.Value;
+                curStar = nSavedStar;
+                model.CurStar.Value = curStar;
+                var pokeConfig = ConfigLoader.GetConfig<PokeConfig>(curDiff);
+                SetReward(ConfigLoader.GetConfigsList<PokeChipConfig>().Find(x => x.HardGroupID == pokeConfig.RewardID && x.Star == curStar));
             }
             else
             {
@@ -650,7 +655,9 @@ public class PokerGameManager : UIPanel
                             currentPlayer.AddChip(GetAddValue());
                             // HandleRaise moves curActionIndex to the raiser. The increment at the
                             // bottom of the loop then gives the turn to the seat after the raiser.
-                            HandleRaise(currentPlayer);
+                            // A raise the seat cannot pay ends in a fold or a pass and reopens nobody.
+                            if (currentPlayer.lastAction == EM_PokerAction.Raise)
+                                HandleRaise(currentPlayer);
                             break;
                         case EM_PokerAction.Fold:
                             currentPlayer.GiveUp();
@@ -1311,9 +1318,9 @@ public class PokerGameManager : UIPanel
                 {
                     // When bIsNoMoney is set, the human's share is capped at twice what the human
                     // put in, and it is paid straight to the wallet.
-                    share = Math.Min(share, lstPlayers[4].OutMoney * 2);
-                    this.GetModel<GameModel>().Money.Value += share;
-                    TipsManager.instance.ShowLittleGameTip(string.Format(LocalizationManager.Instance.Get(6014), share), transform);
+                    int nNoMoneyShare = Math.Min(share, lstPlayers[4].OutMoney * 2);
+                    this.GetModel<GameModel>().Money.Value += nNoMoneyShare;
+                    TipsManager.instance.ShowLittleGameTip(string.Format(LocalizationManager.Instance.Get(6014), nNoMoneyShare), transform);
                 }
                 else
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -169,6 +170,74 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AtShowdownTheBoardDecidesBetweenHighCards()
+        {
+            // Both play the board's A, K and 10 with their 7; the 6 beats the 5 of the board.
+            var winner = Settle(new[] { C(7, EM_CardFlower.Xin), C(2, EM_CardFlower.Xin) }, new[] { C(7, EM_CardFlower.Mei), C(6, EM_CardFlower.Fang) },
+                C(1, EM_CardFlower.Tao), C(13, EM_CardFlower.Fang), C(10, EM_CardFlower.Mei), C(5, EM_CardFlower.Xin), C(4, EM_CardFlower.Tao));
+            Assert.Same(game.lstPlayers[1], winner);
+        }
+
+        [Fact]
+        public void AtShowdownAnAceHighFlushBeatsAKingHighFlush()
+        {
+            var winner = Settle(new[] { C(1, EM_CardFlower.Xin), C(3, EM_CardFlower.Xin) }, new[] { C(13, EM_CardFlower.Xin), C(12, EM_CardFlower.Xin) },
+                C(2, EM_CardFlower.Xin), C(6, EM_CardFlower.Xin), C(9, EM_CardFlower.Xin), C(11, EM_CardFlower.Mei), C(4, EM_CardFlower.Fang));
+            Assert.Same(game.lstPlayers[0], winner);
+        }
+
+        [Fact]
+        public void AtShowdownASixHighStraightFlushBeatsTheAceToFive()
+        {
+            var winner = Settle(new[] { C(1, EM_CardFlower.Xin), C(13, EM_CardFlower.Mei) }, new[] { C(6, EM_CardFlower.Xin), C(7, EM_CardFlower.Mei) },
+                C(2, EM_CardFlower.Xin), C(3, EM_CardFlower.Xin), C(4, EM_CardFlower.Xin), C(5, EM_CardFlower.Xin), C(9, EM_CardFlower.Mei));
+            Assert.Same(game.lstPlayers[1], winner);
+        }
+
+        [Fact]
+        public void ARaiseASeatCannotPayLeavesTheBetToMatch()
+        {
+            OpenAndStart(2);
+            int bigBlind = Chips.BigChip;
+            RunUntil(() => game.txtTotalOutChip.text == (bigBlind / 2 + bigBlind).ToString());
+            // The robots can call the big blind but not pay the raise step.
+            foreach (var p in game.lstPlayers.Where(p => p.index != 4))
+            {
+                p.LocalMoney = bigBlind + 1;
+            }
+            RunUntil(() => HumanTurn() || game.bIsGameOver);
+
+            Assert.False(game.bHasAddChip);
+            Assert.Equal(bigBlind, game.currentChip);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AnAllInPlayerWhoTiesLeavesTheOtherWinnerHalfThePot()
+        {
+            OpenAndStart(1);
+            RunUntil(HumanTurn);
+            var human = game.lstPlayers[4];
+            var other = game.lstPlayers[5];
+            foreach (var p in game.lstPlayers.Where(p => p.index < 4))
+            {
+                p.isFold = true;
+            }
+            // The same hand in other suits; the human calls with its last chip, all in.
+            human.card1 = C(1, EM_CardFlower.Tao);
+            human.card2 = C(13, EM_CardFlower.Mei);
+            other.card1 = C(1, EM_CardFlower.Xin);
+            other.card2 = C(13, EM_CardFlower.Fang);
+            human.LocalMoney = 1;
+            Click(game, "btnFollow");
+            RunUntil(() => game.bIsGameOver);
+
+            // The human's share is capped at twice its bet; the other winner's is not.
+            Assert.Equal(BuyIn - other.OutMoney + game.lstPlayers.Sum(p => p.OutMoney) / 2, other.LocalMoney);
+            NoErrors();
+        }
+
+        [Fact]
         public void ASavedTableWithTheOpponentsBrokeEndsAtTheDealAndKeepsThePlayersChips()
         {
             Boot();
@@ -183,6 +252,23 @@ namespace Game.Tests
             Assert.Equal(0, game.lstPlayers.Sum(p => p.OutMoney));
             Click(game, "btnRestart");
             Assert.Equal(wallet + BuyIn, M<GameModel>().Money.Value);
+            NoErrors();
+        }
+
+        [Fact]
+        public void ASavedTableKeepsItsStarAndItsReward()
+        {
+            Boot();
+            M<PokeModel>().lstLocalMoney = Enumerable.Repeat(BuyIn, 6).ToList();
+            M<PokeModel>().CurStar.Value = 2;
+            EngineLoop.SendMessage(Find<ParkPoker>().gameObject, "OnMouseUp");
+            EngineLoop.Step();
+            game = Find<PokerGameManager>();
+
+            Assert.Equal(2, game.curStar);
+            Assert.Equal(2, M<PokeModel>().CurStar.Value);
+            var star2 = ConfigLoader.GetConfigsList<PokeChipConfig>().Find(x => x.HardGroupID == ConfigLoader.GetConfig<PokeConfig>(1).RewardID && x.Star == 2);
+            Assert.Equal(Util.ParseStringToIntList(star2.Reward)[0].ToString(), Get<TextMeshProUGUI>(game, "txtRewardMoney").text);
             NoErrors();
         }
 
