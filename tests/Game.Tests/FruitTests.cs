@@ -50,6 +50,23 @@ namespace Game.Tests
             Assert.True(Get<Button>(panel, "startBtn").interactable);
         }
 
+        /// <summary>
+        /// Opens the game with the tier score just below the first tier, as earlier rounds left it,
+        /// and bets one on each fruit and spins past it; gives the tiers and their rewards.
+        /// </summary>
+        private (List<int> needScores, List<List<int>> rewards) SpinPastTheFirstTier()
+        {
+            Open();
+            var rewardConfig = ConfigLoader.GetConfig<FruitRewardConfig>(1);
+            List<int> needScores = Util.ParseStringToIntList(rewardConfig.NeedScore, '|');
+            model.CurrentFruitScore.Value = needScores[0] - 1;
+            Assert.False(Get<Button>(panel, "getRewardBtn").interactable);
+
+            BetOneOnEach();
+            Spin();
+            return (needScores, Util.ParseStringToIntArray(rewardConfig.Reward));
+        }
+
         [Fact]
         public void BetMovesPointsFromTotalIntoTheBet()
         {
@@ -133,17 +150,8 @@ namespace Game.Tests
         [Fact]
         public void TierRewardIsClaimedAndItsWinIsNotBankedAgain()
         {
-            Open();
+            var (needScores, rewards) = SpinPastTheFirstTier();
             var gameModel = M<GameModel>();
-            var rewardConfig = ConfigLoader.GetConfig<FruitRewardConfig>(1);
-            List<int> needScores = Util.ParseStringToIntList(rewardConfig.NeedScore, '|');
-            List<List<int>> rewards = Util.ParseStringToIntArray(rewardConfig.Reward);
-            // Earlier rounds brought the tier score just below the first tier.
-            model.CurrentFruitScore.Value = needScores[0] - 1;
-            Assert.False(Get<Button>(panel, "getRewardBtn").interactable);
-
-            BetOneOnEach();
-            Spin();
             int win = model.LastScore.Value;
             int tierScore = model.CurrentFruitScore.Value;
             Assert.True(tierScore >= needScores[0]);
@@ -170,14 +178,8 @@ namespace Game.Tests
         [Fact]
         public void AWinCashedBackIsNotPaidAgainByTheClaim()
         {
-            Open();
+            var (needScores, rewards) = SpinPastTheFirstTier();
             var gameModel = M<GameModel>();
-            var rewardConfig = ConfigLoader.GetConfig<FruitRewardConfig>(1);
-            List<int> needScores = Util.ParseStringToIntList(rewardConfig.NeedScore, '|');
-            List<List<int>> rewards = Util.ParseStringToIntArray(rewardConfig.Reward);
-            model.CurrentFruitScore.Value = needScores[0] - 1;
-            BetOneOnEach();
-            Spin();
             int win = model.LastScore.Value;
             int tierScore = model.CurrentFruitScore.Value;
             Assert.True(win > 0 && Get<Button>(panel, "getRewardBtn").interactable);
